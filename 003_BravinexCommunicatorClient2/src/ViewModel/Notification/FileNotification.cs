@@ -1,0 +1,27 @@
+using Prism.Mvvm;
+using Bravinex.Communicator.Common.DTO;
+using Bravinex.Communicator.Infrastructure.Model.Controls;
+using Bravinex.Communicator.Client2.ViewModel.Messages;
+using Bravinex.Communicator.Client2.Factories;
+
+namespace Bravinex.Communicator.Client2.ViewModel.Notification
+{
+    public class FileNotification : ConfirmableNotification
+    {
+
+        private DownloadFileMessageVM message;
+        public DownloadFileMessageVM Message
+        {
+            get { return message; }
+            set
+            {
+                SetProperty(ref message, value);
+            }
+        }
+
+        public FileNotification(Message message, string title): base(title)
+        {
+            Message = MessageFactory.Instance.Create(message) as DownloadFileMessageVM;
+        }
+    }
+}

@@ -1,0 +1,11 @@
+namespace Bravinex.Communicator.Common.DTO
+{
+    /// <summary>
+    /// Outcome of a validation check.
+    /// </summary>
+    public enum ValidationResult
+    {
+        Success,
+        Failed
+    }
+}

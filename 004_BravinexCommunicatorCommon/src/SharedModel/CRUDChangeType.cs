@@ -1,0 +1,12 @@
+namespace Bravinex.Communicator.Common.SharedModel
+{
+    /// <summary>
+    /// Tells callback receivers how to apply the appointment they were sent.
+    /// </summary>
+    public enum CRUDChangeType
+    {
+        Created,
+        Updated,
+        Deleted
+    }
+}

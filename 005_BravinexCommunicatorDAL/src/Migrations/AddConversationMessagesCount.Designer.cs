@@ -1,0 +1,28 @@
+namespace Bravinex.Communicator.DAL.Migrations
+{
+    using System.CodeDom.Compiler;
+    using System.Data.Entity.Migrations;
+    using System.Data.Entity.Migrations.Infrastructure;
+    using System.Resources;
+    
+    [GeneratedCode("EntityFramework.Migrations", "6.2.0-61023")]
+    public sealed partial class AddConversationMessagesCount : IMigrationMetadata
+    {
+        private readonly ResourceManager Resources = new ResourceManager(typeof(AddConversationMessagesCount));
+        
+        string IMigrationMetadata.Id
+        {
+            get { return "201907081233578_22"; }
+        }
+        
+        string IMigrationMetadata.Source
+        {
+            get { return Resources.GetString("Source"); }
+        }
+        
+        string IMigrationMetadata.Target
+        {
+            get { return Resources.GetString("Target"); }
+        }
+    }
+}

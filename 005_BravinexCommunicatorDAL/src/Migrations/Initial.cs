@@ -1,0 +1,240 @@
+namespace Bravinex.Communicator.DAL.Migrations
+{
+    using System;
+    using System.CodeDom.Compiler;
+    using System.Data.Entity;
+    using System.Data.Entity.Migrations;
+    using System.Data.Entity.Migrations.Infrastructure;
+    using System.Resources;
+    
+    [GeneratedCode("EntityFramework.Migrations", "6.1.3-40302")]
+    public sealed class Initial : DbMigration, IMigrationMetadata
+    {
+        private readonly ResourceManager Resources = new ResourceManager(typeof(Initial));
+        
+        string IMigrationMetadata.Id
+        {
+            get { return "201601080954515_Initial"; }
+        }
+        
+        string IMigrationMetadata.Source
+        {
+            get { return null; }
+        }
+        
+        string IMigrationMetadata.Target
+        {
+            get { return Resources.GetString("Target"); }
+        }
+        
+        public override void Up()
+        {
+            CreateTable(
+                "dbo.EFConversation",
+                c => new
+                    {
+                        ConversationId = c.Int(nullable: false, identity: true),
+                        ConversationTitle = c.String(nullable: false, maxLength: 4000),
+                        CreatedOn = c.DateTime(nullable: false),
+                        Type = c.Int(nullable: false),
+                        Author_UserId = c.Int(nullable: false),
+                    })
+                .PrimaryKey(t => t.ConversationId)
+                .ForeignKey("dbo.EFUser", t => t.Author_UserId)
+                .Index(t => t.Author_UserId);
+            
+            CreateTable(
+                "dbo.EFUser",
+                c => new
+                    {
+                        UserId = c.Int(nullable: false, identity: true),
+                        FirstName = c.String(nullable: false, maxLength: 4000),
+                        LastName = c.String(nullable: false, maxLength: 4000),
+                        EmailAddress = c.String(nullable: false, maxLength: 4000),
+                        WinkAccountType = c.String(nullable: false, maxLength: 4000),
+                        WinkAccountStatus = c.String(nullable: false, maxLength: 4000),
+                        JobTitle = c.String(nullable: false, maxLength: 4000),
+                        Company = c.String(nullable: false, maxLength: 4000),
+                        Country = c.String(nullable: false, maxLength: 4000),
+                        Phone1 = c.String(nullable: false, maxLength: 4000),
+                        Phone2 = c.String(nullable: false, maxLength: 4000),
+                        NetworkIpAddress = c.String(nullable: false, maxLength: 4000),
+                        NetworkPort = c.Int(nullable: false),
+                        NetworkKeepAliveSignal = c.Binary(nullable: false),
+                        ServerIndex = c.Int(nullable: false),
+                        IsCurrentAccount = c.Boolean(nullable: false),
+                        UserAlias = c.String(nullable: false, maxLength: 4000),
+                        Password = c.String(nullable: false, maxLength: 128),
+                    })
+                .PrimaryKey(t => t.UserId);
+            
+            CreateTable(
+                "dbo.EFMessage",
+                c => new
+                    {
+                        MessageId = c.Int(nullable: false, identity: true),
+                        SentOn = c.DateTime(nullable: false),
+                        Author_UserId = c.Int(nullable: false),
+                        EFConversation_ConversationId = c.Int(),
+                        ServerMessageId = c.String(nullable: false, maxLength: 128),
+                        MessageBody = c.String(nullable: false, maxLength: 4000),
+                        Status = c.Int(),
+                    })
+                .PrimaryKey(t => t.MessageId)
+                .ForeignKey("dbo.EFUser", t => t.Author_UserId)
+                .ForeignKey("dbo.EFConversation", t => t.EFConversation_ConversationId)
+                .Index(t => t.Author_UserId)
+                .Index(t => t.EFConversation_ConversationId);
+            
+            CreateTable(
+                "dbo.EFImage",
+                c => new
+                    {
+                        ImageId = c.Int(nullable: false, identity: true),
+                        ServerImageId = c.String(nullable: false, maxLength: 4000),
+                        ImageData = c.Binary(nullable: false),
+                        EFWelcomeMessage_MessageId = c.Int(),
+                    })
+                .PrimaryKey(t => t.ImageId)
+                .ForeignKey("dbo.EFWelcomeMessage", t => t.EFWelcomeMessage_MessageId)
+                .Index(t => t.EFWelcomeMessage_MessageId);
+            
+            CreateTable(
+                "dbo.EFStatement",
+                c => new
+                    {
+                        StatementId = c.Int(nullable: false, identity: true),
+                        Name = c.String(nullable: false, maxLength: 4000),
+                        UploadedOn = c.DateTime(nullable: false),
+                        TotalSignatureNeeded = c.Int(nullable: false),
+                        Content = c.String(nullable: false, maxLength: 4000),
+                        CurrentSignature = c.Int(nullable: false),
+                        StatementType = c.Int(nullable: false),
+                        Author_UserId = c.Int(nullable: false),
+                        AttachedLogoId = c.Int(nullable: false),
+                    })
+                .PrimaryKey(t => t.StatementId)
+                .ForeignKey("dbo.EFUser", t => t.Author_UserId)
+                .Index(t => t.Author_UserId);
+            
+            CreateTable(
+                "dbo.EFStatementSignature",
+                c => new
+                    {
+                        StatementSignatureId = c.Int(nullable: false, identity: true),
+                        SignatureIndex = c.Int(nullable: false),
+                        EntireSigHex = c.String(nullable: false),
+                        DateSigned = c.DateTime(),
+                        ContentSignatureHex = c.String(nullable: false, maxLength: 4000),
+                        SignSequence = c.Int(nullable: false),
+                        Is_SignVerified = c.Boolean(nullable: false),
+                        Signer_UserId = c.Int(),
+                        StatementId = c.Int(),
+                    })
+                .PrimaryKey(t => t.StatementSignatureId)
+                .ForeignKey("dbo.EFUser", t => t.Signer_UserId)
+                .ForeignKey("dbo.EFStatement", t => t.StatementId)
+                .Index(t => t.Signer_UserId)
+                .Index(t => t.StatementId);
+            
+            CreateTable(
+                "dbo.EFFavoriteContacts",
+                c => new
+                    {
+                        FavoriteContactsId = c.Int(nullable: false, identity: true),
+                        ContactGroupName = c.String(nullable: false, maxLength: 4000),
+                        Owner_UserId = c.Int(nullable: false),
+                    })
+                .PrimaryKey(t => t.FavoriteContactsId)
+                .ForeignKey("dbo.EFUser", t => t.Owner_UserId)
+                .Index(t => t.Owner_UserId);
+            
+            CreateTable(
+                "dbo.EFContact",
+                c => new
+                    {
+                        ContactId = c.Int(nullable: false, identity: true),
+                        AliasName = c.String(nullable: false, maxLength: 4000),
+                        Address = c.String(nullable: false, maxLength: 4000),
+                        MyContact_UserId = c.Int(nullable: false),
+                        EFFavoriteContacts_FavoriteContactsId = c.Int(),
+                    })
+                .PrimaryKey(t => t.ContactId)
+                .ForeignKey("dbo.EFUser", t => t.MyContact_UserId)
+                .ForeignKey("dbo.EFFavoriteContacts", t => t.EFFavoriteContacts_FavoriteContactsId)
+                .Index(t => t.MyContact_UserId)
+                .Index(t => t.EFFavoriteContacts_FavoriteContactsId);
+            
+            CreateTable(
+                "dbo.EFWelcomeMessage",
+                c => new
+                    {
+                        MessageId = c.Int(nullable: false, identity: true),
+                        MessageBrief = c.String(nullable: false, maxLength: 4000),
+                        IsHidden = c.Boolean(nullable: false),
+                        Title = c.String(nullable: false, maxLength: 4000),
+                        WelcomeMessageBody = c.String(nullable: false, maxLength: 4000),
+                        Attachment = c.String(nullable: false, maxLength: 4000),
+                        AttachmentUrl = c.String(nullable: false, maxLength: 4000),
+                        Author_UserId = c.Int(),
+                    })
+                .PrimaryKey(t => t.MessageId)
+                .ForeignKey("dbo.EFUser", t => t.Author_UserId)
+                .Index(t => t.Author_UserId);
+            
+            CreateTable(
+                "dbo.EFUserConversation",
+                c => new
+                    {
+                        ConversationRefId = c.String(nullable: false, maxLength: 4000),
+                        UserRefId = c.Int(nullable: false),
+                    })
+                .PrimaryKey(t => new { t.UserRefId, t.ConversationRefId })
+                .ForeignKey("dbo.EFUser", t => t.UserRefId, cascadeDelete: true)
+                .ForeignKey("dbo.EFConversation", t => t.ConversationRefId, cascadeDelete: true)
+                .Index(t => t.UserRefId)
+                .Index(t => t.ConversationRefId);
+            
+        }
+        
+        public override void Down()
+        {
+            DropForeignKey("dbo.EFImage", "EFWelcomeMessage_MessageId", "dbo.EFWelcomeMessage");
+            DropForeignKey("dbo.EFWelcomeMessage", "Author_UserId", "dbo.EFUser");
+            DropForeignKey("dbo.EFFavoriteContacts", "Owner_UserId", "dbo.EFUser");
+            DropForeignKey("dbo.EFContact", "EFFavoriteContacts_FavoriteContactsId", "dbo.EFFavoriteContacts");
+            DropForeignKey("dbo.EFContact", "MyContact_UserId", "dbo.EFUser");
+            DropForeignKey("dbo.EFStatementSignature", "StatementId", "dbo.EFStatement");
+            DropForeignKey("dbo.EFStatementSignature", "Signer_UserId", "dbo.EFUser");
+            DropForeignKey("dbo.EFStatement", "Author_UserId", "dbo.EFUser");
+            DropForeignKey("dbo.EFMessage", "EFConversation_ConversationId", "dbo.EFConversation");
+            DropForeignKey("dbo.EFMessage", "Author_UserId", "dbo.EFUser");
+            DropForeignKey("dbo.EFConversation", "Author_UserId", "dbo.EFUser");
+            DropForeignKey("dbo.EFUserConversation", "ConversationRefId", "dbo.EFConversation");
+            DropForeignKey("dbo.EFUserConversation", "UserRefId", "dbo.EFUser");
+            DropIndex("dbo.EFUserConversation", new[] { "ConversationRefId" });
+            DropIndex("dbo.EFUserConversation", new[] { "UserRefId" });
+            DropIndex("dbo.EFWelcomeMessage", new[] { "Author_UserId" });
+            DropIndex("dbo.EFContact", new[] { "EFFavoriteContacts_FavoriteContactsId" });
+            DropIndex("dbo.EFContact", new[] { "MyContact_UserId" });
+            DropIndex("dbo.EFFavoriteContacts", new[] { "Owner_UserId" });
+            DropIndex("dbo.EFStatementSignature", new[] { "StatementId" });
+            DropIndex("dbo.EFStatementSignature", new[] { "Signer_UserId" });
+            DropIndex("dbo.EFStatement", new[] { "Author_UserId" });
+            DropIndex("dbo.EFImage", new[] { "EFWelcomeMessage_MessageId" });
+            DropIndex("dbo.EFMessage", new[] { "EFConversation_ConversationId" });
+            DropIndex("dbo.EFMessage", new[] { "Author_UserId" });
+            DropIndex("dbo.EFConversation", new[] { "Author_UserId" });
+            DropTable("dbo.EFUserConversation");
+            DropTable("dbo.EFWelcomeMessage");
+            DropTable("dbo.EFContact");
+            DropTable("dbo.EFFavoriteContacts");
+            DropTable("dbo.EFStatementSignature");
+            DropTable("dbo.EFStatement");
+            DropTable("dbo.EFImage");
+            DropTable("dbo.EFMessage");
+            DropTable("dbo.EFUser");
+            DropTable("dbo.EFConversation");
+        }
+    }
+}

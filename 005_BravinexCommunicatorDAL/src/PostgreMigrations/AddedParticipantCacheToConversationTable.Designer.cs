@@ -1,0 +1,28 @@
+namespace Bravinex.Communicator.DAL.PostgreMigrations
+{
+    using System.CodeDom.Compiler;
+    using System.Data.Entity.Migrations;
+    using System.Data.Entity.Migrations.Infrastructure;
+    using System.Resources;
+    
+    [GeneratedCode("EntityFramework.Migrations", "6.4.0")]
+    public sealed partial class AddedParticipantCacheToConversationTable : IMigrationMetadata
+    {
+        private readonly ResourceManager Resources = new ResourceManager(typeof(AddedParticipantCacheToConversationTable));
+        
+        string IMigrationMetadata.Id
+        {
+            get { return "202009211038469_AddedParticipantCacheToConversationTable"; }
+        }
+        
+        string IMigrationMetadata.Source
+        {
+            get { return null; }
+        }
+        
+        string IMigrationMetadata.Target
+        {
+            get { return Resources.GetString("Target"); }
+        }
+    }
+}

@@ -1,0 +1,8 @@
+using Microsoft.AspNetCore.Identity.EntityFrameworkCore;
+
+namespace Bravinex.Communicator.Management.Models
+{
+    public class ApplicationUser : IdentityUser
+    {
+    }
+}

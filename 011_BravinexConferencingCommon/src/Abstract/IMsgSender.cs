@@ -1,0 +1,10 @@
+namespace Bravinex.Conferencing.Common.Abstract
+{
+    /// <summary>
+    /// Blocking send; returns an int result.
+    /// </summary>
+    public interface IMsgSender<T>
+    {
+        int Send(T data);
+    }
+}

@@ -1,0 +1,3 @@
+namespace Bravinex.Conferencing.Common.Model
+{
+}
