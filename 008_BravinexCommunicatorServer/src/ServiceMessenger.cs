@@ -356,7 +356,7 @@ namespace Bravinex.Communicator.Server
            AcquirerValidationResult Result = userManager.ValidateUserAcquirer(parameter);
            if (existsProviderWithThisName != null)
             {
-                Result.Result = ValidationResult.Failure;
+                Result.Result = ValidationResult.Failed;
                 Result.ErrorMsg = "Nazwa musi być unikatowa.";
             }
             if (Result.Result == ValidationResult.Success)
@@ -609,7 +609,7 @@ namespace Bravinex.Communicator.Server
             {
                 EFAppointmentParticipant authorParticipant = new EFAppointmentParticipant(this.currentUser.UserId, InvitationStatus.Accepted);
                 var otherParticipants = participantsIds
-                    .ConvertAll(id => new EFAppointmentParticipant(id, InvitationStatus.NotDecided));
+                    .ConvertAll(id => new EFAppointmentParticipant(id, InvitationStatus.Default));
 
                 List<EFAppointment> appointments = new List<EFAppointment>();
                 EFAppointment appointmentTemplate = new EFAppointment();
@@ -695,7 +695,7 @@ namespace Bravinex.Communicator.Server
                     var participantsToAdd = participantsIds
                         .Where(id => !participantsWithoutMe.Any(p => p.InvitedUserId == id))
                         .ToList()
-                        .ConvertAll(id => new EFAppointmentParticipant(id, InvitationStatus.NotDecided));
+                        .ConvertAll(id => new EFAppointmentParticipant(id, InvitationStatus.Default));
 
                     participantsToRemove.ForEach(p => model.Participants.Remove(p));
                     participantsToRemove.ForEach(appointmentRepository.RemoveParticipant);

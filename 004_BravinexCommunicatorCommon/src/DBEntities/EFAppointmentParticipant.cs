@@ -5,9 +5,8 @@ namespace Bravinex.Communicator.Common.DBEntities
     using System;
     using System.ComponentModel.DataAnnotations;
     using System.ComponentModel.DataAnnotations.Schema;
-    using Bravinex.Communicator.Common.Abstract;
+    using Bravinex.Communicator.Shared.Abstract;
     using Bravinex.Communicator.Common.SharedModel;
-    using Bravinex.Communicator.Common.Utilities;
 
     #endregion
 

@@ -6,8 +6,7 @@ namespace Bravinex.Communicator.Common.DBEntities
     using System.ComponentModel.DataAnnotations;
     using System.ComponentModel.DataAnnotations.Schema;
     using System.Collections.Generic;
-    using Bravinex.Communicator.Common.Abstract;
-    using Bravinex.Communicator.Common.Utilities;
+    using Bravinex.Communicator.Shared.Abstract;
 
     #endregion
 

@@ -5,7 +5,7 @@ namespace Bravinex.Communicator.Common.DBEntities
     using System;
     using System.ComponentModel.DataAnnotations;
     using System.ComponentModel.DataAnnotations.Schema;
-    using Bravinex.Communicator.Common.Abstract;
+    using Bravinex.Communicator.Shared.Abstract;
 
     #endregion
 

@@ -7,7 +7,6 @@ namespace Bravinex.Communicator.Common.DBEntities
     using System.ComponentModel.DataAnnotations;
     using System.ComponentModel.DataAnnotations.Schema;
     using Bravinex.Communicator.Common.SharedModel;
-    using Bravinex.Communicator.Common.Utilities;
 
     /// <summary>
     /// A conversation with its author, participants, messages and per-reader counters.

@@ -1,5 +1,5 @@
 using Bravinex.Communicator.Common.SharedModel;
-using Bravinex.Communicator.Common.Tools;
+using Bravinex.Communicator.Shared.Tools;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;

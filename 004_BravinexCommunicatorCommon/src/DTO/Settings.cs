@@ -434,4 +434,53 @@ namespace Bravinex.Communicator.Common.DTO
             set { workingHoursEnd = new TimeSpan(value); }
         }
     }
+
+    /// <summary>
+    /// All the server's settings, saved to and read from one XML file. A new object has every
+    /// group set to its defaults, so no group is ever null.
+    /// </summary>
+    [DataContract]
+    public class Settings
+    {
+        public Settings()
+        {
+            ServerSettings = new ServerSettings();
+            GeneralSettings = new GeneralSettings();
+            ArchivizationSettings = new ArchivizationSettings();
+            LicenseSettings = new LicenseSettings();
+            ClientSettings = new ClientSettings();
+            EMailSettings = new EMailSettings();
+            CalendarSettings = new CalendarSettings();
+            GlobalAdministration = new GlobalAdministration();
+            DatabaseSettings = new DatabaseSettings();
+            DataSourcesSettings = new DataSourcesSettings();
+            SynchronizationSettings = new SynchronizationSettings();
+            VideoSettings = new VideoSettings();
+        }
+
+        [DataMember]
+        public ServerSettings ServerSettings { get; set; }
+        [DataMember]
+        public GeneralSettings GeneralSettings { get; set; }
+        [DataMember]
+        public ArchivizationSettings ArchivizationSettings { get; set; }
+        [DataMember]
+        public LicenseSettings LicenseSettings { get; set; }
+        [DataMember]
+        public ClientSettings ClientSettings { get; set; }
+        [DataMember]
+        public EMailSettings EMailSettings { get; set; }
+        [DataMember]
+        public CalendarSettings CalendarSettings { get; set; }
+        [DataMember]
+        public GlobalAdministration GlobalAdministration { get; set; }
+        [DataMember]
+        public DatabaseSettings DatabaseSettings { get; set; }
+        [DataMember]
+        public DataSourcesSettings DataSourcesSettings { get; set; }
+        [DataMember]
+        public SynchronizationSettings SynchronizationSettings { get; set; }
+        [DataMember]
+        public VideoSettings VideoSettings { get; set; }
+    }
 }

@@ -5,8 +5,8 @@ namespace Bravinex.Communicator.Common.SharedModel
     /// </summary>
     public enum CRUDChangeType
     {
-        Created,
-        Updated,
-        Deleted
+        Create,
+        Update,
+        Delete
     }
 }

@@ -350,9 +350,9 @@ namespace Bravinex.Communicator.DAL.Concrete
         {
             if (limit != null)
             {
-                return Items.WithParticipants().WithReadings().Where(c => c.Status == ConversationStatus.Created).OrderBy(x => x.ConversationId).Take(limit.Value).ToList();
+                return Items.WithParticipants().WithReadings().Where(c => c.Status == ConversationStatus.Active).OrderBy(x => x.ConversationId).Take(limit.Value).ToList();
             }
-            return Items.WithParticipants().WithReadings().Where(c => c.Status == ConversationStatus.Created).ToList();
+            return Items.WithParticipants().WithReadings().Where(c => c.Status == ConversationStatus.Active).ToList();
         }
 
         /// <summary>
@@ -362,7 +362,7 @@ namespace Bravinex.Communicator.DAL.Concrete
         public int? GetActiveConversationWithParticipants(List<string> participantsIds)
         {
             string partHash = EFConversation.GetParticipantHash(participantsIds);
-            return context.Conversations.FirstOrDefault(x => x.ParticipantCache == partHash && x.Status == ConversationStatus.Created)?.ConversationId;
+            return context.Conversations.FirstOrDefault(x => x.ParticipantCache == partHash && x.Status == ConversationStatus.Active)?.ConversationId;
         }
 
         /// <summary>
@@ -383,7 +383,7 @@ namespace Bravinex.Communicator.DAL.Concrete
                 status = comp.Status,
                 mcount = comp.MessagesCount,
                 pCache = comp.ParticipantCache
-            }).FirstOrDefault(c => c.pCache == partHash && c.status == ConversationStatus.Created);
+            }).FirstOrDefault(c => c.pCache == partHash && c.status == ConversationStatus.Active);
             if (entity != null)
             {
                 return new EFConversation()
@@ -437,7 +437,7 @@ namespace Bravinex.Communicator.DAL.Concrete
         }
         public List<EFConversation> GetActiveConversationByParicipant(string userId)
         {
-            return Items.Where(c => c.Participants.Any(p => p.UserRefId == userId) && c.Status == ConversationStatus.Created).ToList();
+            return Items.Where(c => c.Participants.Any(p => p.UserRefId == userId) && c.Status == ConversationStatus.Active).ToList();
         }
 
         /// <summary>
@@ -534,7 +534,7 @@ namespace Bravinex.Communicator.DAL.Concrete
         /// </summary>
         public int? GetMessageCountOfActiveConversation(int conversationId)
         {
-            return (Items.Where(c => c.ConversationId == conversationId && c.Status == ConversationStatus.Created).Select(c => c.MessagesCount).FirstOrDefault());
+            return (Items.Where(c => c.ConversationId == conversationId && c.Status == ConversationStatus.Active).Select(c => c.MessagesCount).FirstOrDefault());
         }
 
         public List<string> GetParticipantIds(int conversationId)

@@ -2,6 +2,7 @@ using System.Data.Entity;
 using System.Linq;
 using Bravinex.Communicator.Common.DBEntities;
 using Bravinex.Communicator.Common.DTO;
+using Bravinex.Communicator.Shared.Models;
 
 namespace Bravinex.Communicator.DAL.Concrete
 {

@@ -83,7 +83,7 @@ namespace Bravinex.Communicator.Infrastructure.Service
             // An unanswered invitation is an appointment outside my default calendar whose status
             // for me is still New.
             return GetAppointments(range)
-                .Where(a => a.CalendarId != DefaultCalendarId && a.GetInvitationStatus(service.MyId) == InvitationStatus.New);
+                .Where(a => a.CalendarId != DefaultCalendarId && a.GetInvitationStatus(service.MyId) == InvitationStatus.Default);
         }
 
         public IEnumerable<Appointment> GetCurrentAppointmentsWithInvitations()
@@ -116,7 +116,7 @@ namespace Bravinex.Communicator.Infrastructure.Service
                 }
             }
 
-            return appointments.Where(a => !a.IsInvitationStatus(InvitationStatus.Discarded));
+            return appointments.Where(a => !a.IsInvitationStatus(InvitationStatus.Rejected));
         }
 
         public IEnumerable<Appointment> GetUpcomingAppointments()
@@ -125,7 +125,7 @@ namespace Bravinex.Communicator.Infrastructure.Service
 
             // Started appointments also pass, because a negative difference is below 15 minutes. A
             // start 10 minutes ago gives -10 min and still counts until it is discarded.
-            var list = repository.DownloadAppointmentsFromDaySpan(-30, 30).Where(a => a.GetDiscardStatus(service.MyId) == DiscardStatus.New && (a.Start - now) < TimeSpan.FromMinutes(15));
+            var list = repository.DownloadAppointmentsFromDaySpan(-30, 30).Where(a => a.GetDiscardStatus(service.MyId) == DiscardStatus.Default && (a.Start - now) < TimeSpan.FromMinutes(15));
             return list;
         }
 
@@ -169,7 +169,7 @@ namespace Bravinex.Communicator.Infrastructure.Service
 
             // Only a confirmed discard raises the event. CalendarWatcher lowers UpcomingCount on
             // it.
-            if (status == DiscardStatus.Confirmed)
+            if (status == DiscardStatus.Discarded)
             {
                 this.AppointmentDiscarded?.Invoke(this, appointment);
             }

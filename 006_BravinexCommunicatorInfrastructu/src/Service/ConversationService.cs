@@ -212,13 +212,13 @@ namespace Bravinex.Communicator.Infrastructure.Service
         }
 
         /// <summary>
-        /// Delivered only when no recipient failed; NotSent only when the failure count differs
-        /// from recipients minus one (presumably excluding the sender); otherwise Sent. With 4
-        /// recipients, 3 failures stays Sent, 1 failure is NotSent.
+        /// ReceivedByAll only when no recipient failed; ReceivedBySome only when the failure count
+        /// differs from recipients minus one (presumably excluding the sender); otherwise Sended.
+        /// With 4 recipients, 3 failures stays Sended, 1 failure is ReceivedBySome.
         /// </summary>
         public MessageStatus GetStatusForMessage(int conversationId, Message msg, SendMessageResult result)
         {
-            var status = MessageStatus.Sent;
+            var status = MessageStatus.Sended;
             var activeConversation = repository.GetConversation(conversationId);
 
             if (result != null && activeConversation != null)
@@ -227,9 +227,9 @@ namespace Bravinex.Communicator.Infrastructure.Service
                 if (result.FailedRecipientIds?.Any() == true)
                 {
                     if(result.FailedRecipientIds.Count != activeConversation.Recipients.Count - 1) //not sent to all recipients
-                        status = MessageStatus.NotSent;
+                        status = MessageStatus.ReceivedBySome;
                 }
-                else status = MessageStatus.Delivered;
+                else status = MessageStatus.ReceivedByAll;
             }
 
             return status;
@@ -243,7 +243,7 @@ namespace Bravinex.Communicator.Infrastructure.Service
                 Date = DateTime.Now,
                 IsMine = true,
                 Text = text,
-                Status = MessageStatus.Pending
+                Status = MessageStatus.Created
             };
         }
 

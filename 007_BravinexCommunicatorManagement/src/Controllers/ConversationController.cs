@@ -5,6 +5,7 @@ using Microsoft.AspNetCore.Mvc;
 using Bravinex.Communicator.Management.Models;
 using Bravinex.Communicator.Management.ViewModels;
 using Bravinex.Communicator.Common.DTO;
+using Bravinex.Communicator.Shared.Models;
 using Bravinex.Communicator.Management.Services;
 using Bravinex.Communicator.Management.Configuration;
 using Microsoft.AspNetCore.Authorization;

@@ -552,7 +552,7 @@ namespace Bravinex.Communicator.Management.Controllers
                 if (client != null)
                 {
                     var result = client.messenger.EditAcquirerParameters(parameters);
-                    if (result.Result == ValidationResult.OK)
+                    if (result.Result == ValidationResult.Success)
                     {
                         TempData["SuccessMessage"] = "Zmiany zostały zapisane";
                     }
@@ -582,7 +582,7 @@ namespace Bravinex.Communicator.Management.Controllers
                 if (client != null)
                 {
                     var result = client.messenger.EditAcquirerParameters(parameters);
-                    if (result.Result == ValidationResult.OK)
+                    if (result.Result == ValidationResult.Success)
                     {
                         TempData["SuccessMessage"] = "Zmiany zostały zapisane";
                     }
@@ -620,7 +620,7 @@ namespace Bravinex.Communicator.Management.Controllers
                 if (client != null)
                 {
                     var result = client.messenger.AddAcquirerParameters(parameters);
-                    if (result.Result == ValidationResult.OK)
+                    if (result.Result == ValidationResult.Success)
                     {
                         TempData["SuccessMessage"] = $"Dodano źródło ({result.FoundUsers?.Count})";
                         return RedirectToAction("UserSources");
@@ -646,7 +646,7 @@ namespace Bravinex.Communicator.Management.Controllers
                 if (client != null)
                 {
                     var result = client.messenger.AddAcquirerParameters(parameters);
-                    if (result.Result == ValidationResult.OK)
+                    if (result.Result == ValidationResult.Success)
                     {
                         TempData["SuccessMessage"] = $"Dodano źródło ({result.FoundUsers?.Count})";
                         return RedirectToAction("UserSources");

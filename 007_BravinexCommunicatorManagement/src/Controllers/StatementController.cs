@@ -1,5 +1,6 @@
 using AutoMapper;
 using Bravinex.Communicator.Common.DTO;
+using Bravinex.Communicator.Shared.Models;
 using Bravinex.Communicator.Management.Helpers;
 using Bravinex.Communicator.Management.Hubs;
 using Bravinex.Communicator.Management.Hubs.Models;

@@ -14,6 +14,7 @@ using Microsoft.AspNetCore.Authorization;
 using Bravinex.Communicator.Common.SharedModel;
 using Bravinex.Communicator.Common.DBEntities;
 using Bravinex.Communicator.Common.DTO;
+using Bravinex.Communicator.Shared.Models;
 using System.ServiceModel;
 
 namespace Bravinex.Communicator.Management.Controllers
@@ -191,7 +192,7 @@ namespace Bravinex.Communicator.Management.Controllers
             return PartialView("_UserPanel", group);
         }
 
-        public IActionResult SetUsersGroup(int page = 1, CommunicatorGroup group = CommunicatorGroup.Communicate, string DisplayName = null, string Name = null, string AdGroup = null, string SelectedManagementGroup = null, string SelectedSourceType = null, bool? IsActive = null, bool ShowDeleted = false)
+        public IActionResult SetUsersGroup(int page = 1, CommunicatorGroup group = CommunicatorGroup.Normal, string DisplayName = null, string Name = null, string AdGroup = null, string SelectedManagementGroup = null, string SelectedSourceType = null, bool? IsActive = null, bool ShowDeleted = false)
         {
             client = CommunicatorConnection.ClientForUser(User.Identity.Name);
             UserFilterVM filter = new UserFilterVM();

@@ -1,4 +1,5 @@
 using Bravinex.Communicator.Common.DTO;
+using Bravinex.Communicator.Shared.Models;
 using Bravinex.Communicator.Management.Helpers;
 using Bravinex.Communicator.Management.Models;
 using Bravinex.Communicator.Management.Services;

@@ -105,15 +105,15 @@ namespace Bravinex.Communicator.Management.Models
                 if (client != null)
                 {
                     var user = client.messenger.GetMySelf();
-                    if (user.Group == CommunicatorGroup.Admin)
+                    if (user.Group == CommunicatorGroup.GlobalAdmin)
                     {
                         return UserRole.GlobalAdministrator;
                     }
-                    else if (user.Group == CommunicatorGroup.Administrators)
+                    else if (user.Group == CommunicatorGroup.Admin)
                     {
                         return UserRole.Administrators;
                     }
-                    else if (user.Group == CommunicatorGroup.Operators)
+                    else if (user.Group == CommunicatorGroup.Operator)
                     {
                         return UserRole.Operators;
                     }

@@ -1,5 +1,6 @@
 using Bravinex.Communicator.Common.DBEntities;
 using Bravinex.Communicator.Common.DTO;
+using Bravinex.Communicator.Shared.Models;
 using Bravinex.Communicator.Management.Models;
 using Bravinex.Communicator.Management.ViewModels;
 using Remote.Linq;

@@ -177,12 +177,12 @@ namespace Bravinex.Communicator.Client2.ViewModel.Calendars
                                                         app.AvatarVisibility = (this.Calendar.IsMine && !app.IsMine)
                                                             || (!this.Calendar.IsMine && app.IsFromForeignCalendar);
                                                         // A missing invitation status for the owner is shown
-                                                        // as NONE.
-                                                        app.InvitationStatus = appointment.GetInvitationStatus(this.Calendar.Owner.Id) ?? InvitationStatus.NONE;
+                                                        // as Default.
+                                                        app.InvitationStatus = appointment.GetInvitationStatus(this.Calendar.Owner.Id) ?? InvitationStatus.Default;
                                                         // Accept and decline are offered only for entries
                                                         // from another calendar whose invitation to the
-                                                        // owner is still SENT.
-                                                        app.AcceptanceVisibility = appointment.CalendarId != this.Calendar.Id && (appointment.GetInvitationStatus(this.Calendar.Owner.Id) == InvitationStatus.SENT);
+                                                        // owner is still Default (not answered).
+                                                        app.AcceptanceVisibility = appointment.CalendarId != this.Calendar.Id && (appointment.GetInvitationStatus(this.Calendar.Owner.Id) == InvitationStatus.Default);
                                                         SetAppointmentColorByAuthor(app, app.Author);
                                                         return app;    
                                                     }

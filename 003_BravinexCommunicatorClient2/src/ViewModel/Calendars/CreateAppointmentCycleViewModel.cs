@@ -66,25 +66,25 @@ namespace Bravinex.Communicator.Client2.ViewModel.Calendars
             // yearly; unknown types fall back to daily.
             switch (this.cycle.RecurenceOptions.GeneratorType)
             {
-                case RecurenceGeneratorType.DAILY_DATES_GENERATOR:
+                case RecurenceGeneratorType.DailyWorkdays:
                     this.SelectedEditor = 0;
                     break;
-                case RecurenceGeneratorType.NDAY_DATES_GENERATOR:
+                case RecurenceGeneratorType.DailyInterval:
                     this.SelectedEditor = 0;
                     break;
-                case RecurenceGeneratorType.WEEKLY_DATES_GENERATOR:
+                case RecurenceGeneratorType.Weekly:
                     this.SelectedEditor = 1;
                     break;
-                case RecurenceGeneratorType.MONTHLY_DATE_ORDER_GENERATOR:
+                case RecurenceGeneratorType.MonthlyAtDay:
                     this.SelectedEditor = 2;
                     break;
-                case RecurenceGeneratorType.MONTHLY_DATE_NUMBER_GENERATOR:
+                case RecurenceGeneratorType.MonthlyInterval:
                     this.SelectedEditor = 2;
                     break;
-                case RecurenceGeneratorType.YEARLY_DATE_ORDER_GENERATOR:
+                case RecurenceGeneratorType.YearlyAtDay:
                     this.SelectedEditor = 3;
                     break;
-                case RecurenceGeneratorType.YEARLY_DATE_NUMBER_GENERATOR:
+                case RecurenceGeneratorType.YearlyAtDate:
                     this.SelectedEditor = 3;
                     break;
                 default:

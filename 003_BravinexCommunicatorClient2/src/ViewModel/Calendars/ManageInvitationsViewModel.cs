@@ -112,7 +112,7 @@ namespace Bravinex.Communicator.Client2.ViewModel.Calendars
 
         private bool IsAvailable(object app)
         {
-            return HasInvitationStatus(app, InvitationStatus.Pending);
+            return HasInvitationStatus(app, InvitationStatus.Default);
         }
 
         /// <summary>

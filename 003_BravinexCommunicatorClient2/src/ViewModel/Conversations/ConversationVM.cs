@@ -165,16 +165,16 @@ namespace Bravinex.Communicator.Client2.ViewModel.Conversations
             if (readCount > 0)
             {
                 if (readCount == participantsCount)
-                    status = MessageStatus.RecivedAndRead;
+                    status = MessageStatus.ReadedByAll;
                 else
-                    status = MessageStatus.PartialRead;
+                    status = MessageStatus.ReadedBySome;
             }
             else if (receivedCount > 0)
             {
                 if (receivedCount == participantsCount)
-                    status = MessageStatus.Recived;
+                    status = MessageStatus.ReceivedByAll;
                 else
-                    status = MessageStatus.PartialRecived;
+                    status = MessageStatus.ReceivedBySome;
             }
 
             return status;

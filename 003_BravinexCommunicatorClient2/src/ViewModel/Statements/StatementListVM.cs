@@ -80,7 +80,7 @@ namespace Bravinex.Communicator.Client2.ViewModel.Statements
                        });
                }
            }
-           , () => ((User)userService.GetMyself()).Group == Common.SharedModel.CommunicatorGroup.Administrators || ((User)userService.GetMyself()).Group == Common.SharedModel.CommunicatorGroup.Teachers);
+           , () => ((User)userService.GetMyself()).Group == Common.SharedModel.CommunicatorGroup.Admin || ((User)userService.GetMyself()).Group == Common.SharedModel.CommunicatorGroup.Operator);
             StatementConfirmationRequest = new InteractionRequest<StatementConfirmation>();
         }
 

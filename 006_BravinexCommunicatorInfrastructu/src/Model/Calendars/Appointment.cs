@@ -96,7 +96,7 @@ namespace Bravinex.Communicator.Infrastructure.Model.Calendars
         {
             Data.Description = "";
             Data.Location = "";
-            Data.Subject = Data.Status == AppointmentStatus.Available ? (string)Application.Current.Resources["Free"] : (string)Application.Current.Resources["Occupied"];
+            Data.Subject = Data.Status == AppointmentStatus.Default ? (string)Application.Current.Resources["Free"] : (string)Application.Current.Resources["Occupied"];
         }
 
         /// <summary>
@@ -121,7 +121,7 @@ namespace Bravinex.Communicator.Infrastructure.Model.Calendars
         /// </summary>
         public bool IsAcceptedByAllParticipants()
         {
-            return Participants.All(p => p.InvitationStatus == InvitationStatus.Confirmed);
+            return Participants.All(p => p.InvitationStatus == InvitationStatus.Accepted);
         }
 
         /// <summary>

@@ -20,10 +20,10 @@ namespace Bravinex.Communicator.Infrastructure.Model.Calendars
             this.userService = userService;
             Data = dto;
             // A user with no permission entry, or a calendar with no permission list, is treated
-            // as NotVisible.
-            Permission = GetPermission(userService.MyId)?.Permission ?? CalendarPermissionType.NotVisible;
-            // Owners always see details; other users see them only with the CanView permission.
-            AreDetailsViewable = IsMine || Permission == CalendarPermissionType.CanView;
+            // as None.
+            Permission = GetPermission(userService.MyId)?.Permission ?? CalendarPermissionType.None;
+            // Owners always see details; other users see them only with the Details permission.
+            AreDetailsViewable = IsMine || Permission == CalendarPermissionType.Details;
             // Appointments stays null when the DTO has none, and then AddAppointment and
             // UpdateAppointment throw. The converted appointments are not linked back through
             // SetCalendar.

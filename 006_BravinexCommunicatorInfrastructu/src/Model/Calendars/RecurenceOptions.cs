@@ -91,17 +91,17 @@ namespace Bravinex.Communicator.Infrastructure.Model.Calendars
                 // A generator type with no case here yields an empty string.
                 switch (GeneratorType)
                 {
-                    case RecurenceGeneratorType.Daily:
+                    case RecurenceGeneratorType.DailyInterval:
                         // Arguments fill the resource's {0}, {1}... placeholders in this order;
                         // enum arguments appear as their ToString text.
                         return hs("RepeatEveryXDays",Interval);
-                    case RecurenceGeneratorType.Workday:
+                    case RecurenceGeneratorType.DailyWorkdays:
                         return hs("RepeatEveryWorkday");
                     case RecurenceGeneratorType.Weekly:
                         return hs("RepeatEveryWeek",Interval,DaysOfWeek);
-                    case RecurenceGeneratorType.Monthly:
+                    case RecurenceGeneratorType.MonthlyInterval:
                         return hs("RepeatEveryDayOfMonth", DayOfMonth, Interval);
-                    case RecurenceGeneratorType.MonthlyRecursive:
+                    case RecurenceGeneratorType.MonthlyAtDay:
                         return hs("RepeatDayOfMonth",WeekIndex,DaysOfWeek,Interval);
                     default:
                         return "";

@@ -426,14 +426,14 @@ namespace Bravinex.Communicator.Server.Model.Synchronizable
 
                     if (res.FoundUsers?.Any() == true)
                     {
-                        res.Result = ValidationResult.SUCCESS;
+                        res.Result = ValidationResult.Success;
                     }
                 }
             }
             catch (Exception e)
             {
                 res.ErrorMsg = e.ToString();
-                res.Result = ValidationResult.ERROR;
+                res.Result = ValidationResult.Failed;
             }
 
             return res;

@@ -16,10 +16,10 @@ namespace Bravinex.Communicator.Client2.ViewModel.Calendars.Cycles
         {
             // The option flags are read from the incoming generator type before the type is reset
             // to Daily; swapping these lines would always start in interval mode.
-            WorkDaysOption = recurenceOptions.GeneratorType == RecurenceGeneratorType.Work;
+            WorkDaysOption = recurenceOptions.GeneratorType == RecurenceGeneratorType.DailyWorkdays;
             IntervalOption = !WorkDaysOption;
 
-            recurenceOptions.GeneratorType = RecurenceGeneratorType.Daily;
+            recurenceOptions.GeneratorType = RecurenceGeneratorType.DailyInterval;
         }
 
         public bool WorkDaysOption
@@ -55,7 +55,7 @@ namespace Bravinex.Communicator.Client2.ViewModel.Calendars.Cycles
         {
             if (WorkDaysOption)
             {
-                recurenceOptions.GeneratorType = RecurenceGeneratorType.Work;
+                recurenceOptions.GeneratorType = RecurenceGeneratorType.DailyWorkdays;
                 DaysOfWeek = Day.Monday |
                                 Day.Tuesday |
                                 Day.Wednesday |
@@ -64,7 +64,7 @@ namespace Bravinex.Communicator.Client2.ViewModel.Calendars.Cycles
             }
             else
             {
-                recurenceOptions.GeneratorType = RecurenceGeneratorType.Daily;
+                recurenceOptions.GeneratorType = RecurenceGeneratorType.DailyInterval;
             }
 
           

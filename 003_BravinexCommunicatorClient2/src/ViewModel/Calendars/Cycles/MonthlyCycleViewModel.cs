@@ -13,10 +13,10 @@ namespace Bravinex.Communicator.Client2.ViewModel.Calendars.Cycles
         public MonthlyCycleViewModel(RecurenceOptions recurenceOptions) : base(recurenceOptions)
         {
             // The flags must be read before GeneratorType is reset to Monthly.
-            DaysOption = recurenceOptions.GeneratorType == RecurenceGeneratorType.MonthDays;
+            DaysOption = recurenceOptions.GeneratorType == RecurenceGeneratorType.MonthlyAtDay;
             IntervalOption = !DaysOption;
 
-            recurenceOptions.GeneratorType = RecurenceGeneratorType.Monthly;
+            recurenceOptions.GeneratorType = RecurenceGeneratorType.MonthlyInterval;
         }
 
         private bool daysOption;
@@ -56,11 +56,11 @@ namespace Bravinex.Communicator.Client2.ViewModel.Calendars.Cycles
         {
             if (IntervalOption)
             {
-                recurenceOptions.GeneratorType = RecurenceGeneratorType.Monthly;
+                recurenceOptions.GeneratorType = RecurenceGeneratorType.MonthlyInterval;
             }
             else
             {
-                recurenceOptions.GeneratorType = RecurenceGeneratorType.MonthDays;
+                recurenceOptions.GeneratorType = RecurenceGeneratorType.MonthlyAtDay;
             }
 
             return base.GetFormat();

@@ -11,7 +11,7 @@ namespace Bravinex.Communicator.Client2.ViewModel.Calendars.Cycles
     {
         public YearlyCycleViewModel(RecurenceOptions recurenceOptions) : base(recurenceOptions)
         {
-            recurenceOptions.GeneratorType = RecurenceGeneratorType.Yearly;
+            recurenceOptions.GeneratorType = RecurenceGeneratorType.YearlyAtDate;
         }
     }
 }
