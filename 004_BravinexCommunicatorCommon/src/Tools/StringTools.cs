@@ -1,3 +1,5 @@
+using System.Text;
+
 namespace Bravinex.Communicator.Common.Tools
 {
     public static class StringTools
@@ -13,6 +15,15 @@ namespace Bravinex.Communicator.Common.Tools
                 return text;
             }
             return text.Substring(0, maxLength) + "...";
+        }
+
+        /// <summary>
+        /// The text as it reads after a round trip through UTF-8: characters UTF-8 cannot carry
+        /// (lone surrogates) become the replacement character.
+        /// </summary>
+        public static string ToUtf8(this string text)
+        {
+            return Encoding.UTF8.GetString(Encoding.UTF8.GetBytes(text));
         }
     }
 }
