@@ -1,9 +1,5 @@
-using Bravinex.Communicator.Common.CacheHandler;
 using Bravinex.Communicator.Common.DBEntities;
-using Bravinex.Communicator.Common.Enums;
-using Bravinex.Communicator.Common.Helpers;
 using Bravinex.Communicator.Common.SharedModel;
-using Bravinex.Communicator.DAL.Concrete.Helper;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -294,12 +290,12 @@ namespace Bravinex.Communicator.DAL.Concrete
             }
         }
 
-        public void JoinConversation(int conversationId, int userId)
+        public void JoinConversation(int conversationId, string userId)
         {
             if (context is PostgreMessengerContext)
             {
                 context.Database.ExecuteSqlCommand(@"UPDATE dbo.""EFUserConversation""
-                                                 SET ""IsActive"" = 1 
+                                                 SET ""IsActive"" = true 
                                                  WHERE ""ConversationRefId"" = @p0 AND ""UserRefId"" = @p1", conversationId, userId);
             }
             else
@@ -310,12 +306,12 @@ namespace Bravinex.Communicator.DAL.Concrete
             }
         }
 
-        public void LeaveConversation(int conversationId, int userId)
+        public void LeaveConversation(int conversationId, string userId)
         {
             if (context is PostgreMessengerContext)
             {
                 context.Database.ExecuteSqlCommand(@"UPDATE dbo.""EFUserConversation""
-                                                 SET ""IsActive"" = 0
+                                                 SET ""IsActive"" = false
                                                  WHERE ""ConversationRefId"" = @p0 AND ""UserRefId"" = @p1", conversationId, userId);
             }
             else

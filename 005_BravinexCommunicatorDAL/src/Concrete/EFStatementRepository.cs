@@ -1,4 +1,5 @@
 using Bravinex.Communicator.Common.DBEntities;
+using Bravinex.Communicator.Common.SharedModel;
 using Bravinex.Communicator.DAL.Abstract;
 using System;
 using System.Collections.Generic;
@@ -71,7 +72,7 @@ namespace Bravinex.Communicator.DAL.Concrete
             IQueryable<EFStatementSignature> signature = this.context.StatementSignatures.AsNoTracking()
                  .Include(c => c.Parent)
                  .Include(c => c.Parent.Images)
-                 .Where(s => s.Signer_UserId == userId && s.Status != Status.Hide);
+                 .Where(s => s.Signer_UserId == userId && s.Status != SignatureStatus.Hide);
 
             List<EFStatement> statementsForUser = new List<EFStatement>();
             foreach (EFStatementSignature statementSignature in signature.ToList())
@@ -99,7 +100,7 @@ namespace Bravinex.Communicator.DAL.Concrete
             IQueryable<EFStatementSignature> signature = this.context.StatementSignatures
                 .Include(c => c.Parent)
                 .Include(c => c.Parent.Images)
-                .Where(s => s.Signer_UserId == userId && s.Status != Status.Hide &&
+                .Where(s => s.Signer_UserId == userId && s.Status != SignatureStatus.Hide &&
                             (s.Parent.Created > lastMonth || s.Parent.PublishDate <= expdate) &&
                             (s.Parent.Expiration == null || s.Parent.Expiration >= expdate));
 

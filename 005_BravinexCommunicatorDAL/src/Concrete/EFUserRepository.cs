@@ -64,6 +64,14 @@ namespace Bravinex.Communicator.DAL.Concrete
         }
 
         /// <summary>
+        /// User ids are strings; the number is looked up in its text form.
+        /// </summary>
+        public EFUser GetById(int Id)
+        {
+            return GetById(Id.ToString());
+        }
+
+        /// <summary>
         /// Active means IsActive is set and the user is not soft-deleted.
         /// </summary>
         public List<EFUser> GetActive()

@@ -26,9 +26,9 @@ namespace Bravinex.Communicator.DAL.Concrete
 
         public static MessengerContext Create()
         {
-            // Any provider value other than SqlCe, including an unset one, yields the PostgreSQL
+            // Any provider value other than SqlCompact, including an unset one, yields the PostgreSQL
             // context.
-            if (Provider == Provider.SqlCe)
+            if (Provider == Provider.SqlCompact)
                 return new SqlCeMessengerContext();
             return new PostgreMessengerContext();
         }

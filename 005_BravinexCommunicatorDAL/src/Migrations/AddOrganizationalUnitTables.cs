@@ -16,7 +16,7 @@ namespace Bravinex.Communicator.DAL.Migrations
                         Id = c.Guid(nullable: false),
                         Name = c.String(nullable: false, maxLength: 4000),
                         ParentId = c.Guid(),
-                        HierarchyId = c.Int(nullable: false),
+                        Source = c.Int(nullable: false),
                     })
                 .PrimaryKey(t => t.Id)
                 .ForeignKey("dbo.EFOrganizationalUnit", t => t.ParentId)
@@ -28,7 +28,7 @@ namespace Bravinex.Communicator.DAL.Migrations
                     {
                         Id = c.Guid(nullable: false),
                         Name = c.String(nullable: false, maxLength: 4000),
-                        HierarchyId = c.Int(nullable: false),
+                        Source = c.Int(nullable: false),
                     })
                 .PrimaryKey(t => t.Id);
             

@@ -34,10 +34,9 @@ namespace Bravinex.Communicator.DAL.Migrations
                 c => new
                     {
                         ConversationId = c.Int(nullable: false, identity: true),
-                        ConversationTitle = c.String(nullable: false, maxLength: 4000),
-                        CreatedOn = c.DateTime(nullable: false),
-                        Type = c.Int(nullable: false),
-                        Author_UserId = c.Int(nullable: false),
+                        Author_UserId = c.String(maxLength: 128),
+                        TimeStarted = c.DateTime(nullable: false),
+                        Status = c.Int(nullable: false),
                     })
                 .PrimaryKey(t => t.ConversationId)
                 .ForeignKey("dbo.EFUser", t => t.Author_UserId)
@@ -47,24 +46,24 @@ namespace Bravinex.Communicator.DAL.Migrations
                 "dbo.EFUser",
                 c => new
                     {
-                        UserId = c.Int(nullable: false, identity: true),
-                        FirstName = c.String(nullable: false, maxLength: 4000),
-                        LastName = c.String(nullable: false, maxLength: 4000),
-                        EmailAddress = c.String(nullable: false, maxLength: 4000),
-                        WinkAccountType = c.String(nullable: false, maxLength: 4000),
-                        WinkAccountStatus = c.String(nullable: false, maxLength: 4000),
-                        JobTitle = c.String(nullable: false, maxLength: 4000),
-                        Company = c.String(nullable: false, maxLength: 4000),
-                        Country = c.String(nullable: false, maxLength: 4000),
-                        Phone1 = c.String(nullable: false, maxLength: 4000),
-                        Phone2 = c.String(nullable: false, maxLength: 4000),
-                        NetworkIpAddress = c.String(nullable: false, maxLength: 4000),
-                        NetworkPort = c.Int(nullable: false),
-                        NetworkKeepAliveSignal = c.Binary(nullable: false),
-                        ServerIndex = c.Int(nullable: false),
-                        IsCurrentAccount = c.Boolean(nullable: false),
-                        UserAlias = c.String(nullable: false, maxLength: 4000),
-                        Password = c.String(nullable: false, maxLength: 128),
+                        UserId = c.String(nullable: false, maxLength: 128),
+                        Name = c.String(nullable: false),
+                        Initials = c.String(),
+                        DisplayName = c.String(),
+                        Description = c.String(),
+                        Office = c.String(),
+                        Phone = c.String(),
+                        Phone2 = c.String(),
+                        Email = c.String(),
+                        WebPage = c.String(),
+                        GroupName = c.String(),
+                        StatusText = c.String(),
+                        Group = c.Int(nullable: false),
+                        IsActive = c.Boolean(nullable: false),
+                        IsDeleted = c.Boolean(nullable: false),
+                        Password = c.String(),
+                        Discriminator = c.String(nullable: false, maxLength: 128),
+                        AccountImage = c.Binary(),
                     })
                 .PrimaryKey(t => t.UserId);
             
@@ -73,12 +72,12 @@ namespace Bravinex.Communicator.DAL.Migrations
                 c => new
                     {
                         MessageId = c.Int(nullable: false, identity: true),
-                        SentOn = c.DateTime(nullable: false),
-                        Author_UserId = c.Int(nullable: false),
                         EFConversation_ConversationId = c.Int(),
-                        ServerMessageId = c.String(nullable: false, maxLength: 128),
-                        MessageBody = c.String(nullable: false, maxLength: 4000),
-                        Status = c.Int(),
+                        Author_UserId = c.String(maxLength: 128),
+                        Date = c.DateTime(nullable: false),
+                        Status = c.Int(nullable: false),
+                        Text = c.String(),
+                        Discriminator = c.String(nullable: false, maxLength: 128),
                     })
                 .PrimaryKey(t => t.MessageId)
                 .ForeignKey("dbo.EFUser", t => t.Author_UserId)
@@ -91,8 +90,8 @@ namespace Bravinex.Communicator.DAL.Migrations
                 c => new
                     {
                         ImageId = c.Int(nullable: false, identity: true),
-                        ServerImageId = c.String(nullable: false, maxLength: 4000),
-                        ImageData = c.Binary(nullable: false),
+                        FileName = c.String(),
+                        Data = c.Binary(),
                         EFWelcomeMessage_MessageId = c.Int(),
                     })
                 .PrimaryKey(t => t.ImageId)
@@ -104,14 +103,10 @@ namespace Bravinex.Communicator.DAL.Migrations
                 c => new
                     {
                         StatementId = c.Int(nullable: false, identity: true),
-                        Name = c.String(nullable: false, maxLength: 4000),
-                        UploadedOn = c.DateTime(nullable: false),
-                        TotalSignatureNeeded = c.Int(nullable: false),
                         Content = c.String(nullable: false, maxLength: 4000),
-                        CurrentSignature = c.Int(nullable: false),
-                        StatementType = c.Int(nullable: false),
-                        Author_UserId = c.Int(nullable: false),
-                        AttachedLogoId = c.Int(nullable: false),
+                        IsImportant = c.Boolean(nullable: false),
+                        Created = c.DateTime(nullable: false),
+                        Author_UserId = c.String(maxLength: 128),
                     })
                 .PrimaryKey(t => t.StatementId)
                 .ForeignKey("dbo.EFUser", t => t.Author_UserId)
@@ -122,17 +117,13 @@ namespace Bravinex.Communicator.DAL.Migrations
                 c => new
                     {
                         StatementSignatureId = c.Int(nullable: false, identity: true),
-                        SignatureIndex = c.Int(nullable: false),
-                        EntireSigHex = c.String(nullable: false),
-                        DateSigned = c.DateTime(),
-                        ContentSignatureHex = c.String(nullable: false, maxLength: 4000),
-                        SignSequence = c.Int(nullable: false),
-                        Is_SignVerified = c.Boolean(nullable: false),
-                        Signer_UserId = c.Int(),
+                        Status = c.Int(nullable: false),
+                        Recieved = c.DateTime(),
+                        Signer_UserId = c.String(nullable: false, maxLength: 128),
                         StatementId = c.Int(),
                     })
                 .PrimaryKey(t => t.StatementSignatureId)
-                .ForeignKey("dbo.EFUser", t => t.Signer_UserId)
+                .ForeignKey("dbo.EFUser", t => t.Signer_UserId, cascadeDelete: true)
                 .ForeignKey("dbo.EFStatement", t => t.StatementId)
                 .Index(t => t.Signer_UserId)
                 .Index(t => t.StatementId);
@@ -142,11 +133,10 @@ namespace Bravinex.Communicator.DAL.Migrations
                 c => new
                     {
                         FavoriteContactsId = c.Int(nullable: false, identity: true),
-                        ContactGroupName = c.String(nullable: false, maxLength: 4000),
-                        Owner_UserId = c.Int(nullable: false),
+                        Owner_UserId = c.String(nullable: false, maxLength: 128),
                     })
                 .PrimaryKey(t => t.FavoriteContactsId)
-                .ForeignKey("dbo.EFUser", t => t.Owner_UserId)
+                .ForeignKey("dbo.EFUser", t => t.Owner_UserId, cascadeDelete: true)
                 .Index(t => t.Owner_UserId);
             
             CreateTable(
@@ -154,13 +144,12 @@ namespace Bravinex.Communicator.DAL.Migrations
                 c => new
                     {
                         ContactId = c.Int(nullable: false, identity: true),
-                        AliasName = c.String(nullable: false, maxLength: 4000),
-                        Address = c.String(nullable: false, maxLength: 4000),
-                        MyContact_UserId = c.Int(nullable: false),
+                        MyContact_UserId = c.String(nullable: false, maxLength: 128),
+                        CustomGroup = c.String(),
                         EFFavoriteContacts_FavoriteContactsId = c.Int(),
                     })
                 .PrimaryKey(t => t.ContactId)
-                .ForeignKey("dbo.EFUser", t => t.MyContact_UserId)
+                .ForeignKey("dbo.EFUser", t => t.MyContact_UserId, cascadeDelete: true)
                 .ForeignKey("dbo.EFFavoriteContacts", t => t.EFFavoriteContacts_FavoriteContactsId)
                 .Index(t => t.MyContact_UserId)
                 .Index(t => t.EFFavoriteContacts_FavoriteContactsId);
@@ -170,13 +159,11 @@ namespace Bravinex.Communicator.DAL.Migrations
                 c => new
                     {
                         MessageId = c.Int(nullable: false, identity: true),
-                        MessageBrief = c.String(nullable: false, maxLength: 4000),
-                        IsHidden = c.Boolean(nullable: false),
-                        Title = c.String(nullable: false, maxLength: 4000),
-                        WelcomeMessageBody = c.String(nullable: false, maxLength: 4000),
-                        Attachment = c.String(nullable: false, maxLength: 4000),
-                        AttachmentUrl = c.String(nullable: false, maxLength: 4000),
-                        Author_UserId = c.Int(),
+                        IsActive = c.Boolean(nullable: false),
+                        Date = c.DateTime(nullable: false),
+                        Title = c.String(),
+                        Text = c.String(),
+                        Author_UserId = c.String(maxLength: 128),
                     })
                 .PrimaryKey(t => t.MessageId)
                 .ForeignKey("dbo.EFUser", t => t.Author_UserId)
@@ -186,8 +173,9 @@ namespace Bravinex.Communicator.DAL.Migrations
                 "dbo.EFUserConversation",
                 c => new
                     {
-                        ConversationRefId = c.String(nullable: false, maxLength: 4000),
-                        UserRefId = c.Int(nullable: false),
+                        ConversationRefId = c.Int(nullable: false),
+                        UserRefId = c.String(nullable: false, maxLength: 128),
+                        IsActive = c.Boolean(nullable: false),
                     })
                 .PrimaryKey(t => new { t.UserRefId, t.ConversationRefId })
                 .ForeignKey("dbo.EFUser", t => t.UserRefId, cascadeDelete: true)

@@ -14,8 +14,8 @@ namespace Bravinex.Communicator.DAL.Migrations
                 c => new
                     {
                         Id = c.Int(nullable: false, identity: true),
-                        Reader_UserId = c.Int(nullable: false),
-                        Time = c.String(nullable: false, maxLength: 4000),
+                        Reader_UserId = c.String(nullable: false, maxLength: 128),
+                        ReadedMessages = c.Int(nullable: false),
                         EFConversation_ConversationId = c.Int(),
                     })
                 .PrimaryKey(t => t.Id)

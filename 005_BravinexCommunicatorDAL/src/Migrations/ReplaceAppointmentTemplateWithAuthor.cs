@@ -13,9 +13,8 @@ namespace Bravinex.Communicator.DAL.Migrations
             DropIndex("dbo.EFAppointmentCycle", new[] { "AppointmentTemplateId" });
             // Nullable string referencing EFUser.UserId, so a cycle may have no author.
             AddColumn("dbo.EFAppointmentCycle", "AuthorId", c => c.String(maxLength: 4000));
-            // Non-nullable, so existing participants receive a filler value that the foreign key
-            // below must still accept.
-            AddColumn("dbo.EFAppointmentParticipant", "EFAppointmentCycle_Id", c => c.Int(nullable: false));
+            // Nullable, so participants of appointments outside a cycle have none.
+            AddColumn("dbo.EFAppointmentParticipant", "EFAppointmentCycle_Id", c => c.Int());
             CreateIndex("dbo.EFAppointmentCycle", "AuthorId");
             CreateIndex("dbo.EFAppointmentParticipant", "EFAppointmentCycle_Id");
             AddForeignKey("dbo.EFAppointmentCycle", "AuthorId", "dbo.EFUser", "UserId");

@@ -5,7 +5,6 @@ using System.Data.Entity.Migrations.Infrastructure;
  
 namespace Bravinex.Communicator.DAL.PostgreMigrations
 {
-    [GeneratedCode("EntityFramework.Migrations", "6.4.0")]
     public sealed partial class Initial : DbMigration, IMigrationMetadata
     {
         public override void Up()
@@ -15,19 +14,19 @@ namespace Bravinex.Communicator.DAL.PostgreMigrations
                 c => new
                     {
                         Id = c.Int(nullable: false, identity: true),
+                        CreatedDate = c.DateTime(nullable: false),
+                        ModifiedDate = c.DateTime(),
+                        Description = c.String(maxLength: 4000),
+                        FirstAppointmentDate = c.DateTime(nullable: false),
+                        LastAppointmentDate = c.DateTime(nullable: false),
+                        EventStartDate = c.DateTime(nullable: false),
+                        EventEndDate = c.DateTime(nullable: false),
                         CalendarId = c.Int(nullable: false),
-                        Pattern = c.String(),
-                        StartTime = c.DateTime(nullable: false),
-                        EndTime = c.DateTime(nullable: false),
-                        ValidFrom = c.DateTime(nullable: false),
-                        CreationTime = c.DateTime(nullable: false),
-                        UpdateTime = c.DateTime(nullable: false),
-                        StopTime = c.DateTime(),
                         AuthorId = c.String(maxLength: 128),
                     })
                 .PrimaryKey(t => t.Id)
-                .ForeignKey("dbo.EFUser", t => t.AuthorId)
                 .ForeignKey("dbo.EFCalendar", t => t.CalendarId, cascadeDelete: true)
+                .ForeignKey("dbo.EFUser", t => t.AuthorId)
                 .Index(t => t.CalendarId)
                 .Index(t => t.AuthorId);
             
@@ -36,35 +35,35 @@ namespace Bravinex.Communicator.DAL.PostgreMigrations
                 c => new
                     {
                         UserId = c.String(nullable: false, maxLength: 128),
-                        Login = c.String(nullable: false),
-                        Name = c.String(),
-                        Position = c.String(),
-                        PresenceDescription = c.String(),
-                        Email = c.String(),
-                        Phone = c.String(),
-                        MobileAddress = c.String(),
-                        Lat = c.String(),
-                        Long = c.String(),
-                        Radius = c.String(),
+                        Name = c.String(nullable: false),
+                        Title = c.String(),
+                        Initials = c.String(),
+                        DisplayName = c.String(),
                         Description = c.String(),
-                        Department = c.String(),
+                        Office = c.String(),
+                        Phone = c.String(),
+                        Phone2 = c.String(),
+                        Email = c.String(),
+                        WebPage = c.String(),
+                        GroupName = c.String(),
+                        StatusText = c.String(),
                         OrganizationalUnitId = c.Guid(),
-                        Culture = c.String(),
-                        TimeZone = c.String(),
-                        VClass = c.Int(nullable: false),
-                        Active = c.Boolean(nullable: false),
-                        ReadOnly = c.Boolean(nullable: false),
-                        ExternalId = c.String(),
-                        AllowAppointments = c.Boolean(),
-                        Domain = c.String(),
+                        ManagerId = c.String(),
+                        SourceId = c.String(),
+                        Group = c.Int(nullable: false),
+                        IsActive = c.Boolean(nullable: false),
+                        IsDeleted = c.Boolean(nullable: false),
+                        CurrentClientVersion = c.String(),
+                        Password = c.String(),
+                        HasHelpeskRights = c.Boolean(),
                         Discriminator = c.String(nullable: false, maxLength: 128),
                         AccountImage_ImageId = c.Int(),
                     })
                 .PrimaryKey(t => t.UserId)
                 .ForeignKey("dbo.EFImage", t => t.AccountImage_ImageId)
                 .ForeignKey("dbo.EFOrganizationalUnit", t => t.OrganizationalUnitId)
-                .Index(t => t.OrganizationalUnitId)
-                .Index(t => t.AccountImage_ImageId);
+                .Index(t => t.AccountImage_ImageId)
+                .Index(t => t.OrganizationalUnitId);
             
             CreateTable(
                 "dbo.EFImage",
@@ -72,7 +71,7 @@ namespace Bravinex.Communicator.DAL.PostgreMigrations
                     {
                         ImageId = c.Int(nullable: false, identity: true),
                         FileName = c.String(),
-                        Content = c.Binary(),
+                        Data = c.Binary(),
                         EFStatement_StatementId = c.Int(),
                         EFWelcomeMessage_MessageId = c.Int(),
                     })
@@ -88,10 +87,10 @@ namespace Bravinex.Communicator.DAL.PostgreMigrations
                     {
                         Id = c.Guid(nullable: false),
                         Name = c.String(nullable: false),
-                        IsBasic = c.Boolean(nullable: false),
-                        IsEditable = c.Boolean(nullable: false),
+                        IsEnabled = c.Boolean(nullable: false),
+                        IsCustom = c.Boolean(nullable: false),
                         ParentId = c.Guid(),
-                        DocLimit = c.Int(nullable: false),
+                        Source = c.Int(nullable: false),
                     })
                 .PrimaryKey(t => t.Id)
                 .ForeignKey("dbo.EFOrganizationalUnit", t => t.ParentId)
@@ -103,9 +102,9 @@ namespace Bravinex.Communicator.DAL.PostgreMigrations
                     {
                         Id = c.Guid(nullable: false),
                         Name = c.String(nullable: false),
-                        IsBasic = c.Boolean(nullable: false),
-                        IsEditable = c.Boolean(nullable: false),
-                        DocLimit = c.Int(nullable: false),
+                        IsEnabled = c.Boolean(nullable: false),
+                        IsCustom = c.Boolean(nullable: false),
+                        Source = c.Int(nullable: false),
                     })
                 .PrimaryKey(t => t.Id);
             
@@ -114,8 +113,8 @@ namespace Bravinex.Communicator.DAL.PostgreMigrations
                 c => new
                     {
                         Id = c.Int(nullable: false, identity: true),
-                        CreationTime = c.DateTime(nullable: false),
-                        UpdateTime = c.DateTime(),
+                        CreatedOnDate = c.DateTime(nullable: false),
+                        UpdatedOnDate = c.DateTime(),
                         Name = c.String(nullable: false),
                         OwnerId = c.String(maxLength: 128),
                     })
@@ -128,26 +127,26 @@ namespace Bravinex.Communicator.DAL.PostgreMigrations
                 c => new
                     {
                         Id = c.Int(nullable: false, identity: true),
-                        Type = c.Int(nullable: false),
-                        BeginDate = c.DateTime(nullable: false),
-                        EndDate = c.DateTime(),
-                        Title = c.String(nullable: false),
+                        CreatedOnDate = c.DateTime(nullable: false),
+                        UpdatedOnDate = c.DateTime(),
+                        Subject = c.String(),
                         Description = c.String(),
                         Location = c.String(),
-                        CreationTime = c.DateTime(nullable: false),
-                        UpdateTime = c.DateTime(nullable: false),
-                        Version = c.Int(nullable: false),
+                        StartDate = c.DateTime(nullable: false),
+                        EndDate = c.DateTime(nullable: false),
+                        Status = c.Int(nullable: false),
+                        IndexInCycle = c.Int(nullable: false),
+                        IsRemovedFromCycle = c.Boolean(nullable: false),
                         AuthorId = c.String(maxLength: 128),
-                        CycleId = c.Int(),
                         CalendarId = c.Int(nullable: false),
-                        Validated = c.Boolean(nullable: false),
+                        CycleId = c.Int(),
                     })
                 .PrimaryKey(t => t.Id)
                 .ForeignKey("dbo.EFUser", t => t.AuthorId)
                 .ForeignKey("dbo.EFCalendar", t => t.CalendarId, cascadeDelete: true)
                 .ForeignKey("dbo.EFAppointmentCycle", t => t.CycleId)
-                .Index(t => t.CalendarId)
                 .Index(t => t.AuthorId)
+                .Index(t => t.CalendarId)
                 .Index(t => t.CycleId);
             
             CreateTable(
@@ -155,20 +154,20 @@ namespace Bravinex.Communicator.DAL.PostgreMigrations
                 c => new
                     {
                         Id = c.Int(nullable: false, identity: true),
-                        InviteTime = c.DateTime(nullable: false),
-                        AnswerTime = c.DateTime(),
-                        AppointmentId = c.Int(nullable: false),
-                        Type = c.Int(nullable: false),
+                        CreatedOnDate = c.DateTime(nullable: false),
+                        UpdatedOnDate = c.DateTime(),
+                        InvitationStatus = c.Int(nullable: false),
+                        DiscardStatus = c.Int(nullable: false),
                         InvitedUserId = c.String(maxLength: 128),
-                        Answer = c.Int(nullable: false),
+                        AppointmentId = c.Int(nullable: false),
                         EFAppointmentCycle_Id = c.Int(),
                     })
                 .PrimaryKey(t => t.Id)
                 .ForeignKey("dbo.EFAppointment", t => t.AppointmentId, cascadeDelete: true)
                 .ForeignKey("dbo.EFUser", t => t.InvitedUserId)
                 .ForeignKey("dbo.EFAppointmentCycle", t => t.EFAppointmentCycle_Id)
-                .Index(t => t.InvitedUserId)
                 .Index(t => t.AppointmentId)
+                .Index(t => t.InvitedUserId)
                 .Index(t => t.EFAppointmentCycle_Id);
             
             CreateTable(
@@ -177,10 +176,10 @@ namespace Bravinex.Communicator.DAL.PostgreMigrations
                     {
                         Id = c.Int(nullable: false, identity: true),
                         CalendarId = c.Int(nullable: false),
-                        CreationTime = c.DateTime(nullable: false),
-                        UpdateTime = c.DateTime(),
+                        CreatedOnDate = c.DateTime(nullable: false),
+                        UpdatedOnDate = c.DateTime(),
                         UserId = c.String(maxLength: 128),
-                        Right = c.Int(nullable: false),
+                        Permission = c.Int(nullable: false),
                     })
                 .PrimaryKey(t => t.Id)
                 .ForeignKey("dbo.EFCalendar", t => t.CalendarId, cascadeDelete: true)
@@ -204,7 +203,7 @@ namespace Bravinex.Communicator.DAL.PostgreMigrations
                     {
                         ContactId = c.Int(nullable: false, identity: true),
                         MyContact_UserId = c.String(nullable: false, maxLength: 128),
-                        Name = c.String(),
+                        CustomGroup = c.String(),
                         EFFavoriteContacts_FavoriteContactsId = c.Int(),
                     })
                 .PrimaryKey(t => t.ContactId)
@@ -219,11 +218,11 @@ namespace Bravinex.Communicator.DAL.PostgreMigrations
                     {
                         ConversationId = c.Int(nullable: false, identity: true),
                         Author_UserId = c.String(maxLength: 128),
-                        Timestamp = c.DateTime(nullable: false),
+                        TimeStarted = c.DateTime(nullable: false),
                         Status = c.Int(nullable: false),
-                        IsGroup = c.Boolean(nullable: false),
-                        Type = c.Int(nullable: false),
-                        LastMessageTime = c.DateTime(),
+                        HasUnreadedMessages = c.Boolean(nullable: false),
+                        MessagesCount = c.Int(nullable: false),
+                        LastInteractionTime = c.DateTime(),
                     })
                 .PrimaryKey(t => t.ConversationId)
                 .ForeignKey("dbo.EFUser", t => t.Author_UserId)
@@ -234,18 +233,18 @@ namespace Bravinex.Communicator.DAL.PostgreMigrations
                 c => new
                     {
                         MessageId = c.Int(nullable: false, identity: true),
-                        Status = c.Int(),
-                        PostIdentity = c.String(maxLength: 128),
-                        Time = c.DateTime(nullable: false),
-                        EFConversation_ConversationId = c.Int(nullable: false),
-                        Body = c.String(),
-                        Author_UserId = c.String(nullable: false, maxLength: 128),
+                        EFConversation_ConversationId = c.Int(),
+                        Author_UserId = c.String(maxLength: 128),
+                        Date = c.DateTime(nullable: false),
+                        Status = c.Int(nullable: false),
+                        Text = c.String(),
+                        Discriminator = c.String(nullable: false, maxLength: 128),
                     })
                 .PrimaryKey(t => t.MessageId)
                 .ForeignKey("dbo.EFUser", t => t.Author_UserId)
                 .ForeignKey("dbo.EFConversation", t => t.EFConversation_ConversationId)
-                .Index(t => t.EFConversation_ConversationId)
-                .Index(t => t.Author_UserId);
+                .Index(t => t.Author_UserId)
+                .Index(t => t.EFConversation_ConversationId);
             
             CreateTable(
                 "dbo.EFUserConversation",
@@ -253,40 +252,40 @@ namespace Bravinex.Communicator.DAL.PostgreMigrations
                     {
                         ConversationRefId = c.Int(nullable: false),
                         UserRefId = c.String(nullable: false, maxLength: 128),
-                        IsDisplayed = c.Boolean(nullable: false),
+                        IsActive = c.Boolean(nullable: false),
                     })
                 .PrimaryKey(t => new { t.ConversationRefId, t.UserRefId })
                 .ForeignKey("dbo.EFUser", t => t.UserRefId, cascadeDelete: true)
                 .ForeignKey("dbo.EFConversation", t => t.ConversationRefId, cascadeDelete: true)
-                .Index(t => t.ConversationRefId)
-                .Index(t => t.UserRefId);
+                .Index(t => t.UserRefId)
+                .Index(t => t.ConversationRefId);
             
             CreateTable(
                 "dbo.EFReceiving",
                 c => new
                     {
                         Id = c.Int(nullable: false, identity: true),
-                        Status = c.Int(),
+                        EFConversation_ConversationId = c.Int(),
                         Reader_UserId = c.String(nullable: false, maxLength: 128),
-                        ConversationId = c.Int(nullable: false),
-                        EFConversation_ConversationId = c.Int(nullable: false),
+                        ReadedMessages = c.Int(nullable: false),
+                        ReceivedMessages = c.Int(nullable: false),
                     })
                 .PrimaryKey(t => t.Id)
                 .ForeignKey("dbo.EFUser", t => t.Reader_UserId, cascadeDelete: true)
                 .ForeignKey("dbo.EFConversation", t => t.EFConversation_ConversationId)
-                .Index(t => t.EFConversation_ConversationId)
-                .Index(t => t.Reader_UserId);
+                .Index(t => t.Reader_UserId)
+                .Index(t => t.EFConversation_ConversationId);
             
             CreateTable(
                 "dbo.EFStatement",
                 c => new
                     {
                         StatementId = c.Int(nullable: false, identity: true),
-                        Body = c.String(nullable: false),
+                        Content = c.String(nullable: false),
                         Title = c.String(),
-                        IsEncrypted = c.Boolean(nullable: false),
-                        CreationTime = c.DateTime(nullable: false),
-                        UpdateTime = c.DateTime(),
+                        IsImportant = c.Boolean(nullable: false),
+                        Created = c.DateTime(nullable: false),
+                        Expiration = c.DateTime(),
                         Author_UserId = c.String(maxLength: 128),
                     })
                 .PrimaryKey(t => t.StatementId)
@@ -298,14 +297,14 @@ namespace Bravinex.Communicator.DAL.PostgreMigrations
                 c => new
                     {
                         StatementSignatureId = c.Int(nullable: false, identity: true),
-                        Rank = c.Int(nullable: false),
-                        Time = c.DateTime(),
+                        Status = c.Int(nullable: false),
+                        Recieved = c.DateTime(),
                         Signer_UserId = c.String(nullable: false, maxLength: 128),
-                        StatementId = c.Int(nullable: false),
+                        StatementId = c.Int(),
                     })
                 .PrimaryKey(t => t.StatementSignatureId)
                 .ForeignKey("dbo.EFUser", t => t.Signer_UserId, cascadeDelete: true)
-                .ForeignKey("dbo.EFStatement", t => t.StatementId, cascadeDelete: true)
+                .ForeignKey("dbo.EFStatement", t => t.StatementId)
                 .Index(t => t.Signer_UserId)
                 .Index(t => t.StatementId);
             
@@ -325,12 +324,12 @@ namespace Bravinex.Communicator.DAL.PostgreMigrations
                 c => new
                     {
                         MessageId = c.Int(nullable: false, identity: true),
-                        Recived = c.Boolean(nullable: false),
-                        Time = c.DateTime(nullable: false),
+                        IsActive = c.Boolean(nullable: false),
+                        Date = c.DateTime(nullable: false),
                         Title = c.String(),
-                        Body = c.String(),
+                        Text = c.String(),
                         Author_UserId = c.String(maxLength: 128),
-                        PostIdentity = c.String(),
+                        Test1 = c.String(),
                     })
                 .PrimaryKey(t => t.MessageId)
                 .ForeignKey("dbo.EFUser", t => t.Author_UserId)

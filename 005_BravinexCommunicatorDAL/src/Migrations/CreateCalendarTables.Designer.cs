@@ -1,0 +1,28 @@
+namespace Bravinex.Communicator.DAL.Migrations
+{
+    using System.CodeDom.Compiler;
+    using System.Data.Entity.Migrations;
+    using System.Data.Entity.Migrations.Infrastructure;
+    using System.Resources;
+    
+    [GeneratedCode("EntityFramework.Migrations", "6.1.3-40302")]
+    public sealed partial class CreateCalendarTables : IMigrationMetadata
+    {
+        private readonly ResourceManager Resources = new ResourceManager(typeof(CreateCalendarTables));
+        
+        string IMigrationMetadata.Id
+        {
+            get { return "201709010000000_13"; }
+        }
+        
+        string IMigrationMetadata.Source
+        {
+            get { return null; }
+        }
+        
+        string IMigrationMetadata.Target
+        {
+            get { return Resources.GetString("Target"); }
+        }
+    }
+}
