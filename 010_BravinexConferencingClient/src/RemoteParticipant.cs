@@ -4,7 +4,6 @@ using Bravinex.Conferencing.Common.Abstract;
 using Bravinex.Conferencing.Common.Model;
 using Bravinex.Conferencing.Common.Tools;
 using System;
-using System.Text;
 using VP8Codec;
 
 namespace Bravinex.Conferencing.Client

@@ -70,7 +70,7 @@ namespace Bravinex.Conferencing.Client.Factory
             }
             peviousElapsed = elapsed;
 
-            return new FrameUploadPacket(id, list.ToArray(), MediaType.VIDEO);
+            return new FrameUploadPacket(id, list.ToArray(), MediaType.Video);
         }
 
         private FrameUploadPacket Create(string id, int imgWidth, int imgHeight, byte[] bytes, int maxResolutions, bool forceKeyFrame = false)
@@ -92,7 +92,7 @@ namespace Bravinex.Conferencing.Client.Factory
             }
             peviousElapsed = elapsed;
 
-            return new FrameUploadPacket(id, list.ToArray(), MediaType.VIDEO);
+            return new FrameUploadPacket(id, list.ToArray(), MediaType.Video);
         }
 
         public static SoundPacket CreateSoundPacket(string id, byte[] audioBytes)

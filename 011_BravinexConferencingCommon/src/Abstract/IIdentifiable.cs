@@ -1,14 +1,15 @@
 namespace Bravinex.Conferencing.Common.Abstract
 {
     /// <summary>
-    /// Implemented by objects that expose an identifier of type T.
+    /// Implemented by objects that expose an identifier of type T; the messenger's shared
+    /// collections take them as their own identifiable items.
     /// </summary>
-    public interface IIdentifiable<T>
+    public interface IIdentifiable<T> : Bravinex.Communicator.Shared.Abstract.IIdentifiable<T>
     {
         /// <summary>
         /// Grab the identifier pointing to self
         /// </summary>
         /// <returns>Identifier.</returns>
-        T Id { get; }
+        new T Id { get; }
     }
 }

@@ -33,7 +33,7 @@ namespace Bravinex.Conferencing.Server.Service
             var oldParticipant = Participants.GetById(participant.Id);
             if (oldParticipant != null)
             {
-                RemoveUser(participant);
+                RemoveUser(oldParticipant);
             }
             JoinRoom(participant, conferenceId);
         }
@@ -168,6 +168,9 @@ namespace Bravinex.Conferencing.Server.Service
                 return;
             }
             roomId.RemoveMember(userId);
+            // Having left, the participant has no room; a later removal of the same participant
+            // (its loop ending after a reconnect) then cannot take its successor out of the room.
+            participant.SetMembership(null);
             roomId.Broadcast(LoginPacket.CreateLeave(userId, roomId.Id));
         }
     }
