@@ -26,6 +26,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.ServiceModel;
+using static Bravinex.Communicator.Server.Tools;
 
 namespace Bravinex.Communicator.Server
 {
@@ -91,8 +92,8 @@ namespace Bravinex.Communicator.Server
 
 		public bool ChangeMyPassword(ChangePassword changePassword) => userManager.ChangePassword(currentUser.UserId, changePassword);
 
-		public void CreateStatement(string content, bool isImportant, List<string> userIds, string title, DateTime? expiration, List<DBImage> images) =>
-			statementManager.CreateStatement(content, isImportant, userIds, currentUser, title, expiration);
+		public void CreateStatement(string content, bool isImportant, List<string> userIds, string title, DateTime? expiration, DateTime? publishDate, List<DBImage> images) =>
+			statementManager.CreateStatement(content, isImportant, userIds, currentUser, title, expiration, publishDate, images);
 
         public void CreateWelcomeMessage(string title, string text, List<DBImage> images, bool isActive) =>
             welcomeMessageManager.Create(currentUser, title, text, images, isActive);
@@ -101,9 +102,15 @@ namespace Bravinex.Communicator.Server
 
 		public void DeleteUser(string userId) => userManager.DeleteUser(userId);
 
+		public void RestoreUser(string userId) => userManager.RestoreUser(userId);
+
+		public void MigrateDataFromSqlCeToPostgreSql() => SqlCeDataMigration.Migrate();
+
+		public void MigrateDataFromSqlCeToPostgreSqlFix() => SqlCeDataMigration.FixSequences();
+
 		public System.Collections.Generic.IEnumerable<Aqua.Dynamic.DynamicObject> ExecuteQuery(Remote.Linq.Expressions.Expression queryExpression)
 		{
-			using (var db = new MessengerContext())
+			using (var db = MessengerContextFactory.Create())
 				return queryExpression.ExecuteWithEntityFramework(db);
 		}
 
@@ -204,13 +211,10 @@ namespace Bravinex.Communicator.Server
 
 		public void Logout()
 		{
-			if (!clientManager.IsRegistred(currentUser.UserId))
+			if (currentUser == null || !clientManager.IsRegistred(currentUser.UserId))
 				return;
-			if (currentUser != null)
-            {
-				conversationManager.TryLeaveAllConversations(currentUser.UserId);
-                clientManager.Logout(currentUser);
-			}
+			conversationManager.TryLeaveAllConversations(currentUser.UserId);
+			clientManager.Logout(currentUser);
 		}
 
 		public void RemoveOU(Guid id) => userManager.RemoveOU(id);
@@ -719,7 +723,7 @@ namespace Bravinex.Communicator.Server
 
         public void RemoveAppointment(int id, bool removeWholeSeries)
         {
-            using (var context = new MessengerContext())
+            using (var context = MessengerContextFactory.Create())
             {
                 var appointment = context.Appointments.Find(id);
 

@@ -15,6 +15,7 @@ namespace Bravinex.Communicator.Common.DTO
     [KnownType(typeof(SystemMessage))]
     [KnownType(typeof(DownloadTicket))]
     [KnownType(typeof(InvitationMessage))]
+    [KnownType(typeof(ConversationEndedMessage))]
     public class Message : INotifyPropertyChanged
     {
         public Message()

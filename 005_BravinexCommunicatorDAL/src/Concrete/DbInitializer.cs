@@ -1,6 +1,8 @@
 using Bravinex.Communicator.Common.DBEntities;
+using Bravinex.Communicator.Common.SharedModel;
 using Bravinex.Communicator.DAL.Migrations;
 using System;
+using System.Linq;
 using System.Data.Entity;
 using System.Data.Entity.Migrations;
 using System.Data.Entity.SqlServerCompact;
@@ -8,8 +10,23 @@ using System.Data.SqlClient;
 
 namespace Bravinex.Communicator.DAL.Concrete
 {
-    internal class DbInitializer : CreateDatabaseIfNotExists<MessengerContext>
+    public class DbInitializer : CreateDatabaseIfNotExists<MessengerContext>
     {
+        #region Public
+        /// <summary>
+        /// Gives a database without users the default administrator, as a newly created database
+        /// gets; the migrations create the database without it.
+        /// </summary>
+        public static void SeedIfEmpty(MessengerContext context)
+        {
+            if (!context.Users.Any())
+            {
+                new DbInitializer().Seed(context);
+                context.SaveChanges();
+            }
+        }
+        #endregion
+
         #region Protected
 
         /// <summary>
@@ -27,6 +44,7 @@ namespace Bravinex.Communicator.DAL.Concrete
                     Name = "admin",
                     Password = "admin",
                     DisplayName = "domyślny administrator",
+                    Group = CommunicatorGroup.GlobalAdmin,
                     IsActive = true,
                     WebPage = "http://vendor-site.example/"
                 }

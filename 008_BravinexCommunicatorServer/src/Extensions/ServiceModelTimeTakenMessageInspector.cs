@@ -43,7 +43,7 @@ namespace Bravinex.Communicator.Server.Extensions
 
             // Only Seconds and Milliseconds are written, so 1 min 2.5 s logs as "002:500"; the two
             // last action segments give contract/operation.
-            var msg = timeTaken.Seconds.ToString("000") + ":" + timeTaken.Milliseconds.ToString("000") + ";" + nmsplit.Reverse().Skip(1).Take(1).FirstOrDefault() + "/" + nmsplit.Last() + ";" + userName + ";" + remoteEndpoint;
+            var msg = timeTaken.Seconds.ToString("000") + ":" + timeTaken.Milliseconds.ToString("000") + ";" + nmsplit.AsEnumerable().Reverse().Skip(1).Take(1).FirstOrDefault() + "/" + nmsplit.Last() + ";" + userName + ";" + remoteEndpoint;
             logger.LogMessage(msg);
         }
     }

@@ -3,7 +3,6 @@ using Bravinex.Communicator.Common.DBEntities;
 using Bravinex.Communicator.Common.DTO;
 using Bravinex.Communicator.Common.SharedModel;
 using Bravinex.Communicator.DAL.Concrete;
-using Bravinex.Communicator.Server.Exceptions;
 using Bravinex.Communicator.Server.Model.Clients;
 using Bravinex.Communicator.Server.Model.Setting;
 using System;

@@ -3,7 +3,6 @@ using Bravinex.Communicator.DAL.Abstract;
 using Bravinex.Communicator.DAL.Concrete;
 using Bravinex.Communicator.Server.Model.Synchronizable.DataAcquirers;
 using Bravinex.Communicator.Server.Model.SynchronizationMethods.Groups;
-using Bravinex.Communicator.Server.Model.SynchronizationMethods.Users;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;

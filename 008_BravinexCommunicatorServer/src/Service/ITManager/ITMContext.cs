@@ -17,6 +17,6 @@ namespace Bravinex.Communicator.Server.Service.ITManager
         public Table<ITMHelpdeskProblemHistory> ProblemsHistory;
         public Table<ITMHelpdeskCategory> HelpdeskCategories;
 
-        public ITMContext(string connection) : base(connection) { }
+        public ITMContext(string connection) : base(new ITManagerDatabase.ITMPostgreSqlConnection(connection)) { }
     }
 }

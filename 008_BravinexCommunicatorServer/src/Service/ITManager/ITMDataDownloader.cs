@@ -7,7 +7,7 @@ using System.DirectoryServices.AccountManagement;
 using System.Runtime.InteropServices;
 using System.Security.Principal;
 using System.Text;
-using Tools;
+using static Bravinex.Communicator.Server.Tools;
 
 namespace Bravinex.Communicator.Server.Service.ITManager
 {
