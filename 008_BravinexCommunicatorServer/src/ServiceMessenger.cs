@@ -565,6 +565,15 @@ namespace Bravinex.Communicator.Server
                 current.CalendarSettings.WorkingHoursStart = calendar.WorkingHoursStart;
                 current.CalendarSettings.WorkingHoursEnd = calendar.WorkingHoursEnd;
             }
+            else if (settings is DatabaseSettings database)
+            {
+                current.DatabaseSettings.DbProvider = database.DbProvider;
+            }
+            else if (settings is DataSourcesSettings sources)
+            {
+                current.DataSourcesSettings = sources;
+                userManager.UpdateDataAcquirers();
+            }
 
             settingsManager.Save();
         }

@@ -8,7 +8,8 @@ namespace Bravinex.Communicator.Common.Abstract
 {
     /// <summary>
     /// Server-to-client pushes over the messenger session. Operations that are not one-way block
-    /// the server until the client returns.
+    /// the server until the client returns. The pushes are one-way: Mono's WCF hands the reply to a
+    /// server's callback to the service instead of the waiting call.
     /// </summary>
     public interface IUserCallback
     {
@@ -17,34 +18,34 @@ namespace Bravinex.Communicator.Common.Abstract
         /// </summary>
         [OperationContract]
         bool Ping();
-        [OperationContract]
+        [OperationContract(IsOneWay = true)]
         void OnConversationStarted(Conversation conversation);
-        [OperationContract]
+        [OperationContract(IsOneWay = true)]
         void OnMsgRecieved(int conversationId, Message message);
         [OperationContract(IsOneWay = true)]
         void OnUserTyping(int conversationId, string userId);
-        [OperationContract]
+        [OperationContract(IsOneWay = true)]
         void OnStatementRecieved(Statement statement);
-        [OperationContract]
+        [OperationContract(IsOneWay = true)]
         void OnTicketRecieved(DownloadTicket ticket);
-        [OperationContract]
+        [OperationContract(IsOneWay = true)]
         void OnUserJoinedConversation(int conversationId, string userId);
-        [OperationContract]
+        [OperationContract(IsOneWay = true)]
         void OnUserLeftConversation(int conversationId, string userId);
 
-        [OperationContract]
+        [OperationContract(IsOneWay = true)]
         void OnMediaConferenceStarted(string authorId, int conversationId);
         /// <summary>
         /// Media-conference callbacks identify the conversation by a string id, while chat
         /// callbacks use an int.
         /// </summary>
-        [OperationContract]
+        [OperationContract(IsOneWay = true)]
         void OnMediaConferenceEnded(string conversationId);
-        [OperationContract]
+        [OperationContract(IsOneWay = true)]
         void OnUserJoinedMediaConference(string conversationId, string userId);
-        [OperationContract]
+        [OperationContract(IsOneWay = true)]
         void OnUserLeftMediaConference(string conversationId, string userId);
-        [OperationContract]
+        [OperationContract(IsOneWay = true)]
         void OnUserUpdatedConfrenceSettings(string conversationId, string userId, ConferenceUserSettings settings);
 
         [OperationContract(IsOneWay = true)]
@@ -52,7 +53,7 @@ namespace Bravinex.Communicator.Common.Abstract
         [OperationContract(IsOneWay = true)]
         void OnStatusesChanged(Dictionary<string, Status> statuses);
 
-        [OperationContract]
+        [OperationContract(IsOneWay = true)]
         void OnStatusTextChanged(string userId, string text);
 
         /// <summary>
@@ -69,7 +70,7 @@ namespace Bravinex.Communicator.Common.Abstract
         [OperationContract(IsOneWay =true)]
         void OnSessionTerminated();
 
-        [OperationContract]
+        [OperationContract(IsOneWay = true)]
         void OnAppointmentChanged(AppointmentDTO appointment, CRUDChangeType changeType);
     }
 }

@@ -5,9 +5,6 @@ using System.Runtime.Remoting.Messaging;
 using System.Runtime.Remoting.Proxies;
 using System.Security.Cryptography.X509Certificates;
 using System.ServiceModel;
-using System.ServiceModel.Channels;
-using System.ServiceModel.Description;
-using System.ServiceModel.Dispatcher;
 
 namespace Bravinex.Communicator.Common.Tools
 {
@@ -50,11 +47,10 @@ namespace Bravinex.Communicator.Common.Tools
                 ? new CredentialsHeader { UserName = Environment.UserDomainName + "\\" + Environment.UserName, Password = "" }
                 : new CredentialsHeader { UserName = userName, Password = password };
             factory = new DuplexChannelFactory<T>(new InstanceContext(callback), ServiceBindings.Messenger(), new EndpointAddress(address));
-            factory.Endpoint.EndpointBehaviors.Add(new CredentialsClientBehavior(credentials));
             var service = factory.CreateChannel();
             channel = (ICommunicationObject)service;
             channel.Open();
-            return (T)new CredentialFaultsProxy(service).GetTransparentProxy();
+            return (T)new CredentialsProxy(service, credentials).GetTransparentProxy();
         }
 
         /// <summary>
@@ -73,72 +69,42 @@ namespace Bravinex.Communicator.Common.Tools
             factory?.Abort();
         }
 
-        private class CredentialFaultsProxy : RealProxy
+        /// <summary>
+        /// Adds the credentials to each call's message (Mono runs no message inspector for one-way
+        /// calls), and turns their refusal into a MessageSecurityException.
+        /// </summary>
+        private class CredentialsProxy : RealProxy
         {
             private readonly T service;
+            private readonly CredentialsHeader credentials;
 
-            public CredentialFaultsProxy(T service) : base(typeof(T))
+            public CredentialsProxy(T service, CredentialsHeader credentials) : base(typeof(T))
             {
                 this.service = service;
+                this.credentials = credentials;
             }
 
             public override IMessage Invoke(IMessage message)
             {
                 var call = (IMethodCallMessage)message;
-                try
+                using (new OperationContextScope((IContextChannel)service))
                 {
-                    return new ReturnMessage(call.MethodBase.Invoke(service, call.Args), null, 0, call.LogicalCallContext, call);
-                }
-                catch (System.Reflection.TargetInvocationException e)
-                {
-                    var error = e.InnerException;
-                    if (error is FaultException fault && fault.Code.Namespace == CredentialsHeader.Namespace)
+                    try
                     {
-                        error = new System.ServiceModel.Security.MessageSecurityException(fault.Message, fault);
+                        OperationContext.Current.OutgoingMessageHeaders.Add(credentials.ToHeader());
+                        return new ReturnMessage(call.MethodBase.Invoke(service, call.Args), null, 0, call.LogicalCallContext, call);
                     }
-                    return new ReturnMessage(error, call);
+                    catch (System.Reflection.TargetInvocationException e)
+                    {
+                        var error = e.InnerException;
+                        if (error is FaultException fault && fault.Code.Namespace == CredentialsHeader.Namespace)
+                        {
+                            error = new System.ServiceModel.Security.MessageSecurityException(fault.Message, fault);
+                        }
+                        return new ReturnMessage(error, call);
+                    }
                 }
             }
-        }
-    }
-
-    /// <summary>
-    /// Adds the credentials header to every request a client sends.
-    /// </summary>
-    public class CredentialsClientBehavior : IEndpointBehavior, IClientMessageInspector
-    {
-        private readonly CredentialsHeader credentials;
-
-        public CredentialsClientBehavior(CredentialsHeader credentials)
-        {
-            this.credentials = credentials;
-        }
-
-        public object BeforeSendRequest(ref Message request, IClientChannel channel)
-        {
-            request.Headers.Add(credentials.ToHeader());
-            return null;
-        }
-
-        public void AfterReceiveReply(ref Message reply, object correlationState)
-        {
-        }
-
-        public void ApplyClientBehavior(ServiceEndpoint endpoint, ClientRuntime clientRuntime)
-        {
-            clientRuntime.MessageInspectors.Add(this);
-        }
-
-        public void AddBindingParameters(ServiceEndpoint endpoint, BindingParameterCollection bindingParameters)
-        {
-        }
-
-        public void ApplyDispatchBehavior(ServiceEndpoint endpoint, EndpointDispatcher endpointDispatcher)
-        {
-        }
-
-        public void Validate(ServiceEndpoint endpoint)
-        {
         }
     }
 }

@@ -368,10 +368,11 @@ namespace Bravinex.Communicator.Server.Model
         #region Sources
 
         /// <summary>
-        /// Synchronizes units, groups and users from the sources now.
+        /// Synchronizes units, groups and users from the sources the settings name now.
         /// </summary>
         public void RefreshUsers()
         {
+            UpdateDataAcquirers();
             units.Synchronize();
             groups.Synchronize();
             users.Synchronize();

@@ -69,6 +69,22 @@ namespace Bravinex.Communicator.Server.Model.Connectivity
 
         public object Invoke(object instance, object[] inputs, out object[] outputs)
         {
+            Authenticate();
+            return inner.Invoke(instance, inputs, out outputs);
+        }
+
+        public IAsyncResult InvokeBegin(object instance, object[] inputs, AsyncCallback callback, object state)
+        {
+            return inner.InvokeBegin(instance, inputs, callback, state);
+        }
+
+        public object InvokeEnd(object instance, out object[] outputs, IAsyncResult result)
+        {
+            return inner.InvokeEnd(instance, out outputs, result);
+        }
+
+        private void Authenticate()
+        {
             var context = OperationContext.Current;
             try
             {
@@ -85,17 +101,6 @@ namespace Bravinex.Communicator.Server.Model.Connectivity
                 // refused (TcpClient<T> makes a MessageSecurityException of it).
                 throw new TargetInvocationException(new FaultException(refusal.Reason, new FaultCode(refusal.Code.Name, CredentialsHeader.Namespace)));
             }
-            return inner.Invoke(instance, inputs, out outputs);
-        }
-
-        public IAsyncResult InvokeBegin(object instance, object[] inputs, AsyncCallback callback, object state)
-        {
-            return inner.InvokeBegin(instance, inputs, callback, state);
-        }
-
-        public object InvokeEnd(object instance, out object[] outputs, IAsyncResult result)
-        {
-            return inner.InvokeEnd(instance, out outputs, result);
         }
     }
 }
