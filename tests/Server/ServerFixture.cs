@@ -63,12 +63,16 @@ namespace Bravinex.Tests.Server
             WaitUntil(() => CanConnect(ServerSettings.MainPort) && CanConnect(ServerSettings.ConferencingPort), TimeSpan.FromSeconds(60));
         }
 
-        /// <summary>The directory stand-in's users: two in group Sales, one disabled.</summary>
-        public const string Directory = @"<directory domain='firma.local'>
+        /// <summary>
+        /// The directory stand-in's users: two in group Sales, one disabled, and the account this
+        /// machine runs the tests as, who signs in by Windows login.
+        /// </summary>
+        public static string Directory => $@"<directory domain='firma.local'>
   <group name='Sales' />
   <user sam='jkowalski' displayName='Jan Kowalski' email='jkowalski@firma.local' password='Haslo1'><memberOf>Sales</memberOf></user>
   <user sam='anowak' displayName='Anna Nowak' password='Haslo2'><memberOf>Sales</memberOf></user>
   <user sam='pwolny' displayName='Piotr Wolny' enabled='false' />
+  <user sam='{Environment.UserName}' displayName='Windows User' />
 </directory>";
 
         public string Root { get; }

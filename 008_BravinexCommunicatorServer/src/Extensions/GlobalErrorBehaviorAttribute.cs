@@ -59,7 +59,9 @@ namespace Bravinex.Communicator.Server.Extensions
             if (Unwrap(error) is FaultException faultException && !(faultException.GetType().IsGenericType))
             {
                 var action = OperationContext.Current?.IncomingMessageHeaders?.Action;
-                fault = Message.CreateMessage(version, MessageFault.CreateFault(faultException.Code, faultException.Reason), action == null ? null : action + "Response");
+                // Mono leaves the code of a FaultException made without one nameless.
+                var code = string.IsNullOrEmpty(faultException.Code?.Name) ? new FaultCode("Sender") : faultException.Code;
+                fault = Message.CreateMessage(version, MessageFault.CreateFault(code, faultException.Reason), action == null ? null : action + "Response");
             }
         }
 

@@ -78,7 +78,14 @@ namespace Bravinex.Communicator.Server.Model.Synchronizable
                         var u = dbUsers.FirstOrDefault(e => e.UserId == user.Value.UserId);
                         if (u != null && u.GetType().Name != user.Value.GetType().Name)
                         {
-                            repo.context.Database.ExecuteSqlCommand(@"UPDATE EFUser SET HasHelpeskRights=1, Discriminator = {0} WHERE UserId = {1}", user.Value.GetType().Name, u.UserId);
+                            if (repo.context is DAL.PostgreMessengerContext)
+                            {
+                                repo.context.Database.ExecuteSqlCommand(@"UPDATE dbo.""EFUser"" SET ""HasHelpeskRights"" = true, ""Discriminator"" = {0} WHERE ""UserId"" = {1}", user.Value.GetType().Name, u.UserId);
+                            }
+                            else
+                            {
+                                repo.context.Database.ExecuteSqlCommand(@"UPDATE EFUser SET HasHelpeskRights=1, Discriminator = {0} WHERE UserId = {1}", user.Value.GetType().Name, u.UserId);
+                            }
                         }
                     }
                 }

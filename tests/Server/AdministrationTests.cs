@@ -1,0 +1,148 @@
+using Bravinex.Communicator.Common.DBEntities;
+using Bravinex.Communicator.Common.DTO;
+using Bravinex.Communicator.Common.SharedModel;
+using Npgsql;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.ServiceModel;
+using Xunit;
+using static Bravinex.Tests.Server.SessionTests;
+
+namespace Bravinex.Tests.Server
+{
+    /// <summary>
+    /// What the management console does through the server: users, groups and units, settings and
+    /// mail, data sources synchronized from the directory and ITManager stand-ins, the helpdesk.
+    /// </summary>
+    [Collection("Server")]
+    public class AdministrationTests
+    {
+        private readonly ServerFixture server;
+
+        public AdministrationTests(ServerFixture server)
+        {
+            this.server = server;
+        }
+
+        [Fact]
+        public void UsersAreAddedEditedDisabledDeletedAndRestored()
+        {
+            var admin = server.Admin();
+            var id = AddUser(server, "admin-made");
+
+            var user = (LocalUser)admin.GetUser(id);
+            user.DisplayName = "Zmieniony";
+            admin.UpdateUser(user);
+            admin.SetUsersEnabled(new List<string> { id }, false);
+            Assert.Equal(("Zmieniony", false), (admin.GetUser(id).DisplayName, admin.GetUser(id).IsActive));
+            Assert.Throws<System.ServiceModel.Security.MessageSecurityException>(() => server.Login("admin-made", "admin-made-pw"));
+
+            admin.DeleteUser(id);
+            Assert.DoesNotContain(admin.GetUsers(), u => u.UserId == id);
+            admin.RestoreUser(id);
+            Assert.Contains(admin.GetUsers(), u => u.UserId == id);
+        }
+
+        [Fact]
+        public void GroupsAndUnitsAreAssigned()
+        {
+            var admin = server.Admin();
+            var id = AddUser(server, "grouped-user");
+            var group = new EFUserGroup(Guid.NewGuid(), "Księgowość") { IsEnabled = true };
+            var unit = new EFOrganizationalUnit { Id = Guid.NewGuid(), Name = "Oddział", IsEnabled = true };
+
+            admin.AddGroup(group);
+            admin.AssignGroup(new List<string> { id }, group.Id);
+            admin.AddOU(unit);
+            admin.AssignOU(new List<string> { id }, unit.Id);
+
+            Assert.Contains(admin.GetActiveGroups(), g => g.Id == group.Id);
+            Assert.Contains(admin.GetActiveOUs(), o => o.Id == unit.Id);
+            var user = admin.GetUser(id);
+            Assert.Equal((group.Id, unit.Id), (Assert.Single(user.Groups).Id, user.OrganizationalUnitId.Value));
+
+            admin.SetGroupsEnabled(new List<string> { group.Id.ToString() }, false);
+            admin.RemoveOU(unit.Id);
+            Assert.DoesNotContain(admin.GetActiveGroups(), g => g.Id == group.Id);
+            Assert.Null(admin.GetUser(id).OrganizationalUnitId);
+        }
+
+        [Fact]
+        public void SettingsAreSavedAndMailGoesThroughTheMailServer()
+        {
+            var admin = server.Admin();
+            var mail = new EMailSettings { Host = "127.0.0.1", Port = ServerFixture.Port("SmtpPort"), SenderAddress = "serwer@firma.local", SenderName = "Serwer" };
+            admin.UpdateSettings(mail);
+            admin.UpdateSettings(new GeneralSettings { NotifyUserCreate = true, InactivityTimeBeforeClosingConversation = 5, MaxFileInactiveTimeBeforeDeleteMinutes = 5 });
+
+            Assert.True(admin.TestEmailSettings(null));
+            AddUser(server, "mailed-user", email: "mailed@firma.local");
+
+            var saved = new Bravinex.Communicator.Common.Tools.XMLSerializer<Settings>(System.IO.Path.Combine(server.Folder, "Data", "settings.xml")).Load();
+            Assert.Equal(("127.0.0.1", true), (saved.EMailSettings.Host, saved.GeneralSettings.NotifyUserCreate));
+            ServerFixture.WaitUntil(() => server.Mail.Received.Any(m => m.To.Contains("mailed@firma.local")), TimeSpan.FromSeconds(10));
+            Assert.Contains(server.Mail.Received, m => m.To.Contains("serwer@firma.local"));
+            var sent = server.Mail.Received.First(m => m.To.Contains("mailed@firma.local")).Data;
+            var body = System.Text.Encoding.UTF8.GetString(Convert.FromBase64String(sent.Substring(sent.IndexOf("\r\n\r\n")).Trim()));
+            Assert.Contains("Login: mailed-user", body);
+        }
+
+        [Fact]
+        public void ADomainSourceSynchronizesTheDirectoryWhoseUsersThenSignIn()
+        {
+            var admin = server.Admin();
+            admin.UpdateSettings(new SynchronizationSettings { AutoActivateNewUsers = true });
+            var source = new DomainUserAcquirerParameters("LDAP://firma.local", null, null) { DomainName = "firma.local", InstanceName = "Domena", IsActive = true };
+
+            Assert.Equal(ValidationResult.Success, admin.AddAcquirerParameters(source).Result);
+            admin.SynchronizeUsers();
+
+            var users = admin.GetUsers();
+            Assert.Contains(users, u => u.Name == "jkowalski" && u.Groups.Any(g => g.Name == "Sales"));
+            Assert.DoesNotContain(users, u => u.Name == "pwolny");
+            Assert.Equal("jkowalski", server.Login("jkowalski", "Haslo1").GetMySelf().Name);
+            Assert.Throws<System.ServiceModel.Security.MessageSecurityException>(() => server.Login("jkowalski", "zle"));
+            var windows = server.Open(null, null, windowsLogin: true).Service;
+            windows.Login("1.0");
+            Assert.Equal(Environment.UserName, windows.GetMySelf().Name);
+
+            source.InstanceName = "Domena firmy";
+            Assert.Equal(ValidationResult.Success, admin.EditAcquirerParameters(source).Result);
+            Assert.Equal("Domena firmy", admin.GetAcquirerParameters(source.Id).InstanceName);
+            admin.DeleteAcquirerParameters(source.Id);
+            Assert.Null(admin.GetAcquirerParameters(source.Id));
+        }
+
+        [Fact]
+        public void AnITManagerSourceBringsItsUsersAndTheHelpdeskTakesTheirProblems()
+        {
+            var admin = server.Admin();
+            var itm = new NpgsqlConnectionStringBuilder(server.ITManager);
+            var engineerGuid = Guid.NewGuid();
+            ServerFixture.Execute(server.ITManager, @"INSERT INTO ast.""Resource"" (""ResourceType_id"", ""OU_id"", ""Name"", ""UserLogin"", ""Guid"", ""UserPassword"")
+                VALUES (1, 0, 'Inżynier Pomocy', 'inzynier', @p0, 'tajne')", engineerGuid.ToString());
+            ServerFixture.Execute(server.ITManager, @"INSERT INTO dbo.""HELPDESK_CATEGORY"" (""name"") VALUES ('Sprzęt')");
+            var source = new ITMUserAcquirerParameters($"{itm.Host},{itm.Port}", itm.Database, itm.Username, "") { InstanceName = "ITManager", IsActive = true };
+
+            Assert.Equal(ValidationResult.Success, admin.AddAcquirerParameters(source).Result);
+            admin.SynchronizeUsers();
+            Assert.Contains(admin.GetUsers(), u => u.UserId == engineerGuid.ToString() && u.Name == "inzynier");
+
+            var problematic = admin.GetMySelf().UserId;
+            var fault = Assert.Throws<FaultException>(() => admin.CreateHelpdeskProblem(engineerGuid, Guid.Parse(problematic), 1, "Drukarka", "Nie drukuje"));
+            Assert.Equal("Brak uprawnień.", fault.Message);
+
+            // The helpdesk rights the server keeps for an ITManager user; assigning a group reloads it.
+            ServerFixture.Execute(server.ServerPostgre, @"UPDATE dbo.""EFUser"" SET ""HasHelpeskRights"" = true WHERE ""UserId"" = @p0", engineerGuid.ToString());
+            var group = new EFUserGroup(Guid.NewGuid(), "Pomoc") { IsEnabled = true };
+            admin.AddGroup(group);
+            admin.AssignGroup(new List<string> { engineerGuid.ToString() }, group.Id);
+            var category = Assert.Single(admin.GetHelpdeskCategories());
+            admin.CreateHelpdeskProblem(engineerGuid, Guid.Parse(problematic), category.Id, "Drukarka", "Nie drukuje");
+
+            Assert.Equal(1L, ServerFixture.Scalar(server.ITManager, @"SELECT count(*) FROM dbo.""HELPDESK_PROBLEM"" WHERE ""category_id"" = @p0", category.Id));
+            Assert.Equal(2L, ServerFixture.Scalar(server.ITManager, @"SELECT count(*) FROM dbo.""HELPDESK_HISTORY"" WHERE ""entry"" IN ('Drukarka', 'Nie drukuje')"));
+        }
+    }
+}
