@@ -918,7 +918,7 @@ namespace Bravinex.Communicator.Server
                     StartDate = o.Date + cycle.EventStartDate.TimeOfDay,
                     EndDate = o.Date + cycle.EventEndDate.TimeOfDay,
                     Location = template.Location,
-                    Participants = template.Participants.ToList(),
+                    Participants = template.Participants.Select(p => new EFAppointmentParticipant(p.InvitedUserId, p.InvitationStatus)).ToList(),
                     Status = template.Status,
                     Subject = template.Subject,
                     IndexInCycle = o.Index

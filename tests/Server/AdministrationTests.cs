@@ -72,7 +72,7 @@ namespace Bravinex.Tests.Server
         public void SettingsAreSavedAndMailGoesThroughTheMailServer()
         {
             var admin = server.Admin();
-            var mail = new EMailSettings { Host = "127.0.0.1", Port = ServerFixture.Port("SmtpPort"), SenderAddress = "serwer@firma.local", SenderName = "Serwer" };
+            var mail = new EMailSettings { Host = "127.0.0.1", Port = server.SmtpPort, SenderAddress = "serwer@firma.local", SenderName = "Serwer" };
             admin.UpdateSettings(mail);
             admin.UpdateSettings(new GeneralSettings { NotifyUserCreate = true, InactivityTimeBeforeClosingConversation = 5, MaxFileInactiveTimeBeforeDeleteMinutes = 5 });
 

@@ -21,9 +21,17 @@ namespace Bravinex.Tests.Server
     /// settings name the loopback ports and databases of tests/App.config; ITManager's stand-in
     /// database and the mail server stand-in beside it.
     /// </summary>
-    public sealed class ServerFixture : IDisposable
+    public class ServerFixture : IDisposable
     {
-        public ServerFixture()
+        public ServerFixture() : this("Server")
+        {
+        }
+
+        /// <summary>
+        /// A server whose ports and databases are the settings of tests/App.config that begin with
+        /// the given name.
+        /// </summary>
+        protected ServerFixture(string name)
         {
             var testOutput = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/'));
             Root = testOutput.Parent.Parent.Parent.Parent.FullName;
@@ -31,9 +39,9 @@ namespace Bravinex.Tests.Server
             Folder = Path.Combine(Path.GetTempPath(), "bravinex-server-" + Guid.NewGuid().ToString("N"));
             Copy(serverOutput, Folder);
 
-            ServerPostgre = ConfigurationManager.ConnectionStrings["ServerPostgre"].ConnectionString;
-            ServerSqlCe = ConfigurationManager.ConnectionStrings["ServerSqlCe"].ConnectionString;
-            ITManager = ConfigurationManager.ConnectionStrings["ITManager"].ConnectionString;
+            ServerPostgre = ConfigurationManager.ConnectionStrings[name + "Postgre"].ConnectionString;
+            ServerSqlCe = ConfigurationManager.ConnectionStrings[name + "SqlCe"].ConnectionString;
+            ITManager = ConfigurationManager.ConnectionStrings[name + "ITManager"].ConnectionString;
             foreach (var database in new[] { ServerPostgre, ServerSqlCe, ITManager })
             {
                 Recreate(database);
@@ -43,10 +51,10 @@ namespace Bravinex.Tests.Server
             var settingsFile = new XMLSerializer<Settings>(Path.Combine(Folder, "Data", "settings.xml"));
             var settings = settingsFile.Load();
             settings.ServerSettings.ServerHost = "127.0.0.1";
-            settings.ServerSettings.MainPort = Port("ServerMainPort");
-            settings.ServerSettings.DownloadPort = Port("ServerDownloadPort");
-            settings.ServerSettings.UpdaterPort = Port("ServerUpdaterPort");
-            settings.ServerSettings.ConferencingPort = Port("ServerConferencingPort");
+            settings.ServerSettings.MainPort = Port(name + "MainPort");
+            settings.ServerSettings.DownloadPort = Port(name + "DownloadPort");
+            settings.ServerSettings.UpdaterPort = Port(name + "UpdaterPort");
+            settings.ServerSettings.ConferencingPort = Port(name + "ConferencingPort");
             settingsFile.Save(settings);
             ServerSettings = settings.ServerSettings;
 
@@ -58,7 +66,8 @@ namespace Bravinex.Tests.Server
             config.Save(configFile);
             File.WriteAllText(Path.Combine(Folder, "Data", "directory.xml"), Directory);
 
-            Mail = new SmtpStandIn(Port("SmtpPort"));
+            SmtpPort = Port(name + "SmtpPort");
+            Mail = new SmtpStandIn(SmtpPort);
             Run("mono-service", "-l:" + LockFile + " Bravinex.Communicator.Server.exe");
             WaitUntil(() => CanConnect(ServerSettings.MainPort) && CanConnect(ServerSettings.ConferencingPort), TimeSpan.FromSeconds(60));
         }
@@ -82,6 +91,7 @@ namespace Bravinex.Tests.Server
         public string ITManager { get; }
         public ServerSettings ServerSettings { get; }
         public SmtpStandIn Mail { get; }
+        public int SmtpPort { get; }
         private string LockFile => Path.Combine(Folder, "server.lock");
 
         public static int Port(string key) => int.Parse(ConfigurationManager.AppSettings[key]);
@@ -200,6 +210,21 @@ namespace Bravinex.Tests.Server
 
     [CollectionDefinition("Server")]
     public class ServerCollection : ICollectionFixture<ServerFixture>
+    {
+    }
+
+    /// <summary>
+    /// A server of its own for the data migration, which replaces the whole database.
+    /// </summary>
+    public class MigrationServerFixture : ServerFixture
+    {
+        public MigrationServerFixture() : base("MigrationServer")
+        {
+        }
+    }
+
+    [CollectionDefinition("Migration server")]
+    public class MigrationServerCollection : ICollectionFixture<MigrationServerFixture>
     {
     }
 }
