@@ -1,6 +1,7 @@
 using Bravinex.Communicator.Common.Abstract;
 using Bravinex.Communicator.Common.DTO;
 using Bravinex.Communicator.Common.SharedModel;
+using Bravinex.Communicator.Common.Tools;
 using System;
 using System.Linq;
 using System.ServiceModel;
@@ -86,6 +87,24 @@ namespace Bravinex.Tests.Server
             server.Login("twice-user", "twice-user-pw");
 
             first.WaitFor(nameof(IUserCallback.OnSessionTerminated));
+        }
+
+        [Fact]
+        public void ServerCallerPassesFaultsOnAndReportsALostConnectionOnce()
+        {
+            var (client, service) = server.Open("admin", "admin");
+            service.Login("1.0");
+            var caller = new ServerCaller<IServiceMessenger>(service, s => s.IsAlive());
+            var failures = 0;
+            caller.CallFailed += () => failures++;
+
+            Assert.Equal("admin", caller.Call(s => s.GetMySelf().Name).ReturnValue);
+            Assert.Throws<FaultException>(() => caller.Call(s => s.Login("0.9")));
+            client.Close();
+
+            Assert.False(caller.Call(s => s.GetMySelf()).Success);
+            Assert.False(caller.CallAsync(s => s.IsAlive()).Result.Success);
+            Assert.Equal((true, 1), (caller.IsTerminated, failures));
         }
     }
 }
