@@ -1,8 +1,6 @@
 using Bravinex.Communicator.Common.DTO;
 using Bravinex.Communicator.Common.SharedModel;
 using System.Collections.Generic;
-using System.Data.Entity.Infrastructure;
-using System.Data.Entity.Migrations;
 using System.Linq;
 using Xunit;
 
@@ -25,14 +23,10 @@ namespace Bravinex.Tests.Server
         [Fact]
         public void TheCompactDatabasesRowsReplaceThePostgreSqlOnesAndNewRowsGetNewKeys()
         {
-            // Before any call: Mono's WCF client leaves an ambient transaction on the calling thread.
-            var configuration = new Bravinex.Communicator.DAL.Migrations.Configuration
-            {
-                TargetDatabase = new DbConnectionInfo(server.ServerSqlCe, "System.Data.SqlServerCe.4.0")
-            };
-            new DbMigrator(configuration).Update();
             var admin = server.Admin();
             var adminId = admin.GetMySelf().UserId;
+            // The first run makes the compact database's tables and empties PostgreSQL's.
+            admin.MigrateDataFromSqlCeToPostgreSql();
             const string addUser = @"INSERT INTO dbo.""EFUser"" (""UserId"", ""Name"", ""Password"", ""Group"", ""IsActive"", ""IsDeleted"", ""Discriminator"")
                 VALUES (@p0, @p1, @p1, @p2, true, false, 'EFLocalUser')";
             ServerFixture.Execute(server.ServerSqlCe, addUser, adminId, "admin", (int)CommunicatorGroup.GlobalAdmin);

@@ -35,7 +35,8 @@ namespace Bravinex.Tests.Server
         {
             var testOutput = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/'));
             Root = testOutput.Parent.Parent.Parent.Parent.FullName;
-            var serverOutput = Path.Combine(Root, "008_BravinexCommunicatorServer", "bin", testOutput.Parent.Name, "net48");
+            Configuration = testOutput.Parent.Name;
+            var serverOutput = Path.Combine(Root, "008_BravinexCommunicatorServer", "bin", Configuration, "net48");
             Folder = Path.Combine(Path.GetTempPath(), "bravinex-server-" + Guid.NewGuid().ToString("N"));
             Copy(serverOutput, Folder);
 
@@ -85,6 +86,8 @@ namespace Bravinex.Tests.Server
 </directory>";
 
         public string Root { get; }
+        /// <summary>The build configuration the tests were built in (Debug, Release).</summary>
+        public string Configuration { get; }
         public string Folder { get; }
         public string ServerPostgre { get; }
         public string ServerSqlCe { get; }
@@ -154,7 +157,7 @@ namespace Bravinex.Tests.Server
             }
         }
 
-        public void Dispose()
+        public virtual void Dispose()
         {
             if (File.Exists(LockFile))
             {
@@ -170,7 +173,7 @@ namespace Bravinex.Tests.Server
             return Process.Start(new ProcessStartInfo(program, arguments) { WorkingDirectory = Folder, UseShellExecute = false });
         }
 
-        private static bool CanConnect(int port)
+        protected static bool CanConnect(int port)
         {
             try
             {
@@ -194,7 +197,7 @@ namespace Bravinex.Tests.Server
             Execute(builder.ConnectionString, $"CREATE DATABASE \"{database}\"");
         }
 
-        private static void Copy(string from, string to)
+        protected static void Copy(string from, string to)
         {
             System.IO.Directory.CreateDirectory(to);
             foreach (var file in System.IO.Directory.GetFiles(from))

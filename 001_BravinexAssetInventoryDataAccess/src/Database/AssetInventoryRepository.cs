@@ -200,7 +200,7 @@ namespace Bravinex.AssetInventoryDataAccess.Database
         {
             using (AssetInventoryEntities dbContext = new AssetInventoryEntities(ConnectionString))
             {
-                return dbContext.PhysicalInventorySheetHeaders.Include("PhysicalInventorySubLocation").ToList();
+                return dbContext.PhysicalInventorySheetHeaders.Include("GRUPY").ToList();
             }
         }
 
@@ -211,8 +211,8 @@ namespace Bravinex.AssetInventoryDataAccess.Database
                 return dbContext.PhysicalInventorySheetHeaders
                     .Include("PhysicalInventory")
                     .Include("PhysicalInventory.PhysicalInventoryType")
-                    .Include("PhysicalInventorySubLocation")
-                    .Include("PhysicalInventorySubLocation.PhysicalInventoryLocations")
+                    .Include("GRUPY")
+                    .Include("GRUPY")
                     .Include("Resource")
                     .Include("PhysicalInventorySheetItems")
                     .Include("PhysicalInventorySheetItems.Resource")
@@ -225,7 +225,7 @@ namespace Bravinex.AssetInventoryDataAccess.Database
             using (AssetInventoryEntities dbContext = new AssetInventoryEntities(ConnectionString))
             {
                 return dbContext.PhysicalInventorySheetHeaders
-                    .Include("PhysicalInventorySubLocation")
+                    .Include("GRUPY")
                     .Where(x => x.PhysicalInventoryID == ID).ToList();
             }
         }
@@ -303,7 +303,7 @@ namespace Bravinex.AssetInventoryDataAccess.Database
         {
             using (AssetInventoryEntities dbContext = new AssetInventoryEntities(ConnectionString))
             {
-                return dbContext.Database.SqlQuery<string>("SELECT ADMIN_PASS FROM dbo.KONFIGURACJA").First();
+                return dbContext.Database.SqlQuery<string>("SELECT \"ADMIN_PASS\" FROM dbo.\"KONFIGURACJA\"").First();
             }
         }
 
@@ -406,7 +406,7 @@ namespace Bravinex.AssetInventoryDataAccess.Database
                 List<Resource> resources = dbContext.Resources.Where(x => x.ResourceType.ExcludedFromInventory == false && x.Deleted == false && x.Disabled == false).ToList();
                 foreach (Resource resource in resources)
                 {
-                    string query = "UPDATE ast.Resource SET PhysicalInventory_id = {0} WHERE Resource_id = {1}";
+                    string query = "UPDATE ast.\"Resource\" SET \"PhysicalInventory_id\" = {0} WHERE \"Resource_id\" = {1}";
                     dbContext.Database.ExecuteSqlCommand(query, inventoryID, resource.Resource_id);
                 }
             }

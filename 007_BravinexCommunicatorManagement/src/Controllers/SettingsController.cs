@@ -12,13 +12,10 @@ using Newtonsoft.Json.Linq;
 using System.Diagnostics;
 using Microsoft.AspNetCore.Authorization;
 using Bravinex.Communicator.Management.Configuration;
-using Bravinex.Communicator.Management.Data;
 using Bravinex.Communicator.Management.Services;
 using Bravinex.Communicator.Management.ViewModels.Settings;
 using Microsoft.AspNetCore.Http;
 using Microsoft.EntityFrameworkCore;
-using VideoQuality = Bravinex.Communicator.Common.DTO.VideoQuality;
-using Bravinex.Communicator.Management.Services.Updater;
 using Bravinex.Communicator.Management.ViewModels;
 using Bravinex.Communicator.Management.ViewModels.Account;
 

@@ -1,12 +1,8 @@
-using AutoMapper;
 using Bravinex.Communicator.Common.DTO;
 using Bravinex.Communicator.Shared.Models;
 using Bravinex.Communicator.Management.Helpers;
-using Bravinex.Communicator.Management.Hubs;
-using Bravinex.Communicator.Management.Hubs.Models;
 using Bravinex.Communicator.Management.Models;
 using Bravinex.Communicator.Management.Services;
-using Bravinex.Communicator.Management.Services.ExchangeAdapterServices;
 using Bravinex.Communicator.Management.ViewModels;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Http;
@@ -17,11 +13,8 @@ using System.Threading.Tasks;
 using System.Web;
 using Microsoft.AspNetCore.Mvc;
 using System.Data;
-using Bravinex.Communicator.Management.Entities;
-using Bravinex.Communicator.Common.DTO.Filters;
 using Bravinex.Communicator.Common;
 using Aqua.Dynamic;
-using Bravinex.Communicator.Common.DTO.Archive;
 namespace Bravinex.Communicator.Management.Controllers
 {
     [Authorize(Roles = "Administrators,Operators,GlobalAdministrator")]

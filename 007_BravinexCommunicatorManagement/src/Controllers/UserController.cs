@@ -812,7 +812,7 @@ namespace Bravinex.Communicator.Management.Controllers
                             return Json("true");
                         }
                         ViewBag.IsAjaxRequest = false;
-                        return RedirectToAction(nameof(Groups));
+                        return RedirectToAction("OUs");
                     }
                 }
                 else

@@ -3,6 +3,15 @@ using System.Collections.Generic;
 
 namespace Bravinex.Communicator.Management.Models
 {
+    /// <summary>
+    /// The start page's figures: the users by state and the messages per day.
+    /// </summary>
+    public class DashboardModel
+    {
+        public PieChartModel Users { get; set; } = new PieChartModel();
+        public ChartModel Messages { get; set; } = new ChartModel();
+    }
+
     public class DtatsetModel
     {
         public string fillColor { get; set; } = "#3498db";

@@ -1,7 +1,7 @@
 using Bravinex.Communicator.Common.SharedModel;
 using System;
 using System.IO;
-using System.Web;
+using Bravinex.Communicator.Management.Helpers;
 
 namespace Bravinex.Communicator.Management.Models
 {

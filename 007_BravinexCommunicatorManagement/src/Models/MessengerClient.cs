@@ -66,7 +66,7 @@ namespace Bravinex.Communicator.Management.Models
 
         public static void RemoveClient(string username)
         {
-            MessengerClient c = ClientForUser(username);
+            Clients.TryGetValue(username, out MessengerClient c);
             if (c != null)
             {
                 try
@@ -84,6 +84,9 @@ namespace Bravinex.Communicator.Management.Models
 
         static CommunicatorConnection()
         {
+            // Made first: the client certificate is not used on Mono (no message security), and a
+            // certificate that cannot be read must not leave the console without clients.
+            Clients = new ConcurrentDictionary<string, MessengerClient>();
             try
             {
                 address = new Uri(System.IO.File.ReadAllText(System.IO.Path.Combine(AppDomain.CurrentDomain.GetData("DataDirectory").ToString(), @"settings.txt")));
@@ -93,7 +96,6 @@ namespace Bravinex.Communicator.Management.Models
                 }
                 certPath = System.IO.Path.Combine(AppDomain.CurrentDomain.GetData("DataDirectory").ToString(), @"Security\Client.pfx");
                 clientCertificate = new X509Certificate2(certPath, "<certificate-password>", X509KeyStorageFlags.MachineKeySet);
-                Clients = new ConcurrentDictionary<string, MessengerClient>();
             }
             catch (Exception e)
             {

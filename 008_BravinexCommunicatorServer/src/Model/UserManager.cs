@@ -235,6 +235,10 @@ namespace Bravinex.Communicator.Server.Model
         {
             using (var context = MessengerContextFactory.Create())
             {
+                if (group.Id == Guid.Empty)
+                {
+                    group.Id = Guid.NewGuid();
+                }
                 group.Source = EntitySource.User;
                 context.UserGroups.Add(group);
                 context.SaveChanges();
@@ -263,21 +267,31 @@ namespace Bravinex.Communicator.Server.Model
             ReloadUsers(AllUsers.Values.Where(u => u.UserGroups.Any(g => g.Id.ToString() == id)).Select(u => u.UserId).ToList());
         }
 
+        /// <summary>
+        /// The group's members become exactly the given users.
+        /// </summary>
         public void AssignGroup(List<string> userIds, Guid groupId)
         {
+            List<string> changed;
             using (var context = MessengerContextFactory.Create())
             {
                 var group = context.UserGroups.Find(groupId);
-                foreach (var user in context.Users.Include(u => u.UserGroups).Where(u => userIds.Contains(u.UserId)).ToList())
+                var users = context.Users.Include(u => u.UserGroups).Where(u => userIds.Contains(u.UserId) || u.UserGroups.Any(g => g.Id == groupId)).ToList();
+                foreach (var user in users)
                 {
-                    if (!user.UserGroups.Any(g => g.Id == groupId))
+                    if (!userIds.Contains(user.UserId))
+                    {
+                        user.UserGroups.Remove(group);
+                    }
+                    else if (!user.UserGroups.Any(g => g.Id == groupId))
                     {
                         user.UserGroups.Add(group);
                     }
                 }
                 context.SaveChanges();
+                changed = users.Select(u => u.UserId).ToList();
             }
-            ReloadUsers(userIds);
+            ReloadUsers(changed);
         }
 
         public void EnableGroups(List<string> ids, bool enabled)
@@ -306,6 +320,10 @@ namespace Bravinex.Communicator.Server.Model
         {
             using (var context = MessengerContextFactory.Create())
             {
+                if (unit.Id == Guid.Empty)
+                {
+                    unit.Id = Guid.NewGuid();
+                }
                 unit.Source = EntitySource.User;
                 context.OrganizationalUnits.Add(unit);
                 context.SaveChanges();
@@ -343,14 +361,20 @@ namespace Bravinex.Communicator.Server.Model
             ReloadUsers(members);
         }
 
+        /// <summary>
+        /// The unit's users become exactly the given users; the others leave it.
+        /// </summary>
         public void AssignOU(List<string> userIds, Guid ouId)
         {
+            List<string> changed;
             using (var context = MessengerContextFactory.Create())
             {
-                context.Users.Where(u => userIds.Contains(u.UserId)).ToList().ForEach(u => u.OrganizationalUnitId = ouId);
+                var users = context.Users.Where(u => userIds.Contains(u.UserId) || u.OrganizationalUnitId == ouId).ToList();
+                users.ForEach(u => u.OrganizationalUnitId = userIds.Contains(u.UserId) ? ouId : (Guid?)null);
                 context.SaveChanges();
+                changed = users.Select(u => u.UserId).ToList();
             }
-            ReloadUsers(userIds);
+            ReloadUsers(changed);
         }
 
         public void EnableOUs(List<string> ids, bool enabled)

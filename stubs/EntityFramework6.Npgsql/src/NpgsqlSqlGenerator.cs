@@ -1,5 +1,5 @@
 // Stand-in for the EF6 provider for PostgreSQL (EntityFramework6.Npgsql, not served): turns EF's
-// store command trees (queries and insert/update/delete) into PostgreSQL SQL.
+// store command trees (queries, insert/update/delete and function import calls) into PostgreSQL SQL.
 using System;
 using System.Collections.Generic;
 using System.Data.Entity.Core.Common.CommandTrees;
@@ -57,6 +57,10 @@ namespace Npgsql
             else if (tree is DbDeleteCommandTree)
             {
                 sql = generator.Delete((DbDeleteCommandTree)tree);
+            }
+            else if (tree is DbFunctionCommandTree)
+            {
+                sql = Call((DbFunctionCommandTree)tree);
             }
             else
             {
@@ -1008,6 +1012,21 @@ namespace Npgsql
             {
                 return "DELETE FROM " + table + " WHERE " + Scalar(tree.Predicate);
             }
+        }
+
+        // ----- function imports -----
+
+        /// <summary>
+        /// Calls the store function a function import maps to, as a table function whose columns
+        /// are read by name: SELECT * FROM "schema"."name"(@parameter, ...).
+        /// </summary>
+        private static string Call(DbFunctionCommandTree tree)
+        {
+            var function = tree.EdmFunction;
+            var name = Q(function.StoreFunctionNameAttribute ?? function.Name);
+            var schema = function.Schema;
+            return "SELECT * FROM " + (string.IsNullOrEmpty(schema) ? name : Q(schema) + "." + name)
+                + "(" + string.Join(", ", function.Parameters.Select(p => "@" + p.Name)) + ")";
         }
     }
 }
