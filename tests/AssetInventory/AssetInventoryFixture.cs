@@ -2,7 +2,6 @@ using Bravinex.AssetInventoryDataAccess.Database;
 using Bravinex.Tests.Server;
 using Npgsql;
 using System;
-using System.Configuration;
 using System.Data.Entity.Core.EntityClient;
 using System.Diagnostics;
 using System.IO;
@@ -50,7 +49,7 @@ INSERT INTO dbo.""KONFIGURACJA"" VALUES ('itm-admin');";
                 File.Copy(file, Path.Combine(Folder, Path.GetFileName(file)));
             }
 
-            Database = ConfigurationManager.ConnectionStrings["AssetInventory"].ConnectionString;
+            Database = ServerFixture.ConnectionString("AssetInventory");
             var builder = new NpgsqlConnectionStringBuilder(Database);
             var database = builder.Database;
             builder.Database = "postgres";

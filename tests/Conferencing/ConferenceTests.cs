@@ -8,7 +8,6 @@ using Bravinex.Conferencing.Server;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
-using System.Configuration;
 using System.Linq;
 using System.Net.Sockets;
 using System.Threading;
@@ -26,7 +25,7 @@ namespace Bravinex.Tests.Conferencing
     {
         public ConferenceServerFixture()
         {
-            Port = int.Parse(ConfigurationManager.AppSettings["ConferencingPort"]);
+            Port = Bravinex.Tests.Server.ServerFixture.Port("ConferencingPort");
             Server = new ConferenceServer(new ConnectionParameters("127.0.0.1", Port), this);
             Task.Factory.StartNew(Server.Start, TaskCreationOptions.LongRunning).Wait();
         }

@@ -4,7 +4,6 @@ using Bravinex.Communicator.DAL.Concrete;
 using Npgsql;
 using System;
 using System.Collections.Generic;
-using System.Configuration;
 using System.Data.Entity;
 using System.Linq;
 using Xunit;
@@ -22,7 +21,7 @@ namespace Bravinex.Tests.Data
         static List<string> Schema(string connectionName, bool withTypes)
         {
             var rows = new List<string>();
-            using (var connection = new NpgsqlConnection(ConfigurationManager.ConnectionStrings[connectionName].ConnectionString))
+            using (var connection = new NpgsqlConnection(Server.ServerFixture.ConnectionString(connectionName)))
             {
                 connection.Open();
                 var columns = new NpgsqlCommand(@"select table_name, column_name, data_type, is_nullable, character_maximum_length

@@ -6,13 +6,16 @@ using Bravinex.Communicator.Common.Tools;
 using MailServer;
 using Npgsql;
 using System;
-using System.Configuration;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Xml.Linq;
 using Xunit;
+
+// The collections run one after another: the servers they start load the machine, which the
+// conference tests' timings do not bear.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace Bravinex.Tests.Server
 {
@@ -40,9 +43,9 @@ namespace Bravinex.Tests.Server
             Folder = Path.Combine(Path.GetTempPath(), "bravinex-server-" + Guid.NewGuid().ToString("N"));
             Copy(serverOutput, Folder);
 
-            ServerPostgre = ConfigurationManager.ConnectionStrings[name + "Postgre"].ConnectionString;
-            ServerSqlCe = ConfigurationManager.ConnectionStrings[name + "SqlCe"].ConnectionString;
-            ITManager = ConfigurationManager.ConnectionStrings[name + "ITManager"].ConnectionString;
+            ServerPostgre = ConnectionString(name + "Postgre");
+            ServerSqlCe = ConnectionString(name + "SqlCe");
+            ITManager = ConnectionString(name + "ITManager");
             foreach (var database in new[] { ServerPostgre, ServerSqlCe, ITManager })
             {
                 Recreate(database);
@@ -97,7 +100,18 @@ namespace Bravinex.Tests.Server
         public int SmtpPort { get; }
         private string LockFile => Path.Combine(Folder, "server.lock");
 
-        public static int Port(string key) => int.Parse(ConfigurationManager.AppSettings[key]);
+        /// <summary>
+        /// The tests' settings (tests/App.config), read from the file: under the test host, Mono's
+        /// ConfigurationManager stops answering part way through a run.
+        /// </summary>
+        private static readonly XElement Settings = XElement.Load(typeof(ServerFixture).Assembly.Location + ".config");
+
+        public static int Port(string key) => int.Parse(Setting("appSettings", "key", key, "value"));
+
+        public static string ConnectionString(string name) => Setting("connectionStrings", "name", name, "connectionString");
+
+        private static string Setting(string section, string keyAttribute, string key, string valueAttribute) =>
+            (string)Settings.Element(section).Elements("add").Single(e => (string)e.Attribute(keyAttribute) == key).Attribute(valueAttribute);
 
         /// <summary>
         /// A client of the messenger as 006's ServiceClient opens one; Login is left to the caller.
