@@ -3,7 +3,6 @@ using Prism.Events;
 using Bravinex.Communicator.Common.DTO;
 using Bravinex.Communicator.Common.DTO.Calendars;
 using Bravinex.Communicator.Common.SharedModel;
-using InAppMessaging = Bravinex.Communicator.Common.SharedModel.InAppMessaging;
 
 namespace Bravinex.Communicator.Infrastructure.Events
 {

@@ -12,7 +12,6 @@ using Bravinex.Communicator.Infrastructure.Events;
 
 using Bravinex.Communicator.Infrastructure.Service;
 using Bravinex.Communicator.Infrastructure.Model.Conversations;
-using Bravinex.Communicator.Common.Messages;
 
 namespace Bravinex.Communicator.Infrastructure.Model
 {

@@ -25,13 +25,13 @@ namespace Bravinex.Communicator.Infrastructure.Service {
         /// The server can return several appointments for one creation, so a list is returned.
         /// </summary>
         public virtual List<Appointment> CreateAppointment(Appointment appointment, List<string> participantsIds)
-            => client.Call(s => s.CreateAppointment(appointment.Data, participantsIds)).ConvertAll(a => new Appointment(a, editable: true));
+            => client.Call(s => s.CreateAppointment(appointment.Data, participantsIds)).ConvertAll(a => new Appointment(a, detailsViewable: true));
 
         public virtual List<Appointment> GetMyAppointments(CalendarFilterDTO filter) 
-            => client.Call(s => s.GetAppointments(filter)).ConvertAll(a => new Appointment(a, editable: true));
+            => client.Call(s => s.GetAppointments(filter)).ConvertAll(a => new Appointment(a, detailsViewable: true));
 
         public virtual List<Appointment> GetAppointmentsFromForeignCalendar(int calendarId, CalendarFilterDTO filter)
-            => client.Call(s => s.GetAppointmentsFromCalendar(calendarId, filter)).ConvertAll(a => new Appointment(a, editable: true));
+            => client.Call(s => s.GetAppointmentsFromCalendar(calendarId, filter)).ConvertAll(a => new Appointment(a, detailsViewable: true));
 
         /// <summary>
         /// daysMinus and daysPlus are not used; the window is fixed at 31 days either way.
@@ -52,7 +52,7 @@ namespace Bravinex.Communicator.Infrastructure.Service {
         }
 
         public virtual Appointment UpdateAppointment(Appointment appointment, List<string> participantsIds) {
-            return new Appointment(client.Call(s => s.UpdateAppointment(appointment.Data, participantsIds)), editable: true);
+            return new Appointment(client.Call(s => s.UpdateAppointment(appointment.Data, participantsIds)), detailsViewable: true);
         }
 
         public virtual void UpdateCalendarSharing(Calendar calendar, List<CalendarPermissionDTO> permissions) {

@@ -1,6 +1,5 @@
 using Bravinex.Communicator.Common.Abstract;
 using Bravinex.Communicator.Common.DTO;
-using Bravinex.Communicator.Common.DTO.Conference;
 using Bravinex.Communicator.Infrastructure.Model;
 using Bravinex.Communicator.Infrastructure.Model.Abstract;
 using Prism.Events;

@@ -55,7 +55,7 @@ namespace Bravinex.Communicator.Infrastructure.Service
         /// </summary>
         private void Client_OnConnectionRestoreEnded(ServiceClient.ConnectionRestoreResult restoreResult)
         {
-            if (restoreResult == ServiceClient.ConnectionRestoreResult.Restored)
+            if (restoreResult == ServiceClient.ConnectionRestoreResult.Success)
             {
                 AddOutstandingMessages();
             }

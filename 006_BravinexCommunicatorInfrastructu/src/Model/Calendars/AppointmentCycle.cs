@@ -35,7 +35,7 @@ namespace Bravinex.Communicator.Infrastructure.Model.Calendars
 
         public int Id { get => Data.Id; set => Data.Id = value; }
 
-        public int AppointmentTemplateId { get => Data.AppointmentTemplateId; set => Data.AppointmentTemplateId = value; }
+        public string AuthorId { get => Data.AuthorId; set => Data.AuthorId = value; }
 
         public int CalendarId { get => Data.CalendarId; set => Data.CalendarId = value; }
 

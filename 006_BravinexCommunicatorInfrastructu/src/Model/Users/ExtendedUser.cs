@@ -1,7 +1,5 @@
 using Bravinex.Communicator.Common.DBEntities;
 using Bravinex.Communicator.Common.DTO;
-using Bravinex.Communicator.Common.DTO.Abstract;
-using Bravinex.Communicator.Common.Service;
 using Bravinex.Communicator.Common.Tools;
 using Bravinex.Communicator.Infrastructure.Service;
 using Bravinex.Communicator.Infrastructure.Service.Tools;
@@ -16,18 +14,32 @@ namespace Bravinex.Communicator.Infrastructure.Model.Users
 {
     public class ExtendedUser : User
     {
-        private BitmapImage _image;
+        // The fields that hold WPF objects are typed object, and the WPF objects are made on first
+        // read: Mono (the tests) has no PresentationCore, and there a field of one of its types
+        // stops the whole class from loading, and a method that names one of its members fails
+        // when first called. The properties keep their WPF types for the client.
+        private object _image;
 
+        /// <summary>
+        /// The account image. Convert only writes it to the image cache (ImageUri); the bitmap is
+        /// read from there on first use. Setting Image replaces it, null included.
+        /// </summary>
         public BitmapImage Image
         {
             get
             {
-                return _image;
+                if (_image == null && imageUri != null)
+                {
+                    _image = Bravinex.Communicator.Infrastructure.Service.Tools.ImageTools.BitmapImageFromUri(imageUri);
+                }
+
+                return (BitmapImage)_image;
             }
 
             set
             {
                 _image = value;
+                imageUri = null;
                 this.RaisePropertyChanged(nameof(Image));
             }
         }
@@ -63,9 +75,12 @@ namespace Bravinex.Communicator.Infrastructure.Model.Users
             }
         }
 
-        private SolidColorBrush accentColor;
+        private object accentColor;
 
-        private static List<Color> AvalibleColors;
+        /// <summary>
+        /// The palette as colour strings, turned into colours by StringToColor.
+        /// </summary>
+        private static List<string> AvalibleColors;
 
         static ExtendedUser()
         {
@@ -73,15 +88,15 @@ namespace Bravinex.Communicator.Infrastructure.Model.Users
             string path = System.IO.Path.Combine(Common.Tools.LocalData.GetPath(), "Cache");
             imgCache = new ImgCache(path);
 
-            AvalibleColors = new List<Color>();
-            AvalibleColors.Add((Color)ColorConverter.ConvertFromString(@"#ef5350"));
-            AvalibleColors.Add((Color)ColorConverter.ConvertFromString(@"#EC407A"));
-            AvalibleColors.Add((Color)ColorConverter.ConvertFromString(@"#7E57C2"));
-            AvalibleColors.Add((Color)ColorConverter.ConvertFromString(@"#42A5F5"));
-            AvalibleColors.Add((Color)ColorConverter.ConvertFromString(@"#26A69A"));
-            AvalibleColors.Add((Color)ColorConverter.ConvertFromString(@"#9CCC65"));
-            AvalibleColors.Add((Color)ColorConverter.ConvertFromString(@"#FFA726"));
-            AvalibleColors.Add((Color)ColorConverter.ConvertFromString(@"#FF7043"));
+            AvalibleColors = new List<string>();
+            AvalibleColors.Add(@"#ef5350");
+            AvalibleColors.Add(@"#EC407A");
+            AvalibleColors.Add(@"#7E57C2");
+            AvalibleColors.Add(@"#42A5F5");
+            AvalibleColors.Add(@"#26A69A");
+            AvalibleColors.Add(@"#9CCC65");
+            AvalibleColors.Add(@"#FFA726");
+            AvalibleColors.Add(@"#FF7043");
         }
 
         /// <summary>
@@ -96,7 +111,7 @@ namespace Bravinex.Communicator.Infrastructure.Model.Users
             // runs.
             int ind = Math.Abs(value.GetHashCode() % 8);
 
-            return new SolidColorBrush(ExtendedUser.AvalibleColors[ind]);
+            return new SolidColorBrush((Color)ColorConverter.ConvertFromString(ExtendedUser.AvalibleColors[ind]));
         }
 
         /// <summary>
@@ -198,18 +213,11 @@ namespace Bravinex.Communicator.Infrastructure.Model.Users
                 }
             }
 
-            // A fallback name keeps the hash call from failing on a null DisplayName.
-            c.AccentColor = StringToColor(c.DisplayName ?? "Mehmed");
-            // Freezing makes the brush usable from threads other than the one that made it.
-            c.accentColor.Freeze();
-
             if (user.AccountImage != null)
             {
-                // The image is written to the disk cache under the user id, and the bitmap is
-                // loaded from the returned path.
-                var p = imgCache.AddImage(c.UserId, user.AccountImage);
-
-                c.Image = Bravinex.Communicator.Infrastructure.Service.Tools.ImageTools.BitmapImageFromUri(p);
+                // The image is written to the disk cache under the user id; Image loads the bitmap
+                // from the returned path.
+                c.ImageUri = imgCache.AddImage(c.UserId, user.AccountImage);
             }
 
 
@@ -217,11 +225,24 @@ namespace Bravinex.Communicator.Infrastructure.Model.Users
         }
 
 
+        /// <summary>
+        /// A colour from the palette picked by the display name, made on first read.
+        /// </summary>
         public SolidColorBrush AccentColor
         {
             get
             {
-                return this.accentColor;
+                if (this.accentColor == null)
+                {
+                    // A fallback name keeps the hash call from failing on a null DisplayName.
+                    var brush = StringToColor(this.DisplayName ?? "Mehmed");
+                    // Freezing makes the brush usable from threads other than the one that made
+                    // it.
+                    brush.Freeze();
+                    this.accentColor = brush;
+                }
+
+                return (SolidColorBrush)this.accentColor;
             }
 
             set

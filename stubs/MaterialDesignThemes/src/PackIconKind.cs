@@ -1,0 +1,18 @@
+// Stand-in for MaterialDesignThemes.Wpf (not served): the names of the icons the client's menus use.
+namespace MaterialDesignThemes.Wpf
+{
+    /// <summary>
+    /// Which Material Design icon a PackIcon draws. Only the kinds the client names are here.
+    /// </summary>
+    public enum PackIconKind
+    {
+        AccountMultiple,
+        ArchiveSearchOutline,
+        BatteryPositive,
+        Calendar,
+        CloudSearch,
+        History,
+        Menu,
+        NoteText
+    }
+}
