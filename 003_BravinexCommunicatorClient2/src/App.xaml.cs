@@ -4,7 +4,7 @@ using System.Threading;
 using System.IO;
 
 using System.Windows;
-using Microsoft.Practices.Unity;
+using Unity;
 using System.Globalization;
 
 using Bravinex.Conferencing.Client.Tools;

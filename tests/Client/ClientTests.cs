@@ -20,10 +20,11 @@ namespace Bravinex.Tests.Client
     /// without WPF.
     /// </summary>
     [Collection("Server")]
-    public class ClientTests
+    public class ClientTests : IDisposable
     {
         private static readonly TimeSpan Wait = TimeSpan.FromSeconds(20);
         private readonly ServerFixture server;
+        private readonly List<ClientSession> sessions = new List<ClientSession>();
 
         public ClientTests(ServerFixture server)
         {
@@ -33,7 +34,23 @@ namespace Bravinex.Tests.Client
         private ClientSession Session(string name)
         {
             AddUser(server, name);
-            return ClientSession.LoggedIn(server, name, name + "-pw");
+            return LoggedIn(name);
+        }
+
+        private ClientSession LoggedIn(string name)
+        {
+            var session = ClientSession.LoggedIn(server, name, name + "-pw");
+            sessions.Add(session);
+            return session;
+        }
+
+        /// <summary>
+        /// Each session logs out, which closes its file transfer client: Mono's streamed net.tcp
+        /// service takes the next client only when the last one is closed.
+        /// </summary>
+        public void Dispose()
+        {
+            sessions.ForEach(s => s.Client.Logout());
         }
 
         [Fact]
@@ -175,7 +192,7 @@ namespace Bravinex.Tests.Client
             var piotrId = AddUser(server, "client-statement-piotr");
             var admin = server.Admin();
             admin.CreateStatement("Treść", true, new List<string> { piotrId }, "Komunikat", DateTime.UtcNow.AddDays(7), null, new List<DBImage>());
-            var piotr = ClientSession.LoggedIn(server, "client-statement-piotr", "client-statement-piotr-pw");
+            var piotr = LoggedIn("client-statement-piotr");
             var statement = Assert.Single(piotr.Statements.NewStatements, s => s.Title == "Komunikat");
 
             piotr.Statements.MarkAsReaded(statement.StatementId);

@@ -1,7 +1,7 @@
 using System;
 using Bravinex.Communicator.Infrastructure.Events;
-using Bravinex.Communicator.Infrastructure.Events.ConversationEvents;
-using Bravinex.Communicator.Infrastructure.Events.UserEvents;
+using static Bravinex.Communicator.Infrastructure.Events.ConversationEvents;
+using static Bravinex.Communicator.Infrastructure.Events.UserEvents;
 using Bravinex.Communicator.Infrastructure.Model;
 using Bravinex.Communicator.Infrastructure.Model.Conversations;
 using Bravinex.Communicator.Infrastructure.Model.Users;

@@ -7,7 +7,6 @@ using System.Windows.Media;
 using System.Windows.Threading;
 using Bravinex.Communicator.Client2.Factories;
 using Bravinex.Communicator.Client2.Tools;
-using Bravinex.Communicator.Client2.Tools.Extensions;
 using Bravinex.Communicator.Client2.ViewModel.Calendars;
 using Bravinex.Communicator.Client2.ViewModel.Conversations;
 using Bravinex.Communicator.Client2.ViewModel.Notification;
@@ -21,7 +20,6 @@ using Bravinex.Communicator.Infrastructure.Model.Calendars;
 using Bravinex.Communicator.Infrastructure.Model.Conversations;
 using Bravinex.Communicator.Infrastructure.Model.Controls;
 using Bravinex.Communicator.Infrastructure.Model.Files;
-using Bravinex.Communicator.Infrastructure.Model.Generics;
 using Bravinex.Communicator.Infrastructure.Model.Settings;
 using Bravinex.Communicator.Infrastructure.Model.Users;
 using Bravinex.Communicator.Infrastructure.Service;
@@ -235,7 +233,7 @@ namespace Bravinex.Communicator.Client2.Controller
                 // The message sound is not looping and is stopped once the pop-up closes.
                 player = ThreadContext.RunOnUIThread(() =>
                 {
-                    return notifications.PlaySound(settings.MessageSoundPath);
+                    return notifications.PlaySound(settings.MessageSoundPath, false);
                 }, DispatcherPriority.Background);
             }
 

@@ -1,7 +1,6 @@
 using Bravinex.Communicator.Common.DTO;
 using Bravinex.Communicator.Infrastructure.Events;
 using System;
-using Bravinex.Communicator.Client2.Tools.Extensions;
 using Prism.Events;
 using Prism.Interactivity;
 using Prism.Interactivity.InteractionRequest;

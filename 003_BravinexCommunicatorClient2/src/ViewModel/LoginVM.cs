@@ -3,7 +3,7 @@ using Bravinex.Communicator.Client2.Views.Controls;
 using Bravinex.Communicator.Common.DTO;
 using Bravinex.Communicator.Common.SharedModel;
 using Bravinex.Communicator.Common.SharedModel.Security.Credentials;
-using Bravinex.Communicator.Infrastructure.Events.UserEvents;
+using static Bravinex.Communicator.Infrastructure.Events.UserEvents;
 using Bravinex.Communicator.Infrastructure.Model.Settings;
 using Bravinex.Communicator.Infrastructure.Service;
 using Bravinex.Communicator.Infrastructure.Service.Tools;

@@ -1,4 +1,4 @@
-using Bravinex.Communicator.Infrastructure.Events.MenuEvents;
+using static Bravinex.Communicator.Infrastructure.Events.MenuEvents;
 using Bravinex.Communicator.Infrastructure.Service.Tools;
 using Prism.Events;
 using Prism.Mvvm;

@@ -23,5 +23,14 @@ namespace Bravinex.Communicator.Client2.Views
         {
             await (this.DataContext as LoginVM).LoginAsync();
         }
+
+        /// <summary>
+        /// PasswordBox.Password cannot be bound, so what the user types is copied to the view
+        /// model. Until then the view model keeps the saved password.
+        /// </summary>
+        private void Password_PasswordChanged(object sender, RoutedEventArgs e)
+        {
+            (this.DataContext as LoginVM).Password = this.PasswordInput.Password;
+        }
     }
 }

@@ -25,15 +25,24 @@ namespace Bravinex.Communicator.Infrastructure.Service
         public enum ConnectionRestoreResult
         {
             Success,
-            Failed,
+            Fail,
             FailedSessionChanged
         }
 
+        /// <summary>
+        /// Passed as a number to the restarted client, which tells the user why. Manual is the
+        /// user's logout (LogoutAction); OtherLocation is the account signed in elsewhere
+        /// (OtherUserLogedIn).
+        /// </summary>
         public enum LogoutReason
         {
-            UserAction,
+            None,
+            LogoutAction,
             ServerRestart,
-            AnotherClientInstance
+            OtherUserLogedIn,
+            NetworkDisconnection,
+            Manual = LogoutAction,
+            OtherLocation = OtherUserLogedIn
         }
         #endregion Public Enums
 

@@ -1,18 +1,71 @@
-// Stand-in for MaterialDesignThemes.Wpf (not served): the names of the icons the client's menus use.
+// Stand-in for MaterialDesignThemes.Wpf (not served): the names of the icons the client uses.
 namespace MaterialDesignThemes.Wpf
 {
     /// <summary>
-    /// Which Material Design icon a PackIcon draws. Only the kinds the client names are here.
+    /// Which Material Design icon a PackIcon draws. Only the kinds the client names are here:
+    /// the menu icons of the code, and the common ones its views pick from.
     /// </summary>
     public enum PackIconKind
     {
+        Account,
+        AccountCircle,
         AccountMultiple,
+        AccountPlus,
+        AccountRemove,
+        Alert,
+        AlertCircle,
         ArchiveSearchOutline,
+        ArrowLeft,
+        ArrowRight,
         BatteryPositive,
+        Bell,
         Calendar,
+        CalendarClock,
+        CalendarPlus,
+        Check,
+        ChevronDown,
+        ChevronLeft,
+        ChevronRight,
+        ChevronUp,
+        Clock,
+        Close,
         CloudSearch,
+        Cog,
+        Delete,
+        DotsVertical,
+        Download,
+        Email,
+        Emoticon,
+        Eye,
+        File,
+        Folder,
         History,
+        Home,
+        Information,
+        Key,
+        Lock,
+        Logout,
+        Magnify,
         Menu,
-        NoteText
+        Message,
+        MessageText,
+        Microphone,
+        MicrophoneOff,
+        Minus,
+        Monitor,
+        NoteText,
+        Paperclip,
+        Pencil,
+        Phone,
+        PhoneHangup,
+        Plus,
+        Power,
+        Refresh,
+        Send,
+        Settings,
+        Star,
+        Upload,
+        Video,
+        VideoOff
     }
 }

@@ -41,7 +41,23 @@ namespace Prism.Interactivity.InteractionRequest
         public Action Callback { get; }
     }
 
-    public class InteractionRequest<T> where T : INotification
+    public interface IInteractionRequest
+    {
+        event EventHandler<InteractionRequestedEventArgs> Raised;
+    }
+
+    /// <summary>
+    /// Content shown for a request (the view or its view model) that is handed the notification
+    /// and a way to close its window.
+    /// </summary>
+    public interface IInteractionRequestAware
+    {
+        INotification Notification { get; set; }
+
+        Action FinishInteraction { get; set; }
+    }
+
+    public class InteractionRequest<T> : IInteractionRequest where T : INotification
     {
         public event EventHandler<InteractionRequestedEventArgs> Raised;
 

@@ -1,4 +1,6 @@
-// Stand-in for Prism 6's navigation parameters (Prism.Regions): what a view is navigated with.
+// Stand-in for Prism 6's navigation parameters and region contracts (Prism.Regions): what a view is
+// navigated with, and what regions, views and view models offer each other. WPF-free; the regions
+// themselves are in the Prism.Wpf stand-in.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -51,7 +53,14 @@ namespace Prism.Regions
 {
     public interface IRegion
     {
+        IEnumerable<object> ActiveViews { get; }
+
+        /// <summary>Navigates to "ViewName" or "ViewName?key=value".</summary>
         void RequestNavigate(string target);
+
+        void RequestNavigate(string target, NavigationParameters parameters);
+
+        void Deactivate(object view);
     }
 
     public interface IRegionCollection
@@ -62,5 +71,43 @@ namespace Prism.Regions
     public interface IRegionManager
     {
         IRegionCollection Regions { get; }
+
+        /// <summary>The view is built from the container when the region appears, or now if it exists.</summary>
+        IRegionManager RegisterViewWithRegion(string regionName, Type viewType);
+
+        void RequestNavigate(string regionName, string source);
+    }
+
+    /// <summary>Views or their view models told when a region navigates to or away from them.</summary>
+    public interface INavigationAware
+    {
+        void OnNavigatedTo(NavigationContext navigationContext);
+
+        bool IsNavigationTarget(NavigationContext navigationContext);
+
+        void OnNavigatedFrom(NavigationContext navigationContext);
+    }
+
+    /// <summary>A view (or view model) with KeepAlive false leaves its region when deactivated.</summary>
+    public interface IRegionMemberLifetime
+    {
+        bool KeepAlive { get; }
+    }
+
+    /// <summary>
+    /// Views or view models told whether they are the active view of their region. (Prism 6 has it
+    /// in namespace Prism; the client names it with Prism.Regions only.)
+    /// </summary>
+    public interface IActiveAware
+    {
+        bool IsActive { get; set; }
+
+        event EventHandler IsActiveChanged;
+    }
+
+    /// <summary>Regions record each navigation here.</summary>
+    public interface IRegionNavigationJournal
+    {
+        void RecordNavigation(NavigationContext entry);
     }
 }

@@ -8,12 +8,11 @@ using Bravinex.Communicator.Common.SharedModel;
 using Bravinex.Communicator.Common.Tools;
 using Bravinex.Communicator.Client2.Factories;
 using Bravinex.Communicator.Client2.ViewModel.Users;
-using Bravinex.Communicator.Infrastructure.Events.CalendarEvents;
-using Bravinex.Communicator.Infrastructure.Events.UserEvents;
+using static Bravinex.Communicator.Infrastructure.Events.CalendarEvents;
+using static Bravinex.Communicator.Infrastructure.Events.UserEvents;
 using Bravinex.Communicator.Infrastructure.Model.Abstract;
 using Bravinex.Communicator.Infrastructure.Model.Calendars;
 using Bravinex.Communicator.Infrastructure.Service.Tools;
-using Bravinex.Communicator.Client2.Resources.Language;
 
 namespace Bravinex.Communicator.Client2.ViewModel.Calendars
 {

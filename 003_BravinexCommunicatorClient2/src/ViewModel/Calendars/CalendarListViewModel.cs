@@ -6,12 +6,11 @@ using Bravinex.Communicator.Client2.Views.Controls;
 using Bravinex.Communicator.Common.DBEntities;
 using Bravinex.Communicator.Common.DTO.Calendars;
 using Bravinex.Communicator.Common.Tools;
-using Bravinex.Communicator.Infrastructure.Events.CalendarEvents;
-using Bravinex.Communicator.Infrastructure.Events.LoginEvents;
-using Bravinex.Communicator.Infrastructure.Events.MainEvents;
-using Bravinex.Communicator.Infrastructure.Events.MenuEvents;
+using static Bravinex.Communicator.Infrastructure.Events.CalendarEvents;
+using static Bravinex.Communicator.Infrastructure.Events.MenuEvents;
 using Bravinex.Communicator.Infrastructure.MVVM;
 using Bravinex.Communicator.Infrastructure.Service;
+using Bravinex.Communicator.Infrastructure.Service.Tools;
 using MaterialDesignThemes.Wpf;
 using Prism.Commands;
 using Prism.Events;
@@ -158,7 +157,7 @@ namespace Bravinex.Communicator.Client2.ViewModel.Calendars
         public void OnNavigatedTo(NavigationContext navigationContext)
         {
             // Highlights the calendars entry in the menu whenever this view is shown.
-            eventAggregator.GetEvent<UpdateSelectedCategory>().Publish(Infrastructure.Events.MenuEvents.MenuId.Calendars);
+            eventAggregator.GetEvent<UpdateSelectedCategory>().Publish(Infrastructure.Events.MenuEvents.MenuId.Calendar);
 
             var list = service.GetAllCalendars().ToList().ConvertAll(c => new CalendarViewModel(c, eventAggregator));
             Calendars = new ObservableCollection<CalendarViewModel>(list);

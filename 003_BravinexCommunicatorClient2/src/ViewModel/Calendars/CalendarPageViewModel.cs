@@ -5,7 +5,7 @@ namespace Bravinex.Communicator.Client2.ViewModel.Calendars
     using Controls;
     using Infrastructure;
     using Infrastructure.Events;
-    using Infrastructure.Events.CalendarEvents;
+    using static Infrastructure.Events.CalendarEvents;
     using Infrastructure.MVVM;
     using Infrastructure.Model.Abstract;
     using Infrastructure.Model.Calendars;
@@ -331,7 +331,8 @@ namespace Bravinex.Communicator.Client2.ViewModel.Calendars
             // Appointment.
             var appointment = (Appointment)e.Appointment;
             appointment.MoveTo(e.NewDate);
-            this.service.UpdateAppointment(appointment);
+            // Only the time moved: null leaves the participants as they are.
+            this.service.UpdateAppointment(appointment, null);
         }
 
         private void Schedule_DateSelected(object sender, DateTime e)

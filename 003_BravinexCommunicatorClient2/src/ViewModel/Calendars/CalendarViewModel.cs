@@ -2,7 +2,7 @@ namespace Bravinex.Communicator.Client2.ViewModel.Calendars
 {
     using Common.Tools;
     using Factories;
-    using Infrastructure.Events.CalendarEvents;
+    using static Infrastructure.Events.CalendarEvents;
     using Infrastructure.Model.Calendars;
     using Prism.Commands;
     using Prism.Events;

@@ -1,10 +1,8 @@
 using Bravinex.Communicator.Client2.ViewModel.Users;
 using Bravinex.Communicator.Common.DTO.Calendars;
-using Bravinex.Communicator.Common.Enums;
-using Bravinex.Communicator.Common.Model.Calendar;
 using Bravinex.Communicator.Common.Tools;
-using Bravinex.Communicator.Infrastructure.Events.CalendarEvents;
-using Bravinex.Communicator.Infrastructure.Events.ConversationEvents;
+using static Bravinex.Communicator.Infrastructure.Events.CalendarEvents;
+using static Bravinex.Communicator.Infrastructure.Events.ConversationEvents;
 using Bravinex.Communicator.Infrastructure.Model.Conversations;
 using Bravinex.Communicator.Infrastructure.Service;
 using Prism.Commands;

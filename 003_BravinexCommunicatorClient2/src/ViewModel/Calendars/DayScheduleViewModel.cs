@@ -1,6 +1,6 @@
 using Bravinex.Communicator.Client2.ViewModel.Calendars.Controls;
 using Bravinex.Communicator.Common.Tools;
-using Bravinex.Communicator.Infrastructure.Events.CalendarEvents;
+using static Bravinex.Communicator.Infrastructure.Events.CalendarEvents;
 using Bravinex.Communicator.Infrastructure.Service;
 using Prism.Events;
 using System;

@@ -1,5 +1,5 @@
 using Bravinex.Communicator.Common.Tools;
-using Bravinex.Communicator.Infrastructure.Events.CalendarEvents;
+using static Bravinex.Communicator.Infrastructure.Events.CalendarEvents;
 using Bravinex.Communicator.Infrastructure.MVVM;
 using Prism.Commands;
 using Prism.Events;

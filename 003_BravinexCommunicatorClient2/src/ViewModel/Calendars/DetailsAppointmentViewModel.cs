@@ -10,7 +10,7 @@ using Bravinex.Communicator.Common.DTO;
 using Bravinex.Communicator.Common.DTO.Calendars;
 using Bravinex.Communicator.Common.SharedModel;
 using Bravinex.Communicator.Infrastructure.Model.Calendars;
-using Bravinex.Communicator.Infrastructure.Events.CalendarEvents;
+using static Bravinex.Communicator.Infrastructure.Events.CalendarEvents;
 using Bravinex.Communicator.Infrastructure.Service;
 using Bravinex.Communicator.Infrastructure.MVVM;
 using Bravinex.Communicator.Client2.Factories;

@@ -1,7 +1,6 @@
 using Bravinex.Communicator.Infrastructure.Events;
 using Bravinex.Communicator.Infrastructure.Model.Users;
 using Bravinex.Communicator.Infrastructure.Service;
-using Bravinex.Communicator.Infrastructure.Tools;
 using MaterialDesignThemes.Wpf;
 using Prism.Commands;
 using Prism.Events;
@@ -17,7 +16,6 @@ using Bravinex.Communicator.Client2.ViewModel.Conferences;
 using System.Windows;
 using Bravinex.Communicator.Client2.Factories;
 using System.Security.Cryptography;
-using Bravinex.Communicator.Client2.Encryption;
 using Bravinex.Communicator.Client2.Views.Controls;
 using Bravinex.Communicator.Client2.ViewModel;
 

@@ -1,17 +1,14 @@
 using Bravinex.Communicator.Common.DTO;
 using Bravinex.Communicator.Client2.Factories;
-using Bravinex.Communicator.Client2.View.Controls;
 using Bravinex.Communicator.Client2.Views;
 using Bravinex.Communicator.Infrastructure.Events;
-using Bravinex.Communicator.Infrastructure.Events.MenuEvents;
+using static Bravinex.Communicator.Infrastructure.Events.MenuEvents;
 using Bravinex.Communicator.Infrastructure.Service;
-using Bravinex.Communicator.Infrastructure.Tools;
 using MaterialDesignThemes.Wpf;
 using System;
 using System.Windows;
 using Prism.Commands;
 using Prism.Mvvm;
-using Prism.Modularity;
 using Prism.Regions;
 using Prism.Events;
 using System.Collections.ObjectModel;

@@ -3,7 +3,6 @@ using Bravinex.Communicator.Client2.ViewModel.Users;
 using Bravinex.Communicator.Infrastructure.Service;
 using Prism.Commands;
 using Prism.Events;
-using Prism.Ioc;
 using Prism.Mvvm;
 using Prism.Regions;
 using System.Threading.Tasks;

@@ -9,7 +9,6 @@ using Prism.Events;
 using Prism.Mvvm;
 using Prism.Regions;
 using System.Collections.Generic;
-using static Bravinex.Communicator.Infrastructure.Model.Events;
 using Bravinex.Communicator.Client2.ViewModel.Messages;
 
 namespace Bravinex.Communicator.Client2.ViewModel.Conversations

@@ -15,7 +15,7 @@ namespace Bravinex.Communicator.Client2.ViewModel.Conversations
     using Bravinex.Communicator.Infrastructure.Service;
     using Bravinex.Communicator.Infrastructure.Service.Tools;
     using MaterialDesignThemes.Wpf;
-    using Microsoft.Practices.Unity;
+    using Unity;
     using Prism.Commands;
     using Prism.Events;
     using Prism.Mvvm;

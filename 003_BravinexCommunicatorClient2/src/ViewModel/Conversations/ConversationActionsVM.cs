@@ -1,7 +1,6 @@
 using Bravinex.Communicator.Client2.ViewModel.Users;
 using Bravinex.Communicator.Common.DTO;
-using Bravinex.Communicator.Infrastructure.Events.ConversationEvents;
-using Bravinex.Communicator.Infrastructure.Factories;
+using static Bravinex.Communicator.Infrastructure.Events.ConversationEvents;
 using Bravinex.Communicator.Infrastructure.Model.Conversations;
 using Bravinex.Communicator.Infrastructure.Model.Users;
 using Bravinex.Communicator.Infrastructure.MVVM;

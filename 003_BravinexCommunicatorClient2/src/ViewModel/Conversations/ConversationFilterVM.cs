@@ -1,5 +1,5 @@
-using Bravinex.Communicator.Infrastructure.Events.ConversationEvents;
-using Bravinex.Communicator.Infrastructure.Events.MenuEvents;
+using static Bravinex.Communicator.Infrastructure.Events.ConversationEvents;
+using static Bravinex.Communicator.Infrastructure.Events.MenuEvents;
 using Bravinex.Communicator.Infrastructure.Model.Conversations;
 using Bravinex.Communicator.Infrastructure.MVVM;
 using Bravinex.Communicator.Infrastructure.Service;

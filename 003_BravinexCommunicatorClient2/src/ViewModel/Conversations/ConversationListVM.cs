@@ -2,8 +2,8 @@ using AlphaChiTech.Virtualization;
 using Bravinex.Communicator.Client2.Providers;
 using Bravinex.Communicator.Client2.ViewModel.Users;
 using Bravinex.Communicator.Common.Tools;
-using Bravinex.Communicator.Infrastructure.Events.ConversationEvents;
-using Bravinex.Communicator.Infrastructure.Events.MenuEvents;
+using static Bravinex.Communicator.Infrastructure.Events.ConversationEvents;
+using static Bravinex.Communicator.Infrastructure.Events.MenuEvents;
 using Bravinex.Communicator.Infrastructure.Model.Conversations;
 using Bravinex.Communicator.Infrastructure.Model.Controls;
 using Bravinex.Communicator.Infrastructure.MVVM;
@@ -184,7 +184,7 @@ namespace Bravinex.Communicator.Client2.ViewModel.Conversations
 			var subMenuRegion = regionManager.Regions["SubMenuRegion"];
 			var id = navigationContext.Parameters["id"]?.ToString();
 
-			events.GetEvent<UpdateSelectedCategory>().Publish(MenuId.Conversations);
+			events.GetEvent<UpdateSelectedCategory>().Publish(MenuId.History);
 
 			SelectedItem = null;
 

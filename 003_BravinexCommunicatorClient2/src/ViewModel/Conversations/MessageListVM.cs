@@ -7,7 +7,6 @@ using Bravinex.Communicator.Client2.ViewModel.Messages;
 using Bravinex.Communicator.Client2.ViewModel.Users;
 using Bravinex.Communicator.Common;
 using Bravinex.Communicator.Common.DTO;
-using Bravinex.Communicator.Infrastructure.LogSystem;
 using Bravinex.Communicator.Infrastructure.Model.Controls;
 using Bravinex.Communicator.Infrastructure.Service.Tools;
 using Prism.Commands;

@@ -1,7 +1,7 @@
 using Bravinex.Communicator.Common.DTO;
 using Bravinex.Communicator.Client2.Factories;
 using Bravinex.Communicator.Infrastructure.Service;
-using Microsoft.Practices.Unity;
+using Unity;
 using System;
 using Bravinex.Communicator.Infrastructure.Model.Conversations;
 using Prism.Mvvm;
@@ -142,7 +142,7 @@ namespace Bravinex.Communicator.Client2.ViewModel.Conversations
             }                
         }
 
-        public bool IsTextMessage() => model?.IsTextMessage() ?? false;
+        public bool IsTextMessage() => model is TextMessage;
 
         /// <summary>
         /// After Dispose, members that read the model (Id, Time, Date, IsMine) throw. IsTextMessage

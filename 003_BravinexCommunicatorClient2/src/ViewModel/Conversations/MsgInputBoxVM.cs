@@ -3,7 +3,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Input;
 using GongSolutions.Wpf.DragDrop;
-using Bravinex.Communicator.Infrastructure.Events.MsgInputEvents;
+using static Bravinex.Communicator.Infrastructure.Events.MsgInputEvents;
 using Bravinex.Communicator.Infrastructure.Model.Users;
 using Bravinex.Communicator.Infrastructure.Service;
 using Prism.Commands;

@@ -5,8 +5,6 @@ using Bravinex.Communicator.Infrastructure.Model.Files;
 using Prism.Mvvm;
 using System.Collections.Generic;
 using System.Linq;
-using Bravinex.Communicator.Client2.Model;
-using Bravinex.Communicator.Client2.ViewModel.Control.Message;
 using System.Collections.ObjectModel;
 
 

@@ -3,6 +3,7 @@ using Bravinex.Communicator.Client2.ViewModel.Controls;
 using Bravinex.Communicator.Common.DTO;
 using Bravinex.Communicator.Infrastructure.Model.Files;
 using Bravinex.Communicator.Infrastructure.Service;
+using Bravinex.Communicator.Infrastructure.Service.Tools;
 using Bravinex.Communicator.Common.Tools;
 using System;
 using System.IO;

@@ -1,13 +1,9 @@
-using Bravinex.Communicator.Client2.ViewModel.Action;
 using Bravinex.Communicator.Client2.ViewModel.Conversations;
-using Bravinex.Communicator.Client2.ViewModel.Views;
 using Bravinex.Communicator.Common.DTO;
 using Bravinex.Communicator.Infrastructure.Service;
 using System.Collections.ObjectModel;
 using System.Linq;
-using Conference = Bravinex.Communicator.Common.DTO.Conference;
 using Bravinex.Communicator.Common.Tools;
-using Source.Common.Tools;
 using Bravinex.Communicator.Infrastructure.Model;
 using Bravinex.Communicator.Client2.ViewModel.Notification;
 using Bravinex.Communicator.Client2.Factories;

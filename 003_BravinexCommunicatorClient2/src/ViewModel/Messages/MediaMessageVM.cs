@@ -1,4 +1,5 @@
 using Bravinex.Communicator.Client2.ViewModel.Controls;
+using Bravinex.Communicator.Client2.ViewModel.Conversations;
 using Bravinex.Communicator.Common.DTO;
 using Bravinex.Communicator.Infrastructure.Service;
 using Prism.Commands;

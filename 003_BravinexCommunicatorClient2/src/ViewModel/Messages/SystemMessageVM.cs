@@ -1,5 +1,4 @@
 using Bravinex.Communicator.Client2.ViewModel.Conversations;
-using Bravinex.Communicator.Client2.ViewModel.Views;
 using Bravinex.Communicator.Common.DTO;
 using Bravinex.Communicator.Infrastructure.Service;
 

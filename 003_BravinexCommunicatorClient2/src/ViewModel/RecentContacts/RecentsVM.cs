@@ -4,8 +4,8 @@ using System.Collections.ObjectModel;
 using System.Windows;
 using Bravinex.Communicator.Common.DTO;
 using Bravinex.Communicator.Infrastructure.Commands;
-using Bravinex.Communicator.Infrastructure.Events.MenuEvents;
-using Bravinex.Communicator.Infrastructure.Events.UserEvents;
+using static Bravinex.Communicator.Infrastructure.Events.MenuEvents;
+using static Bravinex.Communicator.Infrastructure.Events.UserEvents;
 using Bravinex.Communicator.Infrastructure.Model.Conversations;
 using Bravinex.Communicator.Infrastructure.Model.Controls;
 using Bravinex.Communicator.Infrastructure.MVVM;
@@ -20,7 +20,6 @@ using Bravinex.Communicator.Infrastructure.Model.Users;
 using Bravinex.Communicator.Common.Tools;
 using Bravinex.Communicator.Infrastructure.Service.Tools;
 using System.Windows.Threading;
-using Prism.Unity.Regions;
 
 namespace Bravinex.Communicator.Client2.ViewModel.RecentContacts
 {
@@ -223,7 +222,7 @@ namespace Bravinex.Communicator.Client2.ViewModel.RecentContacts
 
         public void OnNavigatedTo(NavigationContext navigationContext)
         {
-            eventAggregator.GetEvent<UpdateSelectedCategory>().Publish(MenuId.Conversations);
+            eventAggregator.GetEvent<UpdateSelectedCategory>().Publish(MenuId.Recents);
             var sortings = new List<Sorting>()
             {
                 new Sorting("LastStarted",true)

@@ -3,7 +3,6 @@ using System.IO;
 using System.Linq;
 using System.Windows;
 using Bravinex.Communicator.Client2.Factories;
-using Bravinex.Communicator.Client2.ProxyImage;
 using Bravinex.Communicator.Client2.ViewModel.Users;
 using Bravinex.Communicator.Client2.Views.Controls;
 using Bravinex.Communicator.Client2.Views.User;

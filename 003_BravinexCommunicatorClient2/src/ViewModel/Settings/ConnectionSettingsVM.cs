@@ -4,13 +4,9 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Security.Cryptography.X509Certificates;
 using System.Threading.Tasks;
-using Bravinex.Communicator.Client2.ProxyImage;
 using Bravinex.Communicator.Client2.Views.Controls;
-using Bravinex.Communicator.Client2.Views.Login;
-using Bravinex.Communicator.Infrastructure.Enums;
 using Bravinex.Communicator.Infrastructure.Model.Settings;
 using Bravinex.Communicator.Infrastructure.MVVM;
-using Bravinex.Communicator.Client2.ViewModel.Login;
 using Bravinex.Communicator.Infrastructure.Service;
 using Prism.Regions;
 

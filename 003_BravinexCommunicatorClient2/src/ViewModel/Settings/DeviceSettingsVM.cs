@@ -13,7 +13,6 @@ using Prism.Events;
 using Prism.Regions;
 using Size = OpenCvSharp.Size;
 using System.Windows.Media.Imaging;
-using Prism.Ioc;
 using Bravinex.Communicator.Infrastructure.MVVM;
 using System.Windows.Input;
 using System.Windows.Threading;

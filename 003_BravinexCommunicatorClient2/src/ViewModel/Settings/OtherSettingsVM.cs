@@ -3,15 +3,12 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows;
 using System.Windows.Input;
-using Bravinex.Communicator.Common.Enums;
 using Bravinex.Communicator.Infrastructure.Model.Settings;
 using Bravinex.Communicator.Infrastructure.MVVM;
 using Bravinex.Communicator.Infrastructure.Service;
-using Bravinex.Communicator.Infrastructure.Utilities.Logger;
 using MaterialDesignColors;
 using Prism.Commands;
 using Prism.Events;
-using Prism.Logging;
 using Prism.Regions;
 using Bravinex.Communicator.Client2.Views.Controls;
 

@@ -3,7 +3,6 @@ using System.Reflection;
 using System.Windows;
 using Bravinex.Communicator.Common;
 using Bravinex.Communicator.Infrastructure.Service;
-using Prism.Logging;
 using Prism.Regions;
 
 namespace Bravinex.Communicator.Client2.ViewModel.Settings

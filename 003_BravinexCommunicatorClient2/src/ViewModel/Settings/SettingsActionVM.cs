@@ -2,10 +2,7 @@ using System.Windows;
 using System.Windows.Input;
 using Bravinex.Communicator.Client2.Views.Settings;
 using Bravinex.Communicator.Common;
-using Bravinex.Communicator.Infrastructure.Messages;
 using Bravinex.Communicator.Infrastructure.MVVM;
-using Bravinex.Communicator.Localization;
-using Bravinex.Communicator.Resources;
 using Prism.Events;
 
 namespace Bravinex.Communicator.Client2.ViewModel.Settings

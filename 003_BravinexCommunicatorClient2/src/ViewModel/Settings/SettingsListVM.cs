@@ -3,13 +3,13 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows;
 using System.Windows.Input;
+using Bravinex.Communicator.Common.Tools;
 using Bravinex.Communicator.Infrastructure.Commands;
 using Bravinex.Communicator.Infrastructure.Service;
 using Bravinex.Communicator.Infrastructure.Service.Tools;
 using MaterialDesignThemes.Wpf;
 using Prism.Commands;
 using Prism.Events;
-using Prism.Logging;
 using Prism.Mvvm;
 using Prism.Regions;
 

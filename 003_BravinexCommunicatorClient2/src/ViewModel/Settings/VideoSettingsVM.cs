@@ -31,8 +31,8 @@ namespace Bravinex.Communicator.Client2.ViewModel.Settings
             ScreenCaptureProfiles = this.settings.ScreenCaptureProfiles.ToList();
             // If no profile matches the stored Id, the selection is null. The setter then stores
             // Guid.Empty, which replaces the unmatched stored Id with Guid.Empty.
-            SelectedCameraProfile = CameraProfiles.FirstOrDefault(c => c.Id == this.settings.SelectedCameraProfile);
-            SelectedScreenCaptureProfile = ScreenCaptureProfiles.FirstOrDefault(c => c.Id == this.settings.SelectedScreenCaptureProfile);
+            SelectedCameraProfile = this.settings.GetSelectedCameraProfile();
+            SelectedScreenCaptureProfile = this.settings.GetSelectedScreenCaptureProfile();
         }
 
         
@@ -50,7 +50,7 @@ namespace Bravinex.Communicator.Client2.ViewModel.Settings
                 // The settings are written only when the selection actually changes. Setting null
                 // stores Guid.Empty.
                 if (SetProperty(ref selectedCameraProfile, value))
-                    settings.SelectedCameraProfile = value?.Id ?? Guid.Empty;
+                    settings.SelectedCameraProfile = Guid.TryParse(value?.Id, out var id) ? id : Guid.Empty;
             }
         }
 
@@ -60,7 +60,7 @@ namespace Bravinex.Communicator.Client2.ViewModel.Settings
             set
             {
                 if (SetProperty(ref selectedScreenCaptureProfile, value))
-                    settings.SelectedScreenCaptureProfile = value?.Id ?? Guid.Empty;
+                    settings.SelectedScreenCaptureProfile = Guid.TryParse(value?.Id, out var id) ? id : Guid.Empty;
             }
         }
 

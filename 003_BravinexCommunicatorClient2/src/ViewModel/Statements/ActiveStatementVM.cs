@@ -1,7 +1,6 @@
 using Bravinex.Communicator.Common.DTO;
-using Bravinex.Communicator.Infrastructure.Model.Statements;
 using Bravinex.Communicator.Infrastructure.Service;
-using Microsoft.Practices.Unity;
+using Unity;
 using Prism.Mvvm;
 using Prism.Regions;
 

@@ -1,9 +1,7 @@
-using Bravinex.Communicator.Client2.Converters;
 using Bravinex.Communicator.Client2.ViewModel.Calendars;
 using Bravinex.Communicator.Client2.ViewModel.Users;
 using Bravinex.Communicator.Common.DTO;
 using Bravinex.Communicator.Common.DTO.Calendars;
-using Bravinex.Communicator.Infrastructure.Abstract;
 using Bravinex.Communicator.Infrastructure.MVVM;
 using Bravinex.Communicator.Infrastructure.Service;
 using MaterialDesignThemes.Wpf;

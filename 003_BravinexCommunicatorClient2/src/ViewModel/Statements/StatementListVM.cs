@@ -1,11 +1,9 @@
 using Bravinex.Communicator.Common.DTO;
 using Bravinex.Communicator.Common.Tools;
 using Bravinex.Communicator.Infrastructure;
-using Bravinex.Communicator.Infrastructure.Abstract;
 using Bravinex.Communicator.Infrastructure.Model.Controls;
 using Bravinex.Communicator.Infrastructure.MVVM;
 using Bravinex.Communicator.Infrastructure.Service;
-using Bravinex.Communicator.Client2.Converters;
 using Bravinex.Communicator.Client2.Views.Statement;
 using Prism.Commands;
 using Prism.Events;
@@ -76,7 +74,8 @@ namespace Bravinex.Communicator.Client2.ViewModel.Statements
                                createStatement.InvitedUsers.Select(u => u.UserId).ToList(),
                                createStatement.Title,
                                createStatement.EndDate,
-                               createStatement.PublishDate);
+                               createStatement.PublishDate,
+                               null);
                        });
                }
            }

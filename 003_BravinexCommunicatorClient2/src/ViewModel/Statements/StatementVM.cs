@@ -1,4 +1,3 @@
-using Bravinex.Communicator.Client2.Converters;
 using Bravinex.Communicator.Client2.ViewModel.Users;
 using Bravinex.Communicator.Common.DTO;
 using Bravinex.Communicator.Common.SharedModel;

@@ -2,7 +2,7 @@ using Bravinex.Communicator.Client2.Factories;
 using Bravinex.Communicator.Client2.ViewModel.Filters;
 using Bravinex.Communicator.Common.DTO;
 using Bravinex.Communicator.Infrastructure.Events;
-using Bravinex.Communicator.Infrastructure.Events.UserEvents;
+using static Bravinex.Communicator.Infrastructure.Events.UserEvents;
 using Bravinex.Communicator.Infrastructure.Model;
 using Bravinex.Communicator.Infrastructure.Model.Controls;
 using Bravinex.Communicator.Infrastructure.Model.Users;

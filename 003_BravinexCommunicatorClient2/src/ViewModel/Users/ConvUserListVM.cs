@@ -4,7 +4,7 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using Bravinex.Communicator.Client2.ViewModel.Conversations;
 using Bravinex.Communicator.Common.Tools;
-using Bravinex.Communicator.Infrastructure.Events.UserEvents;
+using static Bravinex.Communicator.Infrastructure.Events.UserEvents;
 using Bravinex.Communicator.Infrastructure.Model.Abstract;
 using Bravinex.Communicator.Infrastructure.Model.Conversations;
 using Bravinex.Communicator.Infrastructure.Model.Controls;

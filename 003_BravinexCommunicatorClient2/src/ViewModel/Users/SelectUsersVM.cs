@@ -5,7 +5,7 @@ using System.Linq;
 using System.Windows;
 using Bravinex.Communicator.Client2.Factories;
 using Bravinex.Communicator.Common.Tools;
-using Bravinex.Communicator.Infrastructure.Events.UserEvents;
+using static Bravinex.Communicator.Infrastructure.Events.UserEvents;
 using Bravinex.Communicator.Infrastructure.Model;
 using Bravinex.Communicator.Infrastructure.Model.Controls;
 using Bravinex.Communicator.Infrastructure.Service;

@@ -1,5 +1,5 @@
 using System.Windows.Input;
-using Bravinex.Communicator.Infrastructure.Events.UserEvents;
+using static Bravinex.Communicator.Infrastructure.Events.UserEvents;
 using Bravinex.Communicator.Infrastructure.Model.Users;
 using Bravinex.Communicator.Infrastructure.Service;
 using Prism.Commands;

@@ -12,7 +12,6 @@ using System.Collections.Generic;
 using System;
 using Bravinex.Communicator.Infrastructure.Model;
 using Bravinex.Communicator.Infrastructure.Model.Conversations;
-using Bravinex.Communicator.Infrastructure.Model.Items;
 using System.Windows.Media.Imaging;
 using System.Windows.Media;
 using System.Windows.Input;
@@ -20,7 +19,7 @@ using System.Windows;
 using Prism.Regions;
 using System.Windows.Controls;
 using Prism.Commands;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace Bravinex.Communicator.Client2.ViewModel.Users
 {

@@ -1,0 +1,19 @@
+using Bravinex.Communicator.Infrastructure.Model.Controls;
+using System.Windows.Controls;
+using System.Windows.Input;
+
+namespace Bravinex.Communicator.Client2.Views.Notification
+{
+    public partial class FileNotificationView : UserControl
+    {
+        public FileNotificationView()
+        {
+            InitializeComponent();
+        }
+
+        private void Open_Click(object sender, MouseButtonEventArgs e)
+        {
+            (this.DataContext as ConfirmableNotification)?.Confirm();
+        }
+    }
+}
