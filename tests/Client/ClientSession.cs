@@ -3,6 +3,7 @@ using Bravinex.Communicator.Common.SharedModel.Security.Credentials;
 using Bravinex.Communicator.Infrastructure.Service;
 using Bravinex.Tests.Server;
 using Prism.Events;
+using Xunit;
 
 namespace Bravinex.Tests.Client
 {
@@ -49,5 +50,21 @@ namespace Bravinex.Tests.Client
             session.Client.ConnectAsync().Wait();
             return session;
         }
+    }
+
+    /// <summary>
+    /// A server of their own for the client's services, whose sessions and pushes stay apart from
+    /// the server tests'.
+    /// </summary>
+    public sealed class ClientServerFixture : ServerFixture
+    {
+        public ClientServerFixture() : base("ClientServer")
+        {
+        }
+    }
+
+    [CollectionDefinition("Client server")]
+    public class ClientServerCollection : ICollectionFixture<ClientServerFixture>
+    {
     }
 }

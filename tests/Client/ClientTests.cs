@@ -19,14 +19,14 @@ namespace Bravinex.Tests.Client
     /// The client's services (006) against the server started as the README starts it: what runs
     /// without WPF.
     /// </summary>
-    [Collection("Server")]
+    [Collection("Client server")]
     public class ClientTests : IDisposable
     {
         private static readonly TimeSpan Wait = TimeSpan.FromSeconds(20);
         private readonly ServerFixture server;
         private readonly List<ClientSession> sessions = new List<ClientSession>();
 
-        public ClientTests(ServerFixture server)
+        public ClientTests(ClientServerFixture server)
         {
             this.server = server;
         }

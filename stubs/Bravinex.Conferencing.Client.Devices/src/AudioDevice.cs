@@ -1,5 +1,6 @@
 // Stand-in for the client's audio device (microphone and speakers, not available here).
 using System;
+using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
 
@@ -23,6 +24,14 @@ namespace Bravinex.Conferencing.Client.Tools.Audio
         public int DeviceNumber { get; private set; }
 
         public event Action<byte[]> DataAvailable;
+
+        /// <summary>
+        /// The names of the devices, in the order of their device numbers.
+        /// </summary>
+        public static IEnumerable<string> GetAvalibleDevices()
+        {
+            return new[] { "Generated tone" };
+        }
 
         /// <summary>
         /// The loudest sample of the last played chunk, from 0 to 1.
@@ -49,6 +58,14 @@ namespace Bravinex.Conferencing.Client.Tools.Audio
                 peak = Math.Max(peak, Math.Abs((short)(buffer[i] | buffer[i + 1] << 8)));
             }
             Peak = peak / (float)short.MaxValue;
+        }
+
+        /// <summary>
+        /// Plays samples at once, as they come from a reader; here the same as AddSamples.
+        /// </summary>
+        public void AddSamplesDirectly(byte[] buffer, int offset, int count)
+        {
+            AddSamples(buffer, offset, count);
         }
 
         public void Dispose()
