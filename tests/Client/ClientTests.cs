@@ -118,7 +118,7 @@ namespace Bravinex.Tests.Client
             var piotr = Session("client-status-piotr");
             var pushed = new List<UserStatus>();
             Action<UserStatus> keep = s => { lock (pushed) pushed.Add(s); };
-            piotr.Events.GetEvent<StatusChangedEvent>().Subscribe(keep, ThreadOption.PublisherThread, true);
+            piotr.Events.GetEvent<StatusChangedEvent>().Subscribe(keep, ThreadOption.PublisherThread, true, null);
 
             anna.Account.SetMyStatus(Status.Busy);
 

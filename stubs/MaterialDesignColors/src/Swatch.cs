@@ -43,11 +43,6 @@ namespace MaterialDesignColors
         public IEnumerable<Hue> AccentHues { get; }
 
         /// <summary>
-        /// The 500 hue, the one the palette shows for the colour.
-        /// </summary>
-        public Hue ExemplarHue => this.PrimaryHues.ElementAt(5);
-
-        /// <summary>
         /// The A200 hue; null for colours without accents.
         /// </summary>
         public Hue AccentExemplarHue => this.AccentHues.ElementAtOrDefault(1);

@@ -36,7 +36,7 @@ namespace Prism.Commands
     public class DelegateCommand : DelegateCommandBase
     {
         private readonly Action executeMethod;
-        private Func<bool> canExecuteMethod;
+        private readonly Func<bool> canExecuteMethod;
 
         public DelegateCommand(Action executeMethod) : this(executeMethod, () => true) { }
 
@@ -53,19 +53,6 @@ namespace Prism.Commands
         protected override void Execute(object parameter) => this.Execute();
 
         protected override bool CanExecute(object parameter) => this.CanExecute();
-
-        public DelegateCommand ObservesProperty<T>(Expression<Func<T>> propertyExpression)
-        {
-            this.ObservesPropertyInternal(propertyExpression);
-            return this;
-        }
-
-        public DelegateCommand ObservesCanExecute(Expression<Func<bool>> canExecuteExpression)
-        {
-            this.canExecuteMethod = canExecuteExpression.Compile();
-            this.ObservesPropertyInternal(canExecuteExpression);
-            return this;
-        }
     }
 
     public class DelegateCommand<T> : DelegateCommandBase
@@ -119,18 +106,6 @@ namespace Prism.Commands
             }
             command.CanExecuteChanged += this.OnRegisteredCommandCanExecuteChanged;
             this.OnRegisteredCommandCanExecuteChanged(this, EventArgs.Empty);
-        }
-
-        public virtual void UnregisterCommand(ICommand command)
-        {
-            bool removed;
-            lock (this.registeredCommands)
-                removed = this.registeredCommands.Remove(command);
-            if (removed)
-            {
-                command.CanExecuteChanged -= this.OnRegisteredCommandCanExecuteChanged;
-                this.OnRegisteredCommandCanExecuteChanged(this, EventArgs.Empty);
-            }
         }
 
         public virtual bool CanExecute(object parameter)

@@ -14,15 +14,15 @@ namespace Prism.Events
         BackgroundThread
     }
 
-    public class SubscriptionToken
-    {
-    }
-
     public interface IEventAggregator
     {
         TEventType GetEvent<TEventType>() where TEventType : EventBase, new();
     }
 
+    /// <summary>
+    /// One event of each type; UIThread subscribers run through the synchronization context of the
+    /// thread that made the aggregator, or on the publisher's thread where it had none.
+    /// </summary>
     public class EventAggregator : IEventAggregator
     {
         private readonly Dictionary<Type, EventBase> events = new Dictionary<Type, EventBase>();
@@ -48,13 +48,17 @@ namespace Prism.Events
 
         public SynchronizationContext SynchronizationContext { get; set; }
 
-        protected class Subscription
+        /// <summary>
+        /// A subscriber held strongly, or weakly (its target and method) unless it is to be kept
+        /// alive, so a subscriber that is collected stops receiving.
+        /// </summary>
+        private class Subscription
         {
-            public SubscriptionToken Token;
             public ThreadOption Option;
             public Delegate Action;
             public WeakReference Target;
             public System.Reflection.MethodInfo Method;
+            public Type DelegateType;
             public Delegate Filter;
 
             public Delegate GetAction()
@@ -65,12 +69,13 @@ namespace Prism.Events
                 return target == null ? null : Delegate.CreateDelegate(this.DelegateType, target, this.Method);
             }
 
-            public Type DelegateType;
+            public bool Is(Delegate action)
+                => Equals(this.Action, action) || (this.Target != null && this.Target.Target == action.Target && this.Method == action.Method);
         }
 
-        protected SubscriptionToken InternalSubscribe(Delegate action, ThreadOption option, bool keepSubscriberReferenceAlive, Delegate filter)
+        protected void InternalSubscribe(Delegate action, ThreadOption option, bool keepSubscriberReferenceAlive, Delegate filter)
         {
-            var subscription = new Subscription { Token = new SubscriptionToken(), Option = option, Filter = filter, DelegateType = action.GetType() };
+            var subscription = new Subscription { Option = option, Filter = filter, DelegateType = action.GetType() };
             if (keepSubscriberReferenceAlive || action.Target == null)
                 subscription.Action = action;
             else
@@ -80,10 +85,9 @@ namespace Prism.Events
             }
             lock (this.subscriptions)
                 this.subscriptions.Add(subscription);
-            return subscription.Token;
         }
 
-        protected void InternalPublish(object payload, bool hasPayload)
+        protected void InternalPublish(object payload)
         {
             List<Subscription> current;
             lock (this.subscriptions)
@@ -98,7 +102,7 @@ namespace Prism.Events
                     continue;
                 if (subscription.Filter != null && !(bool)subscription.Filter.DynamicInvoke(payload))
                     continue;
-                Action invoke = () => { if (hasPayload) action.DynamicInvoke(payload); else action.DynamicInvoke(); };
+                Action invoke = () => action.DynamicInvoke(payload);
                 switch (subscription.Option)
                 {
                     case ThreadOption.BackgroundThread:
@@ -114,56 +118,26 @@ namespace Prism.Events
             }
         }
 
-        public virtual void Unsubscribe(SubscriptionToken token)
-        {
-            lock (this.subscriptions)
-                this.subscriptions.RemoveAll(s => s.Token == token);
-        }
-
         protected void InternalUnsubscribe(Delegate action)
         {
             lock (this.subscriptions)
-                this.subscriptions.RemoveAll(s => Equals(s.Action, action) || (s.Target != null && s.Target.Target == action.Target && s.Method == action.Method));
+                this.subscriptions.RemoveAll(s => s.Is(action));
         }
-
-        protected bool InternalContains(Delegate action)
-        {
-            lock (this.subscriptions)
-                return this.subscriptions.Any(s => Equals(s.Action, action) || (s.Target != null && s.Target.Target == action.Target && s.Method == action.Method));
-        }
-    }
-
-    public class PubSubEvent : EventBase
-    {
-        public SubscriptionToken Subscribe(Action action, ThreadOption threadOption = ThreadOption.PublisherThread, bool keepSubscriberReferenceAlive = false)
-            => this.InternalSubscribe(action, threadOption, keepSubscriberReferenceAlive, null);
-
-        public void Publish() => this.InternalPublish(null, false);
-
-        public void Unsubscribe(Action subscriber) => this.InternalUnsubscribe(subscriber);
     }
 
     public class PubSubEvent<TPayload> : EventBase
     {
-        public SubscriptionToken Subscribe(Action<TPayload> action)
+        public void Subscribe(Action<TPayload> action)
             => this.Subscribe(action, ThreadOption.PublisherThread, false, null);
 
-        public SubscriptionToken Subscribe(Action<TPayload> action, ThreadOption threadOption)
+        public void Subscribe(Action<TPayload> action, ThreadOption threadOption)
             => this.Subscribe(action, threadOption, false, null);
 
-        public SubscriptionToken Subscribe(Action<TPayload> action, bool keepSubscriberReferenceAlive)
-            => this.Subscribe(action, ThreadOption.PublisherThread, keepSubscriberReferenceAlive, null);
-
-        public SubscriptionToken Subscribe(Action<TPayload> action, ThreadOption threadOption, bool keepSubscriberReferenceAlive)
-            => this.Subscribe(action, threadOption, keepSubscriberReferenceAlive, null);
-
-        public virtual SubscriptionToken Subscribe(Action<TPayload> action, ThreadOption threadOption, bool keepSubscriberReferenceAlive, Predicate<TPayload> filter)
+        public virtual void Subscribe(Action<TPayload> action, ThreadOption threadOption, bool keepSubscriberReferenceAlive, Predicate<TPayload> filter)
             => this.InternalSubscribe(action, threadOption, keepSubscriberReferenceAlive, filter);
 
-        public virtual void Publish(TPayload payload) => this.InternalPublish(payload, true);
+        public virtual void Publish(TPayload payload) => this.InternalPublish(payload);
 
         public virtual void Unsubscribe(Action<TPayload> subscriber) => this.InternalUnsubscribe(subscriber);
-
-        public virtual bool Contains(Action<TPayload> subscriber) => this.InternalContains(subscriber);
     }
 }

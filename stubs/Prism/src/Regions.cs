@@ -27,8 +27,6 @@ namespace Prism.Regions
             set => base[key] = value;
         }
 
-        public override string ToString()
-            => this.Count == 0 ? "" : "?" + string.Join("&", this.Select(p => Uri.EscapeDataString(p.Key) + "=" + Uri.EscapeDataString(p.Value?.ToString() ?? "")));
     }
 
     public class NavigationContext
