@@ -69,6 +69,7 @@ namespace Bravinex.Communicator.Server
             Open(messengerHost);
 
             var fileHost = new ServiceHost(new ServiceFileTransfer(settingsManager));
+            fileHost.Description.Behaviors.Add(new GlobalErrorBehaviorAttribute(typeof(GlobalErrorHandler)));
             fileHost.AddServiceEndpoint(typeof(IServiceFileTransfer), ServiceBindings.FileTransfer(), server.FullServiceDownloadAddress);
             Open(fileHost);
 

@@ -215,6 +215,7 @@ namespace Bravinex.Communicator.Server
 				return;
 			conversationManager.TryLeaveAllConversations(currentUser.UserId);
 			clientManager.Logout(currentUser);
+			userManager.SetOffline(currentUser.UserId);
 		}
 
 		public void RemoveOU(Guid id) => userManager.RemoveOU(id);
@@ -342,6 +343,7 @@ namespace Bravinex.Communicator.Server
 				if (userId != null)
 				{
 					clientManager.Logout(sessionId);
+					userManager.SetOffline(userId);
 					var user = userManager.GetUserById(userId);
 					if (user != null)
 					{
@@ -520,6 +522,7 @@ namespace Bravinex.Communicator.Server
             else if (settings is ServerSettings server)
             {
                 current.ServerSettings.ServerHost = server.ServerHost;
+                current.ServerSettings.ServerDownloadAddress = server.ServerDownloadAddress;
                 current.ServerSettings.MainPort = server.MainPort;
                 current.ServerSettings.DownloadPort = server.DownloadPort;
                 current.ServerSettings.UpdaterPort = server.UpdaterPort;
@@ -532,6 +535,8 @@ namespace Bravinex.Communicator.Server
                 current.ClientSettings.AllowLogout = client.AllowLogout;
                 current.ClientSettings.DisableAttachments = client.DisableAttachments;
                 current.ClientSettings.DisableFileTransfer = client.DisableFileTransfer;
+                current.ClientSettings.DisableCalendar = client.DisableCalendar;
+                current.ClientSettings.DisableConversationHistory = client.DisableConversationHistory;
                 current.ClientSettings.DisableSavingCredentials = client.DisableSavingCredentials;
                 current.ClientSettings.DisableVideoConferences = client.DisableVideoConferences;
                 current.ClientSettings.VideoQuality = client.VideoQuality;
@@ -734,24 +739,23 @@ namespace Bravinex.Communicator.Server
         {
             using (var context = MessengerContextFactory.Create())
             {
-                var appointment = context.Appointments.Find(id);
+                var appointment = context.Appointments.Include(nameof(EFAppointment.Participants)).FirstOrDefault(a => a.Id == id);
 
                 if (removeWholeSeries)
                 {
-                    var appointments = context.Appointments
+                    var appointments = context.Appointments.Include(nameof(EFAppointment.Participants))
                         .Where(a => a.CycleId == appointment.CycleId.Value)
                         .ToList();
 
                     var cycle = context.AppointmentCycles.Find(appointment.CycleId.Value);
-
-                    context.AppointmentCycles.Remove(cycle);
-                    context.SaveChanges();
 
                     foreach (EFAppointment a in appointments)
                     {
                         this.InformParticipantsAboutChange(a, CRUDChangeType.Delete);
                         context.Appointments.Remove(a);
                     }
+
+                    context.AppointmentCycles.Remove(cycle);
                 }
                 else
                 {

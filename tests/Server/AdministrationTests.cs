@@ -31,6 +31,9 @@ namespace Bravinex.Tests.Server
             var admin = server.Admin();
             var id = AddUser(server, "admin-made");
 
+            var duplicate = Assert.Throws<FaultException>(() => admin.AddUser(new LocalUser { Name = "ADMIN-MADE", Password = "x", IsActive = true }));
+            Assert.Equal("Użytkownik o tej nazwie już istnieje.", duplicate.Message);
+
             var user = (LocalUser)admin.GetUser(id);
             user.DisplayName = "Zmieniony";
             admin.UpdateUser(user);
@@ -107,6 +110,10 @@ namespace Bravinex.Tests.Server
             windows.Login("1.0");
             Assert.Equal(Environment.UserName, windows.GetMySelf().Name);
 
+            var empty = new DomainUserAcquirerParameters("LDAP://firma.local/OU=Pusta,DC=firma,DC=local", null, null) { DomainName = "firma.local", InstanceName = "Pusta", IsActive = true };
+            Assert.Equal(ValidationResult.Failed, admin.AddAcquirerParameters(empty).Result);
+            Assert.Null(admin.GetAcquirerParameters(empty.Id));
+
             source.InstanceName = "Domena firmy";
             Assert.Equal(ValidationResult.Success, admin.EditAcquirerParameters(source).Result);
             Assert.Equal("Domena firmy", admin.GetAcquirerParameters(source.Id).InstanceName);
@@ -128,6 +135,10 @@ namespace Bravinex.Tests.Server
             Assert.Equal(ValidationResult.Success, admin.AddAcquirerParameters(source).Result);
             admin.SynchronizeUsers();
             Assert.Contains(admin.GetUsers(), u => u.UserId == engineerGuid.ToString() && u.Name == "inzynier");
+            var engineer = server.Login("inzynier", "tajne");
+            Assert.False(engineer.ChangeMyPassword(new ChangePassword("zle", "nowe")));
+            Assert.True(engineer.ChangeMyPassword(new ChangePassword("tajne", "nowe")));
+            Assert.Equal("nowe", ServerFixture.Scalar(server.ITManager, @"SELECT ""UserPassword"" FROM ast.""Resource"" WHERE ""UserLogin"" = 'inzynier'"));
 
             var problematic = admin.GetMySelf().UserId;
             var fault = Assert.Throws<FaultException>(() => admin.CreateHelpdeskProblem(engineerGuid, Guid.Parse(problematic), 1, "Drukarka", "Nie drukuje"));

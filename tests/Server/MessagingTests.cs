@@ -77,6 +77,11 @@ namespace Bravinex.Tests.Server
             piotr.Service.ReadConversation(conversation.ConversationId);
             Assert.Equal("Dzień dobry", Assert.Single(piotr.Service.GetMessagesForConversation(conversation.ConversationId)).Text);
             Assert.Contains(piotr.Service.GetLastConversations(), c => c.ConversationId == conversation.ConversationId);
+
+            // An ended conversation takes no more messages.
+            ServerFixture.Execute(server.ServerPostgre, @"UPDATE dbo.""EFConversation"" SET ""Status"" = @p0 WHERE ""ConversationId"" = @p1", (int)ConversationStatus.Ended, conversation.ConversationId);
+            Assert.Equal(0, anna.Service.SendMessage(conversation.ConversationId, "Po czasie").Id);
+            Assert.Single(piotr.Service.GetMessagesForConversation(conversation.ConversationId));
         }
 
         [Fact]

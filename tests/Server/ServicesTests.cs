@@ -60,6 +60,7 @@ namespace Bravinex.Tests.Server
             Assert.Equal(InvitationStatus.Accepted, accepted.Participants.Single(p => p.InvitedUserId == piotrId).InvitationStatus);
 
             anna.RemoveAppointment(invited[0].Id, removeWholeSeries: true);
+            piotrPushes.WaitFor(nameof(IUserCallback.OnAppointmentChanged), a => (CRUDChangeType)a[1] == CRUDChangeType.Delete);
             Assert.Empty(piotr.GetAppointments(new CalendarFilterDTO { From = monday.Date, To = monday.Date.AddDays(30) }));
         }
 

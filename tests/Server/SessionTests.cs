@@ -68,13 +68,15 @@ namespace Bravinex.Tests.Server
         public void LogoutTakesTheUserOffline()
         {
             var id = AddUser(server, "leaving-user");
-            var admin = server.Admin();
+            var pushes = new CallbackRecorder();
+            var admin = server.Login("admin", "admin", pushes);
             var service = server.Login("leaving-user", "leaving-user-pw");
             Assert.NotEqual(Status.Offline, admin.GetUserStatuses()[id]);
 
             service.Logout();
 
             ServerFixture.WaitUntil(() => admin.GetUserStatuses()[id] == Status.Offline, TimeSpan.FromSeconds(10));
+            pushes.WaitFor(nameof(IUserCallback.OnStatusChanged), a => (string)a[0] == id && (Status)a[1] == Status.Offline);
         }
 
         [Fact]

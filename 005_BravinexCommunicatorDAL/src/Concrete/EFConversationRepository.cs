@@ -530,7 +530,7 @@ namespace Bravinex.Communicator.DAL.Concrete
         /// </summary>
         public int? GetMessageCountOfActiveConversation(int conversationId)
         {
-            return (Items.Where(c => c.ConversationId == conversationId && c.Status == ConversationStatus.Active).Select(c => c.MessagesCount).FirstOrDefault());
+            return (Items.Where(c => c.ConversationId == conversationId && c.Status == ConversationStatus.Active).Select(c => (int?)c.MessagesCount).FirstOrDefault());
         }
 
         public List<string> GetParticipantIds(int conversationId)

@@ -91,6 +91,14 @@ namespace Bravinex.Communicator.Server.Model
             NotifyOthers(userId, c => c.OnStatusChanged(userId, status));
         }
 
+        /// <summary>
+        /// Tells the others that a user whose client is gone is offline.
+        /// </summary>
+        public void SetOffline(string userId)
+        {
+            NotifyOthers(userId, c => c.OnStatusChanged(userId, Status.Offline));
+        }
+
         public void SetStatusText(string text)
         {
             var userId = CurrentUser().UserId;

@@ -238,7 +238,7 @@ namespace Bravinex.Communicator.Server.Model.Synchronizable
         {
             if (GetUserByName(u.Name) != null)
             {
-                throw new FaultException("Użytkownik o tej nazwie już istnieje.", new FaultCode("Zarządzanie użytkownikami"));
+                throw new FaultException("Użytkownik o tej nazwie już istnieje.", new FaultCode("UserManagement"));
             }
             try
             {
@@ -407,7 +407,7 @@ namespace Bravinex.Communicator.Server.Model.Synchronizable
 
         public AcquirerValidationResult ValidateAcquirer(AcquirerParameters parameters)
         {
-            var res = new AcquirerValidationResult { ErrorMsg = "" };
+            var res = new AcquirerValidationResult { ErrorMsg = "", Result = ValidationResult.Failed };
             DataAcquirer<EFUser> acquirer = null;
             try
             {

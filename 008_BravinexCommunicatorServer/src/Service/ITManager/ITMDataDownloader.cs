@@ -134,20 +134,13 @@ namespace Bravinex.Communicator.Server.Service.ITManager
 
         public bool ChangePassword(string userName, string newPass, string oldPass)
         {
-            // True means only that an active user with this login exists, not that any row was
-            // updated.
             var user = this.context.Resources.FirstOrDefault(u => u.TypeId == (int) ResourceType.USER && u.UserLogin == userName && !u.Deleted && !u.Disabled);
 
             if (user != null)
             {
                 user.Password = newPass;
-                // The tracked entity's Password is changed but SubmitChanges is never called in
-                // this class; the stored value changes only through this UPDATE, which matches the
-                // old password, so a wrong oldPass still returns true while changing nothing.
-                this.context.ExecuteQuery<object>("UPDATE ast.Resource SET UserPassword = {0} WHERE UserLogin = {1} AND ResourceType_id = 1 AND UserPassword = {2}",
-                    newPass, userName, oldPass);
-
-                return true;
+                return this.context.ExecuteCommand("UPDATE ast.Resource SET UserPassword = {0} WHERE UserLogin = {1} AND ResourceType_id = 1 AND UserPassword = {2}",
+                    newPass, userName, oldPass) > 0;
             }
             return false;
         }
