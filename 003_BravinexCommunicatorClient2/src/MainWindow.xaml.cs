@@ -62,11 +62,11 @@ namespace Bravinex.Communicator.Client2
                 var accent = setService.Others.SelectedAccent;
                 var primary = setService.Others.SelectedPrimary;
 
-                // The saved values are positions in the SwatchesProvider list, so they depend on
-                // its order.
+                // The saved values are positions in the lists the settings offer (OtherSettingsVM):
+                // all swatches for the primary colour, the accented ones for the accent.
                 ph.ReplacePrimaryColor(sw.Swatches.ToList()[primary.Value]);
 
-                ph.ReplaceAccentColor(sw.Swatches.ToList()[accent.Value]);
+                ph.ReplaceAccentColor(sw.Swatches.Where(s => s.IsAccented).ToList()[accent.Value]);
             }
             catch
             {

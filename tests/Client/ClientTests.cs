@@ -94,6 +94,21 @@ namespace Bravinex.Tests.Client
         }
 
         [Fact]
+        public void AServerRestartEndsTheRestoreWithTheChangedSession()
+        {
+            var session = Session("client-restart");
+            var results = new List<ServiceClient.ConnectionRestoreResult>();
+            session.Client.OnConnectionRestoreEnded += r => { lock (results) results.Add(r); };
+
+            server.Restart();
+            // The call finds the connection gone; it goes on retrying until the client logs out.
+            _ = session.Client.CallAsync(c => c.IsAlive());
+
+            ServerFixture.WaitUntil(() => results.Count > 0 && !session.Client.IsReconnecting, Wait);
+            Assert.Equal(ServiceClient.ConnectionRestoreResult.FailedSessionChanged, Assert.Single(results));
+        }
+
+        [Fact]
         public void AMessageSentInAStartedConversationReachesTheOtherParticipant()
         {
             var anna = Session("client-talk-anna");
@@ -165,25 +180,34 @@ namespace Bravinex.Tests.Client
         }
 
         [Fact]
-        public void AFileSentToAConversationIsDownloadedByTheOtherParticipant()
+        public void FilesSentToAConversationAreDownloadedByTheOtherParticipantBothWays()
         {
             var anna = Session("client-file-anna");
             var piotr = Session("client-file-piotr");
-            piotr.Settings.Others.DownloadPath = Path.Combine(Path.GetTempPath(), "bravinex-downloads-" + Guid.NewGuid().ToString("N"));
             var conversation = anna.ConversationService.AddOrGetConversation(new List<string> { piotr.Users.MyId });
-            var path = Path.Combine(Path.GetTempPath(), "raport-" + Guid.NewGuid().ToString("N") + ".bin");
-            var content = new byte[200000];
-            new Random(2).NextBytes(content);
-            File.WriteAllBytes(path, content);
 
-            var sent = anna.ConversationService.UploadFile(conversation.ConversationId, path);
+            // Two files each way in one session: each upload and download has a channel of its own.
+            void Send(ClientSession from, ClientSession to, int seed)
+            {
+                to.Settings.Others.DownloadPath = Path.Combine(Path.GetTempPath(), "bravinex-downloads-" + Guid.NewGuid().ToString("N"));
+                var path = Path.Combine(Path.GetTempPath(), "raport-" + Guid.NewGuid().ToString("N") + ".bin");
+                var content = new byte[200000];
+                new Random(seed).NextBytes(content);
+                File.WriteAllBytes(path, content);
 
-            ServerFixture.WaitUntil(() => sent.IsFileSended, Wait);
-            DownloadFileMessage ticket = null;
-            ServerFixture.WaitUntil(() => (ticket = piotr.Conversations.GetConversation(conversation.ConversationId)?.Messages.OfType<DownloadFileMessage>().FirstOrDefault()) != null, Wait);
-            Assert.Equal(Path.GetFileName(path), ticket.FileName);
-            ticket.DownloadFileDialog().Wait();
-            Assert.Equal(content, File.ReadAllBytes(Path.Combine(ticket.FilePath, ticket.FileName)));
+                var sent = from.ConversationService.UploadFile(conversation.ConversationId, path);
+
+                ServerFixture.WaitUntil(() => sent.IsFileSended, Wait);
+                DownloadFileMessage ticket = null;
+                ServerFixture.WaitUntil(() => (ticket = to.Conversations.GetConversation(conversation.ConversationId)?.Messages.OfType<DownloadFileMessage>().FirstOrDefault(m => m.FileName == Path.GetFileName(path))) != null, Wait);
+                ticket.DownloadFileDialog().Wait();
+                Assert.Equal(content, File.ReadAllBytes(Path.Combine(ticket.FilePath, ticket.FileName)));
+            }
+
+            Send(anna, piotr, 1);
+            Send(anna, piotr, 2);
+            Send(piotr, anna, 3);
+            Send(piotr, anna, 4);
         }
 
         [Fact]

@@ -72,8 +72,7 @@ namespace Bravinex.Tests.Server
 
             SmtpPort = Port(name + "SmtpPort");
             Mail = new SmtpStandIn(SmtpPort);
-            Run("mono-service", "-l:" + LockFile + " Bravinex.Communicator.Server.exe");
-            WaitUntil(() => CanConnect(ServerSettings.MainPort) && CanConnect(ServerSettings.ConferencingPort), TimeSpan.FromSeconds(60));
+            Start();
         }
 
         /// <summary>
@@ -171,15 +170,35 @@ namespace Bravinex.Tests.Server
             }
         }
 
+        /// <summary>The server stopped and started again: a new process on the same data.</summary>
+        public void Restart()
+        {
+            Stop();
+            Start();
+        }
+
         public virtual void Dispose()
+        {
+            Stop();
+            Mail.Dispose();
+        }
+
+        private void Start()
+        {
+            Run("mono-service", "-l:" + LockFile + " Bravinex.Communicator.Server.exe");
+            WaitUntil(() => CanConnect(ServerSettings.MainPort) && CanConnect(ServerSettings.ConferencingPort), TimeSpan.FromSeconds(60));
+        }
+
+        private void Stop()
         {
             if (File.Exists(LockFile))
             {
                 var pid = File.ReadAllText(LockFile).Trim();
                 Run("kill", "-TERM " + pid).WaitForExit();
                 WaitUntil(() => !System.IO.Directory.Exists("/proc/" + pid), TimeSpan.FromSeconds(30));
+                // A lock file left behind would stop the next start.
+                File.Delete(LockFile);
             }
-            Mail.Dispose();
         }
 
         private Process Run(string program, string arguments)

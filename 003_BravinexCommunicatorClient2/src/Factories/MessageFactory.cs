@@ -72,7 +72,7 @@ namespace Bravinex.Communicator.Client2.Factories
 
         public FileTransfer CreateFileTransfer() {
             return new FileTransfer(
-                transferService.GetClient(),
+                transferService.GetClient,
                 settings.Others.GetDownloadPath()
             );
         }

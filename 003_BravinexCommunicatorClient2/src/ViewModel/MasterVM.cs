@@ -135,7 +135,8 @@ namespace Bravinex.Communicator.Client2.ViewModel
 
         /// <summary>
         /// A failed restore logs out with NetworkDisconnection; a successful one also logs out, as
-        /// Manual, so the session is rebuilt from a fresh login. Any other result does nothing.
+        /// Manual, so the session is rebuilt from a fresh login. A changed session (the server was
+        /// restarted) logs out with ServerRestart, so the user signs in again.
         /// </summary>
         private void OnEndedRestoreConnection(ServiceClient.ConnectionRestoreResult restoreResult)
         {
@@ -146,6 +147,10 @@ namespace Bravinex.Communicator.Client2.ViewModel
             else if (restoreResult == ServiceClient.ConnectionRestoreResult.Success)
             {
                 Bootstraper.Instance.Logout(true, ServiceClient.LogoutReason.Manual);
+            }
+            else if (restoreResult == ServiceClient.ConnectionRestoreResult.FailedSessionChanged)
+            {
+                ThreadContext.RunOnUIThread(() => Bootstraper.Instance.Logout(true, ServiceClient.LogoutReason.ServerRestart));
             }
         }
 

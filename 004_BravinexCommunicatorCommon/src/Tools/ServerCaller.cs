@@ -100,7 +100,9 @@ namespace Bravinex.Communicator.Common.Tools
 
         private static bool IsConnectionFailure(Exception e)
         {
-            return !(e is FaultException) && (e is CommunicationException || e is TimeoutException || e is ObjectDisposedException);
+            // Mono throws an IOException where .NET throws a CommunicationException for a socket
+            // closed under the client.
+            return !(e is FaultException) && (e is CommunicationException || e is TimeoutException || e is ObjectDisposedException || e is System.IO.IOException);
         }
 
         private void OnConnectionFailure()

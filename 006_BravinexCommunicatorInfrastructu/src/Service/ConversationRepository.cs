@@ -367,7 +367,7 @@ namespace Bravinex.Communicator.Infrastructure.Service
             if (message is DownloadTicket ticket)
             {
                 var downloadPath = this.settings.Others.GetDownloadPath();
-                return new DownloadFileMessage(new FileTransfer(this.fileTransferService.GetClient(), downloadPath), ticket, downloadPath);
+                return new DownloadFileMessage(new FileTransfer(this.fileTransferService.GetClient, downloadPath), ticket, downloadPath);
             }
 
             return message;

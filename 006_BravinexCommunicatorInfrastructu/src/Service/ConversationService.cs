@@ -295,7 +295,7 @@ namespace Bravinex.Communicator.Infrastructure.Service
             var conversation = repository.GetConversation(conversationId);
             if(conversation != null)
             {
-                var ft = new FileTransfer(fileTransfer.GetClient(), settings.Others.GetDownloadPath());
+                var ft = new FileTransfer(fileTransfer.GetClient, settings.Others.GetDownloadPath());
                 SendFileMessage fileMsg = new SendFileMessage(ft, filePath);
                 Action<string, Guid> onSended = null;
                 // The handler unsubscribes itself, so the download ticket is sent once per upload

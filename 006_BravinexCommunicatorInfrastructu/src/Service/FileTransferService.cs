@@ -8,7 +8,6 @@ namespace Bravinex.Communicator.Infrastructure.Service
     public class FileTransferService : IService, IInitializable, IDisposable
     {
         private TcpClientFileTransfer<IServiceFileTransfer> fileTransferClient;
-        private IServiceFileTransfer serviceProxy;
         private SettingsService settings;
 
         public FileTransferService(SettingsService settings)
@@ -17,19 +16,18 @@ namespace Bravinex.Communicator.Infrastructure.Service
         }
 
         /// <summary>
-        /// Returns null until Initialize has run.
+        /// A channel of its own for one transfer, which the transfer closes: the server's streamed
+        /// endpoint takes one transfer per channel. Returns null until Initialize has run.
         /// </summary>
         public IServiceFileTransfer GetClient()
         {
-            return serviceProxy;
+            return fileTransferClient?.Open();
         }
 
         public void Initialize()
         {
             string serviceAddress = settings.Connection.FullServiceDownloadAddress;
             fileTransferClient = new TcpClientFileTransfer<IServiceFileTransfer>(new Uri(serviceAddress));
-            // The proxy is opened eagerly once; it is not reopened if the channel later faults.
-            serviceProxy = fileTransferClient.Open();
         }
 
         public void Dispose()

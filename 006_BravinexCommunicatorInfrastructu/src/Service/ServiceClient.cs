@@ -298,6 +298,7 @@ namespace Bravinex.Communicator.Infrastructure.Service
                     {
                         LogTools.Logger.LogMessage("Reconnect failed - session changed");
                         this.OnConnectionRestoreEnded?.Invoke(ConnectionRestoreResult.FailedSessionChanged);
+                        break;
                     }
                     catch (Exception)
                     {

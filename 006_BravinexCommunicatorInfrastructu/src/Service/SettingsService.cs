@@ -60,6 +60,7 @@ namespace Bravinex.Communicator.Infrastructure.Service
 
         public void Initialize()
         {
+            Instance = this;
             var all = this.client.Call(c => c.GetAllClientSettings(), 0);
             var serverDto = all.ServerSettings;
             var videoSettings = all.VideoSettings;

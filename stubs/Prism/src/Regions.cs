@@ -27,6 +27,9 @@ namespace Prism.Regions
             set => base[key] = value;
         }
 
+        /// <summary>The "?key=value&amp;key2=value2" query that the constructor above reads back.</summary>
+        public override string ToString()
+            => this.Count == 0 ? "" : "?" + string.Join("&", this.Select(p => Uri.EscapeDataString(p.Key) + "=" + Uri.EscapeDataString(p.Value?.ToString() ?? "")));
     }
 
     public class NavigationContext

@@ -6,6 +6,7 @@ using static Bravinex.Communicator.Infrastructure.Events.MenuEvents;
 using Bravinex.Communicator.Infrastructure.Service;
 using MaterialDesignThemes.Wpf;
 using System;
+using System.Linq;
 using System.Windows;
 using Prism.Commands;
 using Prism.Mvvm;
@@ -136,6 +137,8 @@ namespace Bravinex.Communicator.Client2.ViewModel.Controls
                 // Seeds the badge with the current count, since the event reports only later
                 // changes.
                 OnUnreadedCountChanged(conversationRepo.UnreadedConversationCount);
+                // The first entry (all contacts) is chosen at the start, so its list shows after login.
+                SelectedMenuItem = Menus.FirstOrDefault();
             }
 
             RaisePropertyChanged(nameof(Menus));
@@ -144,8 +147,9 @@ namespace Bravinex.Communicator.Client2.ViewModel.Controls
         private void OnNavigatedProgramatically(MenuId menuId)
         {
             // The value is written to the backing field, so the item's action does not run and the
-            // menu is not toggled. The MenuId must be a valid index.
-            selectedMenuItem = Menus[(int)menuId];
+            // menu is not toggled. The calendar's entry is found by its type, as the entries before
+            // it depend on the settings; the other MenuIds are indexes into Menus.
+            selectedMenuItem = menuId == MenuId.Calendar ? Menus.OfType<CalendarMenuItem>().FirstOrDefault() : Menus[(int)menuId];
             OnPropertyChanged(() => SelectedMenuItem);
         }
 

@@ -1,6 +1,7 @@
 using Bravinex.Communicator.Common.FileTransferReference;
 using System;
 using System.IO;
+using System.ServiceModel;
 using System.Threading;
 using System.Threading.Tasks;
 
@@ -10,14 +11,15 @@ namespace Bravinex.Communicator.Infrastructure.Model.Files
     /// Moves files through the server's file transfer service: an upload keeps the file there
     /// under a new id (the one a download ticket names), a download writes it into the download
     /// folder. Progress is reported as (bytes done, bytes in all), from the transfer's thread.
+    /// Each transfer has a channel of its own, closed after it.
     /// </summary>
     public class FileTransfer
     {
         private const int BufferSize = 64 * 1024;
 
-        private readonly IServiceFileTransfer client;
+        private readonly Func<IServiceFileTransfer> client;
 
-        public FileTransfer(IServiceFileTransfer client, string downloadPath)
+        public FileTransfer(Func<IServiceFileTransfer> client, string downloadPath)
         {
             this.client = client;
             this.DownloadPath = downloadPath;
@@ -37,10 +39,18 @@ namespace Bravinex.Communicator.Infrastructure.Model.Files
             return Task.Run(() =>
             {
                 var fileId = Guid.NewGuid();
-                using (var file = File.OpenRead(filePath))
-                using (var stream = new ProgressStream(file, progress, cancellation))
+                var client = this.client();
+                try
                 {
-                    this.client.UploadFile(new RemoteFileInfo(fileId, Path.GetFileName(filePath), file.Length, stream));
+                    using (var file = File.OpenRead(filePath))
+                    using (var stream = new ProgressStream(file, progress, cancellation))
+                    {
+                        client.UploadFile(new RemoteFileInfo(fileId, Path.GetFileName(filePath), file.Length, stream));
+                    }
+                }
+                finally
+                {
+                    ((ICommunicationObject)client).Abort();
                 }
 
                 return fileId;
@@ -55,34 +65,42 @@ namespace Bravinex.Communicator.Infrastructure.Model.Files
         {
             return Task.Run(() =>
             {
-                var remote = this.client.DownloadFile(new DownloadRequest(fileId));
-                Directory.CreateDirectory(this.DownloadPath);
-                var path = Path.Combine(this.DownloadPath, fileName);
+                var client = this.client();
                 try
                 {
-                    using (var source = remote.FileByteStream)
-                    using (var target = File.Create(path))
+                    var remote = client.DownloadFile(new DownloadRequest(fileId));
+                    Directory.CreateDirectory(this.DownloadPath);
+                    var path = Path.Combine(this.DownloadPath, fileName);
+                    try
                     {
-                        var buffer = new byte[BufferSize];
-                        long done = 0;
-                        int read;
-                        progress(done, remote.Length);
-                        while ((read = source.Read(buffer, 0, buffer.Length)) > 0)
+                        using (var source = remote.FileByteStream)
+                        using (var target = File.Create(path))
                         {
-                            cancellation.ThrowIfCancellationRequested();
-                            target.Write(buffer, 0, read);
-                            done += read;
+                            var buffer = new byte[BufferSize];
+                            long done = 0;
+                            int read;
                             progress(done, remote.Length);
+                            while ((read = source.Read(buffer, 0, buffer.Length)) > 0)
+                            {
+                                cancellation.ThrowIfCancellationRequested();
+                                target.Write(buffer, 0, read);
+                                done += read;
+                                progress(done, remote.Length);
+                            }
                         }
                     }
-                }
-                catch
-                {
-                    File.Delete(path);
-                    throw;
-                }
+                    catch
+                    {
+                        File.Delete(path);
+                        throw;
+                    }
 
-                return path;
+                    return path;
+                }
+                finally
+                {
+                    ((ICommunicationObject)client).Abort();
+                }
             });
         }
 
