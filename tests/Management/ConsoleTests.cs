@@ -82,6 +82,25 @@ namespace Bravinex.Tests.Management
         }
 
         [Fact]
+        public void TheUsersListKeepsTheUsersOfTheChosenSource()
+        {
+            var session = SignedIn();
+            var server = console.Admin();
+            AddUser(console, "source-local");
+            var source = new DomainUserAcquirerParameters("LDAP://firma.local", null, null) { DomainName = "firma.local", InstanceName = "Domena listy", IsActive = true };
+            server.AddAcquirerParameters(source);
+            server.SynchronizeUsers();
+            server.DeleteAcquirerParameters(source.Id);
+
+            var domain = session.Get("/User?SelectedSourceType=Domain");
+            var local = session.Get("/User?SelectedSourceType=Local");
+            Assert.Contains("Jan Kowalski", domain);
+            Assert.DoesNotContain("SOURCE-LOCAL", domain);
+            Assert.Contains("SOURCE-LOCAL", local);
+            Assert.DoesNotContain("Jan Kowalski", local);
+        }
+
+        [Fact]
         public void GroupsAndUnitsAreMadeFilledAndRemoved()
         {
             var session = SignedIn();
@@ -102,6 +121,25 @@ namespace Bravinex.Tests.Management
             session.Submit("/User/DeleteGroup/" + group.Id);
             Assert.DoesNotContain(server.GetActiveOUs(), o => o.Id == unit.Id);
             Assert.DoesNotContain(server.GetActiveGroups(), g => g.Id == group.Id);
+        }
+
+        [Fact]
+        public void GroupAndUnitFormsWithoutANameComeBackWithTheirMessage()
+        {
+            var session = SignedIn();
+            var server = console.Admin();
+            session.Submit("/User/CreateGroup", ("Name", "Grupa formularza"), ("IsEnabled", "true"));
+            var group = server.GetActiveGroups().Single(g => g.Name == "Grupa formularza");
+            session.Submit("/User/CreateOU", ("OU.Name", "Jednostka formularza"), ("OU.IsEnabled", "true"));
+            var unit = server.GetActiveOUs().Single(o => o.Name == "Jednostka formularza");
+
+            foreach (var (page, field) in new[] { ("/User/EditGroup/" + group.Id, "Group.Name"), ("/User/CreateOU", "OU.Name"), ("/User/EditOU/" + unit.Id, "OU.Name") })
+            {
+                var response = session.Submit(page, (field, ""));
+                Assert.Equal(System.Net.HttpStatusCode.OK, response.StatusCode);
+                Assert.Contains("The Nazwa field is required.", Text(response));
+            }
+            Assert.Equal(("Grupa formularza", "Jednostka formularza"), (server.GetActiveGroups().Single(g => g.Id == group.Id).Name, server.GetActiveOUs().Single(o => o.Id == unit.Id).Name));
         }
 
         [Fact]

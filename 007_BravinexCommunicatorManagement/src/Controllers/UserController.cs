@@ -572,9 +572,9 @@ namespace Bravinex.Communicator.Management.Controllers
         [ValidateAntiForgeryToken]
         public ActionResult EditGroup(UserGroupFormVM vm)
         {
+            client = CommunicatorConnection.ClientForUser(User.Identity.Name);
             if (ModelState.IsValid)
             {
-                client = CommunicatorConnection.ClientForUser(User.Identity.Name);
                 if (client != null)
                 {
                     try
@@ -789,9 +789,9 @@ namespace Bravinex.Communicator.Management.Controllers
         [ValidateAntiForgeryToken]
         public ActionResult CreateOU(OUFormVM vm)
         {
+            client = CommunicatorConnection.ClientForUser(User.Identity.Name);
             if (ModelState.IsValid)
             {
-                client = CommunicatorConnection.ClientForUser(User.Identity.Name);
                 if (client != null)
                 {
                     try
@@ -893,9 +893,9 @@ namespace Bravinex.Communicator.Management.Controllers
         [ValidateAntiForgeryToken]
         public ActionResult EditOU(OUFormVM vm)
         {
+            client = CommunicatorConnection.ClientForUser(User.Identity.Name);
             if (ModelState.IsValid)
             {
-                client = CommunicatorConnection.ClientForUser(User.Identity.Name);
                 if (client != null)
                 {
                     try

@@ -26,7 +26,8 @@ namespace Bravinex.Communicator.Management.Services
             RemoteRepository repo = new RemoteRepository(client.messenger);
             var q = repo.Conversations
                 .Include(x => x.Participants)
-                .Include(x => x.Author);
+                .Include(x => x.Author)
+                .Include(x => x.Messages);
 
             if (filter != null)
             {

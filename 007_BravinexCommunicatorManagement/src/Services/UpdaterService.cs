@@ -2,6 +2,7 @@ using Newtonsoft.Json;
 using System.Net;
 using System.Text;
 using Bravinex.Communicator.Common.DTO.Updater;
+using Bravinex.Communicator.Management.Configuration;
 
 namespace Bravinex.Communicator.Management.Services
 {
@@ -14,7 +15,7 @@ namespace Bravinex.Communicator.Management.Services
                 try
                 {
                     // Body is read as UTF-8 before it is parsed into UpdateInfo.
-                    return JsonConvert.DeserializeObject<UpdateInfo>(client.DownloadString("http://files.example/download/communicator/update.json"));
+                    return JsonConvert.DeserializeObject<UpdateInfo>(client.DownloadString(ConsoleConfiguration.ConsoleSettings.UpdateInfoAddress));
                 }
                 catch
                 {

@@ -247,6 +247,15 @@ namespace Bravinex.Communicator.Management.Services
                     qq = qq.Where(u => u.Group == group.Value);
                 }
 
+                // The source types the list offers are the user classes of the sources.
+                if (filter.SelectedSourceType == "Local")
+                    qq = qq.Where(u => u is EFLocalUser);
+                else if (filter.SelectedSourceType == "Domain")
+                    qq = qq.Where(u => u is EFDomainUser);
+                else if (filter.SelectedSourceType == "ITM")
+                    qq = qq.Where(u => u is EFITMUser);
+                else if (filter.SelectedSourceType == "Lotus")
+                    qq = qq.Where(u => u is EFLotusUser);
 
             }
 

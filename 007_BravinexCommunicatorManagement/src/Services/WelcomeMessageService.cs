@@ -23,7 +23,7 @@ namespace Bravinex.Communicator.Management.Services
         {
             RemoteRepository repository = new RemoteRepository(client.messenger);
             var messages = repository.WelcomeMessages
-                .Include<EFWelcomeMessage, EFUser>(x => x.Author).Include<EFWelcomeMessage, EFUser>(x => x.Author);
+                .Include<EFWelcomeMessage, EFUser>(x => x.Author).Include<EFWelcomeMessage, List<EFImage>>(x => x.Images);
             if (!string.IsNullOrEmpty(filter.Text))
             {
                 messages = messages.Where(m => m.Text.Contains(filter.Text));

@@ -17,6 +17,7 @@ namespace Remote.Linq.Expressions
     [KnownType(typeof(UnaryExpression))]
     [KnownType(typeof(ConstantExpression))]
     [KnownType(typeof(ConditionalExpression))]
+    [KnownType(typeof(TypeBinaryExpression))]
     public abstract class Expression
     {
         internal const string ContractNamespace = "urn:bravinex:remote-linq:expressions";

@@ -61,6 +61,8 @@ namespace Remote.Linq.Expressions
                     return L.Expression.Constant(ConstantValues.GetValue(constant, type), type);
                 case ConditionalExpression conditional:
                     return L.Expression.Condition(this.Build(conditional.Test), this.Build(conditional.IfTrue), this.Build(conditional.IfFalse), TypeNames.Resolve(conditional.Type));
+                case TypeBinaryExpression typeBinary:
+                    return L.Expression.TypeIs(this.Build(typeBinary.Expression), TypeNames.Resolve(typeBinary.TypeOperand));
                 default:
                     throw new NotSupportedException("Expression node '" + node.GetType().Name + "' is not supported.");
             }

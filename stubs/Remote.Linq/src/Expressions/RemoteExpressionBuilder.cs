@@ -96,6 +96,12 @@ namespace Remote.Linq.Expressions
                         IfFalse = this.Visit(conditional.IfFalse),
                         Type = TypeNames.GetName(conditional.Type),
                     };
+                case L.TypeBinaryExpression typeBinary:
+                    return new TypeBinaryExpression
+                    {
+                        Expression = this.Visit(typeBinary.Expression),
+                        TypeOperand = TypeNames.GetName(typeBinary.TypeOperand),
+                    };
                 default:
                     throw new NotSupportedException("Expression node '" + node.NodeType + "' cannot be sent to the server: " + node);
             }
