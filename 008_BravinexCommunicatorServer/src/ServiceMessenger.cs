@@ -437,11 +437,22 @@ namespace Bravinex.Communicator.Server
                 throw new FaultException("Użytkownik nie istnieje.");
             }
 
-            int engineerHelpdeskId = GuidHelper.GuidToInt(engineerId);
-            int problematicUserHelpdeskId = GuidHelper.GuidToInt(problematicUserId);
+            // The rows name ITManager's resources, found by login as the messenger names its users.
+            int engineerHelpdeskId;
+            int? problematicUserHelpdeskId;
+            using (var downloader = new ITMDataDownloader(connectionStr))
+            {
+                engineerHelpdeskId = downloader.GetUserByName(engineer.Name).Id;
+                problematicUserHelpdeskId = downloader.GetUserByName(problematicUser.Name)?.Id;
+            }
+            if (problematicUserHelpdeskId == null)
+            {
+                throw new FaultException("Użytkownik nie istnieje.");
+            }
+
             using (var repository = new ITMHeldeskRepository(connectionStr))
             {
-                ITMHelpdeskProblem newProblem = new ITMHelpdeskProblem(engineerHelpdeskId, problematicUserHelpdeskId, categoryId);
+                ITMHelpdeskProblem newProblem = new ITMHelpdeskProblem(engineerHelpdeskId, problematicUserHelpdeskId.Value, categoryId);
                 repository.CreateProblem(newProblem);
 
                 ITMHelpdeskProblemHistory topicEntry = new ITMHelpdeskProblemHistory(newProblem.Id, topic, engineerHelpdeskId, true);

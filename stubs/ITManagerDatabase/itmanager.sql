@@ -246,6 +246,12 @@ CREATE TABLE dbo."HELPDESK_HISTORY" (
     "updated_at" text
 );
 
+-- Helpdesk operators, the users (user_id: ast."Resource"."Resource_id") who may record tickets. Where
+-- ITManager keeps them is not known (no code names it): this table is assumed.
+CREATE TABLE dbo."HELPDESK_OPERATOR" (
+    "user_id" integer PRIMARY KEY
+);
+
 -- Resource types (001's ResourceType; ids as above). ExcludedFromInventory keeps a type's resources
 -- out of the stocktakings.
 CREATE TABLE ast."ResourceType" (

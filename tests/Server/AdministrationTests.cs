@@ -125,10 +125,11 @@ namespace Bravinex.Tests.Server
         public void AnITManagerSourceBringsItsUsersAndTheHelpdeskTakesTheirProblems()
         {
             var admin = server.Admin();
+            admin.UpdateSettings(new SynchronizationSettings { AutoActivateNewUsers = true });
             var itm = new NpgsqlConnectionStringBuilder(server.ITManager);
             var engineerGuid = Guid.NewGuid();
-            ServerFixture.Execute(server.ITManager, @"INSERT INTO ast.""Resource"" (""ResourceType_id"", ""OU_id"", ""Name"", ""UserLogin"", ""Guid"", ""UserPassword"")
-                VALUES (1, 0, 'Inżynier Pomocy', 'inzynier', @p0, 'tajne')", engineerGuid.ToString());
+            ServerFixture.Execute(server.ITManager, @"INSERT INTO ast.""Resource"" (""Resource_id"", ""ResourceType_id"", ""OU_id"", ""Name"", ""UserLogin"", ""Guid"", ""UserPassword"")
+                VALUES (902, 1, 0, 'Inżynier Pomocy', 'inzynier', @p0, 'tajne'), (903, 1, 0, 'Zgłaszający', 'zglaszajacy', NULL, 'haslo')", engineerGuid.ToString());
             ServerFixture.Execute(server.ITManager, @"INSERT INTO dbo.""HELPDESK_CATEGORY"" (""name"") VALUES ('Sprzęt')");
             var source = new ITMUserAcquirerParameters($"{itm.Host},{itm.Port}", itm.Database, itm.Username, "") { InstanceName = "ITManager", IsActive = true };
 
@@ -140,20 +141,22 @@ namespace Bravinex.Tests.Server
             Assert.True(engineer.ChangeMyPassword(new ChangePassword("tajne", "nowe")));
             Assert.Equal("nowe", ServerFixture.Scalar(server.ITManager, @"SELECT ""UserPassword"" FROM ast.""Resource"" WHERE ""UserLogin"" = 'inzynier'"));
 
-            var problematic = admin.GetMySelf().UserId;
-            var fault = Assert.Throws<FaultException>(() => admin.CreateHelpdeskProblem(engineerGuid, Guid.Parse(problematic), 1, "Drukarka", "Nie drukuje"));
+            var problematic = Guid.Parse(admin.GetUsers().Single(u => u.Name == "zglaszajacy").UserId);
+            var fault = Assert.Throws<FaultException>(() => admin.CreateHelpdeskProblem(engineerGuid, problematic, 1, "Drukarka", "Nie drukuje"));
             Assert.Equal("Brak uprawnień.", fault.Message);
 
-            // The helpdesk rights the server keeps for an ITManager user; assigning a group reloads it.
-            ServerFixture.Execute(server.ServerPostgre, @"UPDATE dbo.""EFUser"" SET ""HasHelpeskRights"" = true WHERE ""UserId"" = @p0", engineerGuid.ToString());
-            var group = new EFUserGroup(Guid.NewGuid(), "Pomoc") { IsEnabled = true };
-            admin.AddGroup(group);
-            admin.AssignGroup(new List<string> { engineerGuid.ToString() }, group.Id);
+            // ITManager makes the engineer a helpdesk operator; the next synchronization brings the rights.
+            ServerFixture.Execute(server.ITManager, @"INSERT INTO dbo.""HELPDESK_OPERATOR"" (""user_id"") VALUES (902)");
+            admin.SynchronizeUsers();
+            engineer = server.Login("inzynier", "nowe");
+            Assert.True(Assert.IsType<ITMUser>(engineer.GetMySelf()).HasHelpeskRights);
             var category = Assert.Single(admin.GetHelpdeskCategories());
-            admin.CreateHelpdeskProblem(engineerGuid, Guid.Parse(problematic), category.Id, "Drukarka", "Nie drukuje");
+            fault = Assert.Throws<FaultException>(() => engineer.CreateHelpdeskProblem(engineerGuid, Guid.Parse(admin.GetMySelf().UserId), category.Id, "Drukarka", "Nie drukuje"));
+            Assert.Equal("Użytkownik nie istnieje.", fault.Message);
+            engineer.CreateHelpdeskProblem(engineerGuid, problematic, category.Id, "Drukarka", "Nie drukuje");
 
-            Assert.Equal(1L, ServerFixture.Scalar(server.ITManager, @"SELECT count(*) FROM dbo.""HELPDESK_PROBLEM"" WHERE ""category_id"" = @p0", category.Id));
-            Assert.Equal(2L, ServerFixture.Scalar(server.ITManager, @"SELECT count(*) FROM dbo.""HELPDESK_HISTORY"" WHERE ""entry"" IN ('Drukarka', 'Nie drukuje')"));
+            Assert.Equal("902 902 903", ServerFixture.Scalar(server.ITManager, @"SELECT concat_ws(' ', ""author_id"", ""it_id"", ""user_id"") FROM dbo.""HELPDESK_PROBLEM"" WHERE ""category_id"" = @p0", category.Id));
+            Assert.Equal("Drukarka 902 T, Nie drukuje 902", ServerFixture.Scalar(server.ITManager, @"SELECT string_agg(concat_ws(' ', ""entry"", ""user_id"", ""first_entry""), ', ' ORDER BY ""HELPDESK_HISTORY_ID"") FROM dbo.""HELPDESK_HISTORY"""));
         }
     }
 }

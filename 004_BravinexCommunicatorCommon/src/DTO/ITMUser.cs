@@ -14,6 +14,7 @@ namespace Bravinex.Communicator.Common.DTO
 
         }
 
+        [DataMember]
         public Boolean HasHelpeskRights { get; set; }
 
         public ITMUser(EFUser user, Boolean includeImage = false, Boolean includeOu =false): base(user, includeImage, includeOu)

@@ -84,6 +84,7 @@ namespace Bravinex.Communicator.Client2.ViewModel.Conversations
 
             this.StartConferenceCommand = new DelegateCommand(this.StartConference, this.CanStartConference);
             this.AddParticipantCommand = new DelegateCommand(this.AddParticipant, this.CanAddParticipant);
+            this.CreateHelpdeskProblemCommand = new DelegateCommand(this.CreateHelpdeskProblem, this.CanCreateHelpdeskProblem);
 
             this.events.GetEvent<MsgRecievedEvent>().Subscribe(this.MsgRecieved);
 
@@ -122,6 +123,7 @@ namespace Bravinex.Communicator.Client2.ViewModel.Conversations
             typingChecker.Start();
             GlobalCommands.StartConferenceCommand.RegisterCommand(this.StartConferenceCommand);
             GlobalCommands.AddParticipantsCommand.RegisterCommand(this.AddParticipantCommand);
+            GlobalCommands.CreateHelpdeskProblemEvent.RegisterCommand(this.CreateHelpdeskProblemCommand);
 
             // leave conversation [just our proccess] if this window will killed...
             this.NavigateToContactCommand = new DelegateCommand(this.NavigateToContact);
@@ -440,6 +442,7 @@ namespace Bravinex.Communicator.Client2.ViewModel.Conversations
             this.IsBusy = false;
             this.StartConferenceCommand.RaiseCanExecuteChanged();
             this.AddParticipantCommand.RaiseCanExecuteChanged();
+            this.CreateHelpdeskProblemCommand.RaiseCanExecuteChanged();
 
             // Restores the draft saved in OnNavigatedFrom, or clears the input when there is no
             // conversation.
@@ -508,6 +511,40 @@ namespace Bravinex.Communicator.Client2.ViewModel.Conversations
         private bool CanAddParticipant()
         {
             return !this.IsReadOnly;
+        }
+
+        private bool CanCreateHelpdeskProblem()
+        {
+            return this.Conversation != null;
+        }
+
+        /// <summary>
+        /// Asks for the ticket's category, user and topic, then records it in the helpdesk with the
+        /// conversation's messages, written as the clipboard copy writes them, as its entry.
+        /// </summary>
+        private async void CreateHelpdeskProblem()
+        {
+            var conversation = this.Conversation;
+            var form = new Client2.ViewModel.Controls.CreateHelpdeskProblemVM(
+                await this.helpdeskService.GetCategoriesAsync(),
+                conversation.GetModel().Messages,
+                this.userService.GetUsersByIds(conversation.RecipientsWithoutMe.Select(r => r.Id)),
+                conversation.FirstRecipientWuthoutMe?.Id);
+            if ((bool)await DialogHost.Show(new Views.Controls.CreateHelpdeskProblemDialog(form), "RootDialog"))
+            {
+                var entry = string.Join(Environment.NewLine, form.Msgs.Select(m =>
+                    "[" + m.TimeShort + " " + this.userService.GetUser(m.AuthorId)?.DisplayName + "]: " + m.Text));
+                try
+                {
+                    await this.helpdeskService.CreateProblemAsync(this.userService.MyId, form.SelectedUser.UserId, form.SelectedCategory.Id, form.Topic, entry);
+                }
+                catch (System.ServiceModel.FaultException e)
+                {
+                    await DialogHost.Show(
+                        new Views.Controls.OkDialog(
+                            new Client2.ViewModel.Controls.DialogVM((string)Application.Current.Resources["Warning"], e.Message)), "RootDialog");
+                }
+            }
         }
 
         private bool CanStartConference()

@@ -16,6 +16,7 @@ namespace Bravinex.Communicator.Server.Service.ITManager
         public Table<ITMHelpdeskProblem> Problems;
         public Table<ITMHelpdeskProblemHistory> ProblemsHistory;
         public Table<ITMHelpdeskCategory> HelpdeskCategories;
+        public Table<ITMHelpdeskOperator> HelpdeskOperators;
 
         public ITMContext(string connection) : base(new ITManagerDatabase.ITMPostgreSqlConnection(connection)) { }
     }

@@ -56,10 +56,19 @@ namespace Bravinex.Communicator.Server.Service.ITManager
             }
         }
 
+        /// <summary>
+        /// The ids GetUsers gives the users who are helpdesk operators.
+        /// </summary>
         public IEnumerable<Guid> GetHelpdeskOperatorsIds()
         {
-            // Always an empty sequence.
-            yield break;
+            var operators = from o in this.context.HelpdeskOperators
+                            join r in this.context.Resources on o.UserId equals r.Id
+                            select r;
+            foreach (var user in operators.ToList())
+            {
+                Guid parsed;
+                yield return !string.IsNullOrWhiteSpace(user.Guid) && Guid.TryParse(user.Guid, out parsed) ? parsed : ToGuid(user.Id).Value;
+            }
         }
 
         public IEnumerable<EFOrganizationalUnit> GetOrganizationalUnits(bool withoutController = false, int? domainControllerId = null)
@@ -172,6 +181,7 @@ namespace Bravinex.Communicator.Server.Service.ITManager
             // All LIFESPAN relations are loaded once and searched in memory for each user.
             var userRelations = this.context.Relations.Where(r => r.RelationType == (int) ResourceRelationType.LIFESPAN).ToList();
             var ouIds = this.context.OUs.Where(g => g.Hide == null || g.Hide != 'T').ToList();
+            var operatorIds = this.GetHelpdeskOperatorsIds().ToList();
 
             if (withoutController)
             {
@@ -236,7 +246,8 @@ namespace Bravinex.Communicator.Server.Service.ITManager
                     Title = itmUser.Title,
                     Phone = itmUser.UserPhone,
                     Phone2 = itmUser.UserMobilePhone,
-                    Office = itmUser.Office
+                    Office = itmUser.Office,
+                    HasHelpeskRights = operatorIds.Contains(userId.Value)
                 };
 
 
