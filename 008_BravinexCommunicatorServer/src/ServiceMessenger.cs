@@ -439,20 +439,16 @@ namespace Bravinex.Communicator.Server
 
             // The rows name ITManager's resources, found by login as the messenger names its users.
             int engineerHelpdeskId;
-            int? problematicUserHelpdeskId;
+            int problematicUserHelpdeskId;
             using (var downloader = new ITMDataDownloader(connectionStr))
             {
                 engineerHelpdeskId = downloader.GetUserByName(engineer.Name).Id;
-                problematicUserHelpdeskId = downloader.GetUserByName(problematicUser.Name)?.Id;
-            }
-            if (problematicUserHelpdeskId == null)
-            {
-                throw new FaultException("Użytkownik nie istnieje.");
+                problematicUserHelpdeskId = downloader.GetUserByName(problematicUser.Name).Id;
             }
 
             using (var repository = new ITMHeldeskRepository(connectionStr))
             {
-                ITMHelpdeskProblem newProblem = new ITMHelpdeskProblem(engineerHelpdeskId, problematicUserHelpdeskId.Value, categoryId);
+                ITMHelpdeskProblem newProblem = new ITMHelpdeskProblem(engineerHelpdeskId, problematicUserHelpdeskId, categoryId);
                 repository.CreateProblem(newProblem);
 
                 ITMHelpdeskProblemHistory topicEntry = new ITMHelpdeskProblemHistory(newProblem.Id, topic, engineerHelpdeskId, true);

@@ -151,8 +151,6 @@ namespace Bravinex.Tests.Server
             engineer = server.Login("inzynier", "nowe");
             Assert.True(Assert.IsType<ITMUser>(engineer.GetMySelf()).HasHelpeskRights);
             var category = Assert.Single(admin.GetHelpdeskCategories());
-            fault = Assert.Throws<FaultException>(() => engineer.CreateHelpdeskProblem(engineerGuid, Guid.Parse(admin.GetMySelf().UserId), category.Id, "Drukarka", "Nie drukuje"));
-            Assert.Equal("Użytkownik nie istnieje.", fault.Message);
             engineer.CreateHelpdeskProblem(engineerGuid, problematic, category.Id, "Drukarka", "Nie drukuje");
 
             Assert.Equal("902 902 903", ServerFixture.Scalar(server.ITManager, @"SELECT concat_ws(' ', ""author_id"", ""it_id"", ""user_id"") FROM dbo.""HELPDESK_PROBLEM"" WHERE ""category_id"" = @p0", category.Id));
