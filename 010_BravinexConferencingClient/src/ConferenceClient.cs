@@ -45,7 +45,7 @@ namespace Bravinex.Conferencing.Client
 
         public bool IsRunning
         {
-            get { return receiveTask?.Status == TaskStatus.Running; }
+            get { return receiveTask?.IsCompleted == false; }
         }
 
         /// <summary>

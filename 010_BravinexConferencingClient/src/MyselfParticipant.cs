@@ -50,12 +50,21 @@ namespace Bravinex.Conferencing.Client
 
         public DataPacket Receive()
         {
-            return dispatcher.Receive();
+            return Received(dispatcher.Receive());
         }
 
         public DataPacket TryReceive()
         {
-            return dispatcher.TryReceive();
+            return Received(dispatcher.TryReceive());
+        }
+
+        /// <summary>
+        /// A packet that arrived counts as an interaction on the connection.
+        /// </summary>
+        private DataPacket Received(DataPacket packet)
+        {
+            Statistics.RegisterDownload(packet == null ? 0 : 1);
+            return packet;
         }
 
         /// <summary>

@@ -93,6 +93,7 @@ namespace Bravinex.Conferencing.Server
                     Scheduler.Run(service.PingAllConferences).Every(5000);
                     Scheduler.Run(service.RemoveDisconnectedUsers).Every(1000);
                     Scheduler.Run(service.RemoveEmptyRooms).Every(5000);
+                    Scheduler.Run(service.LimitReceivingQualities).Every(5000);
 
                     await Task.Delay(100);
                 }

@@ -112,6 +112,47 @@ namespace Bravinex.Tests.Conferencing
         }
 
         [Fact]
+        public void AConferenceGoesOnPastTenSeconds()
+        {
+            var room = Room();
+            using (var sender = Join("sender-" + room, room, new VideoDevice(0, 640, 480)))
+            using (var receiver = Join("receiver-" + room, room))
+            {
+                var disconnected = 0;
+                sender.Disconnected += (s, e) => disconnected++;
+                receiver.Disconnected += (s, e) => disconnected++;
+                sender.StartVideo(new LayerDefinitions());
+
+                // The sender receives only the server's pings and probes, which must keep its
+                // connection alive past the 10 s limit as the frames keep the receiver's.
+                Thread.Sleep(10500);
+                var remote = receiver.Conference.Single(p => p.Id == "sender-" + room);
+                var seen = remote.CurrentFrameId;
+                Eventually(() => remote.CurrentFrameId > seen, "frames still arrive");
+                Assert.Equal(0, disconnected);
+                Assert.True(sender.IsRunning && receiver.IsRunning);
+            }
+        }
+
+        [Fact]
+        public void ASecondJoinOfAJoinedClientIsRefused()
+        {
+            var room = Room();
+            using (var member = Join("member-" + room, room))
+            {
+                Assert.True(member.IsRunning);
+                var again = Task.Run(() => member.JoinRoom(room));
+                Assert.True(again.Wait(1000), "the refusal comes at once");
+                Assert.False(again.Result);
+
+                using (Join("later-" + room, room))
+                {
+                    Eventually(() => member.Conference.Any(p => p.Id == "later-" + room), "the member still receives");
+                }
+            }
+        }
+
+        [Fact]
         public void AMemberWhoLogsOutOrDropsIsGoneForTheRest()
         {
             var room = Room();

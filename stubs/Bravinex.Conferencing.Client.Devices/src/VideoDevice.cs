@@ -77,7 +77,7 @@ namespace Bravinex.Conferencing.Client.Tools.Videos
         {
             previewer = previewer ?? new Timer(_ =>
             {
-                using (var picture = Draw(previewFrame++))
+                using (var picture = Draw(previewFrame++, Width, Height))
                 {
                     ShowPreview(picture);
                 }
@@ -107,18 +107,18 @@ namespace Bravinex.Conferencing.Client.Tools.Videos
             {
                 return null;
             }
-            var picture = Draw(frame++);
+            var picture = Draw(frame++, width, height);
             ShowPreview(picture);
             return picture;
         }
 
-        private Bitmap Draw(int number)
+        private Bitmap Draw(int number, int width, int height)
         {
-            var picture = new Bitmap(Width, Height, PixelFormat.Format24bppRgb);
+            var picture = new Bitmap(width, height, PixelFormat.Format24bppRgb);
             using (var graphics = Graphics.FromImage(picture))
             {
                 graphics.Clear(Color.Gray);
-                graphics.FillRectangle(Brushes.White, number * 8 % Width, 0, 16, Height);
+                graphics.FillRectangle(Brushes.White, number * 8 % width, 0, 16, height);
             }
             return picture;
         }
