@@ -113,13 +113,16 @@ namespace Prism.Interactivity.InteractionRequest
 namespace Prism.Interactivity
 {
     /// <summary>
-    /// Shows WindowContent in a window titled with the notification; content that is
+    /// Shows WindowContent, or a new instance of WindowContentType for each request, in a window
+    /// titled with the notification; content that is
     /// IInteractionRequestAware (the view or its view model) gets the notification and closes the
     /// window with FinishInteraction. The request's callback runs when the window closes.
     /// </summary>
     public class PopupWindowAction : TriggerAction
     {
         public FrameworkElement WindowContent { get; set; }
+
+        public Type WindowContentType { get; set; }
 
         public bool IsModal { get; set; }
 
@@ -128,7 +131,8 @@ namespace Prism.Interactivity
         protected internal override void Invoke(object parameter)
         {
             // A content still showing in a window is not shown again.
-            if (!(parameter is InteractionRequestedEventArgs args) || this.WindowContent.Parent != null)
+            var content = this.WindowContentType != null ? (FrameworkElement)Activator.CreateInstance(this.WindowContentType) : this.WindowContent;
+            if (!(parameter is InteractionRequestedEventArgs args) || content.Parent != null)
                 return;
 
             var window = new Window
@@ -140,12 +144,12 @@ namespace Prism.Interactivity
             };
             if (this.CenterOverAssociatedObject)
                 window.WindowStartupLocation = WindowStartupLocation.CenterOwner;
-            foreach (var aware in new object[] { this.WindowContent, this.WindowContent.DataContext }.OfType<IInteractionRequestAware>().Distinct())
+            foreach (var aware in new object[] { content, content.DataContext }.OfType<IInteractionRequestAware>().Distinct())
             {
                 aware.Notification = args.Context;
                 aware.FinishInteraction = window.Close;
             }
-            window.Content = this.WindowContent;
+            window.Content = content;
             window.Closed += (s, e) =>
             {
                 // Freed before the callback, which may raise the next request for the same content.
