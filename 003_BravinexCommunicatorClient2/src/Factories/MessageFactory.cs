@@ -32,8 +32,9 @@ namespace Bravinex.Communicator.Client2.Factories
         /// </summary>
         public Client2.ViewModel.Conversations.MessageVM Create(Message message)
         {
-            // Text checks run before the type checks, so any subtype whose text ends in an image
-            // extension or "gif" gets a media or GIF view model.
+            // Text checks run before the type checks, so any subtype whose text is an image URI
+            // gets a media view model, and any non-ticket whose text is a URI ending in "gif"
+            // gets a GIF view model.
             if (IsImageMessage(message))
             {
                 return new Client2.ViewModel.Messages.MediaMessageVM(message, service);
@@ -93,8 +94,10 @@ namespace Bravinex.Communicator.Client2.Factories
 
         private bool IsGifMessage(Message msg) 
         {
-            // Matches any text ending in "gif", with no dot or URI check, e.g. "see gif".
-            return msg?.Text != null && msg.Text.EndsWith("gif");
+            // Matches non-ticket text ending in "gif" that also parses as an absolute URI.
+            Uri uriResult;
+            return msg?.Text != null && !(msg is DownloadTicket) && msg.Text.EndsWith("gif")
+                && Uri.TryCreate(msg.Text, UriKind.Absolute, out uriResult);
         }
     }
 }
