@@ -319,10 +319,21 @@ namespace Bravinex.Communicator.Client2.ViewModel.Calendars
                 this.IsBusy = true;
             }
 
-            var result = await downloadTask.ConfigureAwait(false);
-            // Not reached when the download throws, since the await above rethrows the fault.
-            this.IsBusy = false;
-            return result;
+            try
+            {
+                return await downloadTask.ConfigureAwait(false);
+            }
+            catch
+            {
+                // A failed download shows an empty range instead of escaping into the async void
+                // handlers that call this.
+                return Enumerable.Empty<Appointment>();
+            }
+            finally
+            {
+                // Also reached when the download throws, so the indicator is always cleared.
+                this.IsBusy = false;
+            }
         }
 
         private void Schedule_AppointmentDateTimeChanged(object sender, DateChangedEventsArgs e)
