@@ -286,7 +286,7 @@ namespace Bravinex.Communicator.Client2.ViewModel.Calendars
 
             if (result is bool showresult && showresult)
             {
-                var addnewUsers = vm.SelectedUsers.Select(u => new AppointmentParticipantDTO() {InvitedUserId = u.Id});
+                var addnewUsers = vm.SelectedUsers.Select(u => new AppointmentParticipantDTO() {InvitedUserId = u.Id}).ToList();
                 // The same DTO objects go into the shown list and the model, matching how
                 // RemoveParticipant finds them.
                 invitedUsers.AddRange(addnewUsers);
