@@ -104,7 +104,7 @@ namespace Bravinex.Communicator.Client2.ViewModel.Calendars
 
         private bool isPickerOpened;
 
-        public bool IsPickerOpened { get => isPickerOpened = false; set => SetProperty(ref value, isPickerOpened); }
+        public bool IsPickerOpened { get => isPickerOpened; set => SetProperty(ref isPickerOpened, value); }
 
         public DelegateCommand NextCommand { get; }
         public DelegateCommand PreviousCommand { get; }
