@@ -317,7 +317,12 @@ namespace Bravinex.Communicator.Client2.ViewModel.Conferences
             if (toggle == true)
             {
                 // Puts the camera back as the capturer, in case screen sharing replaced it
-                // earlier.
+                // earlier. Any running capture is stopped before the device is replaced.
+                HighlightWindow.HideBorder();
+                if (client.IsCapturing)
+                {
+                    await client.StopVideo();
+                }
                 client.UpdateCaptureDevice(video);
                 this.StartVideo();
             }
@@ -518,12 +523,15 @@ namespace Bravinex.Communicator.Client2.ViewModel.Conferences
         private void Participant_MediaChanged(object sender, MediaChangedEventArgs e)
         {
             ThreadContext.RunOnUIThread(() => {
-                // Assumes the participant is already in Participants. If no participant with this
-                // id is present, FirstOrDefault returns null and the assignment throws.
+                // Events for a participant that is not in Participants, for example one that has
+                // just left, are ignored.
+                var participant = Participants.FirstOrDefault(p => p.Id == e.Participant.Id);
+                if (participant == null)
+                    return;
                 if (e.MediaType == MediaType.Video)
-                    Participants.FirstOrDefault(p => p.Id == e.Participant.Id).VideoEnabled = e.Available;
+                    participant.VideoEnabled = e.Available;
                 else if (e.MediaType == MediaType.Audio)
-                    Participants.FirstOrDefault(p => p.Id == e.Participant.Id).AudioEnabled = e.Available;
+                    participant.AudioEnabled = e.Available;
                 // A change in video availability alters how many tiles are shown, so the receiving
                 // qualities are sent again.
                 this.OnToogleGridView(GridViewChecked);
