@@ -7,7 +7,7 @@ using System.Windows.Threading;
 namespace Bravinex.Communicator.Client2.ViewModel.Controls
 {
     /// <summary>
-    /// Holds an image fetched from Url. Loading starts only through SetImage, not by setting Url.
+    /// Holds an image fetched from Url. Setting Url starts loading through SetImage.
     /// </summary>
     public class AsyncImage : DispatcherObject, INotifyPropertyChanged
     {
@@ -39,6 +39,7 @@ namespace Bravinex.Communicator.Client2.ViewModel.Controls
 
                 _url = value;
                 OnPropertyChanged("Url");
+                SetImage();
             }
         }
 
