@@ -38,6 +38,7 @@ namespace Bravinex.Communicator.Client2.ViewModel.Conversations
         public void OnNavigatedTo(NavigationContext context)
         {
             MessageList = new MessageListVM();
+            RaisePropertyChanged(nameof(MessageList));
             var ids = IdsFromParameters(context);
             if (ids != null)
             {
