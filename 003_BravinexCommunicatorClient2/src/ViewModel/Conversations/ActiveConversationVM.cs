@@ -373,7 +373,14 @@ namespace Bravinex.Communicator.Client2.ViewModel.Conversations
                                 // Locally held messages are kept. Server messages are added only
                                 // when their MessageId is not already present, so nothing appears
                                 // twice.
-                                temp.AddRange(temp2.Where(m => !temp.Any(t => t.MessageId == m.MessageId)));
+                                if (temp == null)
+                                {
+                                    temp = temp2.ToList();
+                                }
+                                else
+                                {
+                                    temp.AddRange(temp2.Where(m => !temp.Any(t => t.MessageId == m.MessageId)));
+                                }
                             }
 
                             // add related messages to main history list
