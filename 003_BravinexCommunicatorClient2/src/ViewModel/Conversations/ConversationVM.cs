@@ -215,7 +215,7 @@ namespace Bravinex.Communicator.Client2.ViewModel.Conversations
             for (int i = endIndex; i > endIndex - this.model.Messages.Count; i--)
             {
                 if (i < 0
-                    || i < this.model.Messages.Count)
+                    || i >= this.MessageList.Messages.Count)
                     continue;
 
                 // System messages have no delivery state and are left untouched.
