@@ -79,7 +79,7 @@ namespace Bravinex.Communicator.Client2.ViewModel.Conversations
 
         public void AddMessages(List<Message> messages)
         {
-            this.Messages.AddMessages(messages?.ConvertAll(msg => MessageFactory.Instance.Create(msg)));
+            this.Messages?.AddMessages(messages?.ConvertAll(msg => MessageFactory.Instance.Create(msg)));
         }
 
         public void AddMessage(Message message)
