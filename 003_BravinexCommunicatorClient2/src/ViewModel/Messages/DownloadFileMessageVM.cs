@@ -125,7 +125,8 @@ namespace Bravinex.Communicator.Client2.ViewModel.Messages
                     }
 
                     var ext = new FileInfo(Path.Combine(model.FilePath, FileName))?.Extension;
-                    return DownloadCompleted && !Failed && (ext == null || !(new[] { "exe", "bat", "jar" }.Any((ext_) => ext.ToLowerInvariant().Contains(ext_))));
+                    return DownloadCompleted && !Failed && (ext == null || !(new[] { "exe", "bat", "jar" }.Any((ext_) => ext.ToLowerInvariant().Contains(ext_))
+                        || new[] { "cmd", "com", "scr", "pif", "msi", "msp", "msc", "vbs", "vbe", "js", "jse", "wsf", "wsh", "ps1", "hta", "cpl", "lnk", "reg", "scf", "inf", "url", "application", "appref-ms", "gadget" }.Contains(ext.TrimStart('.').ToLowerInvariant())));
                 }
                 catch
                 {
