@@ -130,7 +130,7 @@ namespace Bravinex.Communicator.Client2.ViewModel.RecentContacts
 
             foreach (var conv in Recent.Conversations)
             {
-                var output = conv.Messages?.Select(m => $"[{m.TimeShort} {(service.GetUser(m.AuthorId) as Common.DTO.User)?.DisplayName}]: {m.Text}");
+                var output = conv.Messages?.Select(m => $"[{m.TimeShort} {(service.GetUser(m.AuthorId) as Common.DTO.User)?.DisplayName}]: {m.Text}") ?? Enumerable.Empty<string>();
                 lines+= string.Join(Environment.NewLine, output) + Environment.NewLine + Environment.NewLine;
             }
             System.Windows.Clipboard.SetText(lines);
