@@ -57,7 +57,7 @@ namespace Bravinex.Communicator.Client2.ViewModel.RecentContacts
                 if (SetProperty(ref searchText, value))
                 {
                     // Filterable is null until the first OnNavigatedTo. Changing SearchText before
-                    // then throws here.
+                    // then applies no filter.
                     FilterChanged(value);
                 }
             }
@@ -140,8 +140,8 @@ namespace Bravinex.Communicator.Client2.ViewModel.RecentContacts
         {
             ThreadContext.RunOnUIThread(() =>
             {
-                // Throws if a message arrives before the first navigation has created Filterable.
-                Filterable.Refresh(null);
+                // Does nothing if a message arrives before the first navigation has created Filterable.
+                Filterable?.Refresh(null);
             }, DispatcherPriority.Background);
         }
 
@@ -164,10 +164,11 @@ namespace Bravinex.Communicator.Client2.ViewModel.RecentContacts
 
         public void Dispose()
         {
-            // Unsubscribes the repository ConversationStarted handler only. MessageReceived and
-            // the service's CreatedConversation handlers stay attached after this call.
+            // Unsubscribes the repository and service handlers.
             eventAggregator.GetEvent<SelectedUsersEvent>().Unsubscribe(StartNewConversation);
             repository.ConversationStarted -= OnConversationStarted;
+            repository.MessageReceived -= OnConversationMessageReceived;
+            conversationService.CreatedConversation -= OnConversationStarted;
             Recents = null;
             VMCollection.Unsubscribe();
             Filterable = null;
@@ -192,7 +193,7 @@ namespace Bravinex.Communicator.Client2.ViewModel.RecentContacts
 
         private void FilterChanged(string text)
         {
-            Filterable.SetFilter(recent => RecentFilter(recent, text));
+            Filterable?.SetFilter(recent => RecentFilter(recent, text));
         }
 
         /// <summary>
@@ -241,9 +242,8 @@ namespace Bravinex.Communicator.Client2.ViewModel.RecentContacts
             {
                 // int.Parse throws if "id" is not an integer string.
                 int idvalue = int.Parse(id.ToString());
-                // Throws if any entry checked before the match has a null LastConversation,
-                // because the lambda dereferences it without a null check.
-                RecentContactVM c = VMCollection.FirstOrDefault(s => s.LastConversation.Id == idvalue);
+                // Entries with a null LastConversation never match.
+                RecentContactVM c = VMCollection.FirstOrDefault(s => s.LastConversation?.Id == idvalue);
                 if (c != null && !refreshOnly)
                 {
                     Selected = c;
