@@ -141,7 +141,18 @@ namespace Bravinex.Communicator.Client2.ViewModel.Settings
                     InProgress = false;
                     return;
                 }
-                var bitmap = System.Drawing.Image.FromFile(fDialog.FileName);
+                System.Drawing.Image bitmap;
+                try
+                {
+                    bitmap = System.Drawing.Image.FromFile(fDialog.FileName);
+                }
+                catch (Exception)
+                {
+                    Error = new DefaulErrorInfo(InfoType.Error,
+                        Application.Current.Resources["ErrorAvatarHasBeenChanged"] as string);
+                    InProgress = false;
+                    return;
+                }
                 byte[] imageBytes;
                 using (MemoryStream ms = new MemoryStream())
                 {
