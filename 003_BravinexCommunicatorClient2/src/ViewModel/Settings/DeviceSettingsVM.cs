@@ -168,7 +168,8 @@ namespace Bravinex.Communicator.Client2.ViewModel.Settings
         public void TestAudio()
         {
            
-            // Each start replaces _a without disposing the previous instance.
+            // Each start stops and replaces any previous instance.
+            StopTestAudio();
             _a = new AudioDevice(SelectedAudioDeviceIndex);
             // The handler is attached after recording starts, so the earliest buffers may be
             // missed.
@@ -180,20 +181,22 @@ namespace Bravinex.Communicator.Client2.ViewModel.Settings
         private void _a_DataAvailable(byte[] bytes)
         {
             // Captured samples are fed straight back to the same device.
-            _a.AddSamples(bytes, 0, bytes.Length);
+            _a?.AddSamples(bytes, 0, bytes.Length);
         }
 
         private AudioDevice _a;
 
         public async void StopTestAudio()
         {
-            if (_a != null)
+            var a = _a;
+            if (a != null)
             {
 
-                _a.DataAvailable -= _a_DataAvailable;
-                await _a.StopRecording();
+                a.DataAvailable -= _a_DataAvailable;
+                _a = null;
+                await a.StopRecording();
 
-                _a.Dispose();
+                a.Dispose();
             }
         }
 
