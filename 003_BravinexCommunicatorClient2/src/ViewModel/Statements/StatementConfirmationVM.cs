@@ -7,6 +7,7 @@ using Prism.Commands;
 using Prism.Interactivity.InteractionRequest;
 using Prism.Mvvm;
 using System;
+using System.ComponentModel;
 
 namespace Bravinex.Communicator.Client2.ViewModel.Statements
 {
@@ -59,10 +60,14 @@ namespace Bravinex.Communicator.Client2.ViewModel.Statements
             {
                 statementConfirmation = value as StatementConfirmation;
                 Statement = new StatementVM(statementConfirmation.statement);
+                var statementNotifier = Statement as INotifyPropertyChanged;
+                if (statementNotifier != null)
+                    statementNotifier.PropertyChanged += (s, e) => AcceptCommand.RaiseCanExecuteChanged();
                 Author = Factories.UserFactory.Instance.Create(statementConfirmation.author);
                 OnPropertyChanged("Notification");
                 OnPropertyChanged("Statement");
                 OnPropertyChanged("Author");
+                AcceptCommand.RaiseCanExecuteChanged();
             }
         }
     }
