@@ -86,6 +86,11 @@ namespace Bravinex.Communicator.Client2.ViewModel.Users
 
         private void OnConversationStarted(ExtendedConversation conversation)
         {
+            // Before the first navigation the lists do not exist yet; OnNavigatedTo builds them
+            // from the active conversations.
+            if (Items == null || Filterable == null)
+                return;
+
             var vm = convMapper(conversation);
             Items.Add(vm);
 
@@ -103,6 +108,8 @@ namespace Bravinex.Communicator.Client2.ViewModel.Users
         private void Filter(UserFilter userFilter)
         {
             this.userFilter = userFilter.Text;
+            if (Filterable == null)
+                return;
             Filterable.SetFilter(filter);
             Filterable.UpdateSorting("GroupName", true);
         }
