@@ -100,8 +100,9 @@ namespace Bravinex.Communicator.Client2.ViewModel.Users
 
         private void StartGroupConversation()
         {
-            // Users is null until OnNavigatedTo has loaded ids, so this command assumes a
-            // navigation with "ids" came first.
+            // Users is null until OnNavigatedTo has loaded ids; until then there is nothing to start.
+            if (Users == null)
+                return;
             List<string> ids = Users.Select(u => u.Id).ToList();
             // Reuses an existing recent entry for the same set of ids, so starting the same group
             // twice opens one conversation.
@@ -141,6 +142,7 @@ namespace Bravinex.Communicator.Client2.ViewModel.Users
                     // Raised on both paths because the first navigation assigns Filterable after
                     // the view has already bound to it.
                     OnPropertyChanged(() => Filterable);
+                    StartGroupEmailCommand.RaiseCanExecuteChanged();
                 }
             }
 
