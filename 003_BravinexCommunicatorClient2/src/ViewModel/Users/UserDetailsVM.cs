@@ -195,7 +195,7 @@ namespace Bravinex.Communicator.Client2.ViewModel.Users
             this.convService = convService;
             this.userWatcher = userWatcher;
 
-            this.StartConversationCommand = new DelegateCommand(this.StartConversation);
+            this.StartConversationCommand = new DelegateCommand(this.StartConversation, () => this.User != null);
             // Registering with global composite commands lets shared menus run these commands for
             // the user shown.
             GlobalCommands.StartConversationCommand.RegisterCommand(this.StartConversationCommand);
@@ -281,6 +281,7 @@ namespace Bravinex.Communicator.Client2.ViewModel.Users
             this.StartWatchingCommand.RaiseCanExecuteChanged();
             this.StopWatchingCommand.RaiseCanExecuteChanged();
             this.StartEmailCommand.RaiseCanExecuteChanged();
+            this.StartConversationCommand.RaiseCanExecuteChanged();
         }
 
         public bool IsNavigationTarget(NavigationContext navigationContext)
