@@ -188,6 +188,8 @@ namespace Bravinex.Communicator.Client2.ViewModel.Users
             if (e.PropertyName == "Status")
             {
                 OnPropertyChanged("Status");
+                OnPropertyChanged("BottomText");
+                OnPropertyChanged("GroupText");
             }
             if (e.PropertyName == "StatusText")
             {
