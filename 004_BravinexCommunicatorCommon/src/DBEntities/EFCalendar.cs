@@ -33,9 +33,10 @@ namespace Bravinex.Communicator.Common.DBEntities
         /// manual assignment
         /// </summary>
         public EFCalendar(string ownerId, string name)
+            : this()
         {
-            // This constructor does not chain to the empty one, so Permissions and Appointments
-            // stay null until they are assigned or loaded.
+            // This constructor chains to the empty one, so Permissions and Appointments start
+            // empty.
             OwnerId = ownerId;
             Name = name;
         }
