@@ -352,7 +352,7 @@ namespace Bravinex.Communicator.Common.DTO
     {
         [DataMember, System.Xml.Serialization.XmlIgnore]
         [Display(Name = "Klucz (użytkownik/hasło)")]
-        [Range(6, 30, ErrorMessage= "Hasło musi mieć odpowiednią długość ({1} - {2} (znaków))")]
+        [StringLength(30, MinimumLength = 6, ErrorMessage= "Hasło musi mieć odpowiednią długość ({2} - {1} (znaków))")]
         public string SecretKey { get; set; }
     }
 
