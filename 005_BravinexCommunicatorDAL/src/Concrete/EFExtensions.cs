@@ -94,11 +94,11 @@ namespace Bravinex.Communicator.DAL.Concrete
         /// <returns>Filtered and pagable collection.</returns>
         public static Paged<System.Collections.Generic.List<T>> AsPaged<T>(this IQueryable<T> q, PagingInfo pagination) where T : class
         {
-            // The count below runs on the paged query, not the full one.
+            // The count below runs on the full query, not the paged one.
             var result = q.Page(pagination);
-            // TotalItems therefore holds at most ItemsPerPage, e.g. 20 per page on page 2 of 45
-            // rows gives 20, not 45. The paging info passed in is changed in place.
-            pagination.TotalItems = result.Count();
+            // TotalItems therefore holds the full row count, e.g. 45 for 45 rows at 20 per
+            // page. The paging info passed in is changed in place.
+            pagination.TotalItems = q.Count();
             // Executes the query a second time to materialise the page.
             return new Paged<System.Collections.Generic.List<T>>(result.ToList(), pagination);
         }
