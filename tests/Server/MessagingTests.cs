@@ -59,6 +59,8 @@ namespace Bravinex.Tests.Server
             var contact = Assert.Single(anna.Service.GetFavoriteContacts());
             Assert.Equal((piotr.Id, "Zespół"), (contact.MyContactId, contact.CustomGroup));
             Assert.Empty(piotr.Service.GetFavoriteContacts());
+            // The built-in administrator has no favourites row of its own.
+            Assert.Empty(server.Admin().GetFavoriteContacts());
         }
 
         [Fact]

@@ -112,18 +112,16 @@ namespace Bravinex.Communicator.DAL.Concrete
         /// <returns>List of contact.</returns>
         public List<EFContact> GetContactsByOwner(string userId)
         {
-            // Fallback used only when the table is empty; a default ContactList that is null would
-            // throw at ToList below.
+            // Fallback used only when the table is empty.
             EFFavoriteContacts result = new EFFavoriteContacts();
-            // This checks that any row exists, not one for this user, so a missing owner still
-            // throws at First.
+            // This checks that any row exists, not one for this user; a missing owner yields null.
             if (context.UsersContacts.Any())
             {
                 result = context.UsersContacts
                     .Include(c => c.ContactList)
-                    .First(c => c.Owner_UserId == userId);
+                    .FirstOrDefault(c => c.Owner_UserId == userId);
             }
-            return result.ContactList.ToList();
+            return result == null ? new List<EFContact>() : result.ContactList.ToList();
         }
 
         /// <summary>
@@ -170,11 +168,12 @@ namespace Bravinex.Communicator.DAL.Concrete
                 contact.ContactList = contacts;
 
                 // Any exception in the whole update, including a missing favourites row, is
-                // swallowed and nothing is saved.
+                // passed to the caller and nothing is saved.
                 context.SaveChanges();
             }
             catch
             {
+                throw;
             }
 
         }
