@@ -35,9 +35,8 @@ namespace Bravinex.Communicator.DAL.Concrete
         /// <param name="items">Messages to be stored.</param>
         public void AddOrUpdate(List<EFMessage> items)
         {
-            // Uses the Items property rather than the items parameter, so the list passed in has
-            // no effect on what is stored.
-            context.Messages.AddOrUpdate(Items.ToArray());
+            // Upserts the messages passed in through the items parameter.
+            context.Messages.AddOrUpdate(items.ToArray());
             context.SaveChanges();
         }
 
