@@ -156,7 +156,7 @@ namespace Bravinex.Communicator.DAL.Concrete
 
             if (statement.Images.Any())
             {
-                for (int i = 0; i < statement.Images.Count; i++)
+                for (int i = statement.Images.Count - 1; i >= 0; i--)
                 {
                     this.context.Images.Attach(statement.Images[i]);
                     this.context.Images.Remove(statement.Images[i]);
