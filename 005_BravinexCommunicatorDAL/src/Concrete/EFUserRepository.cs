@@ -114,8 +114,7 @@ namespace Bravinex.Communicator.DAL.Concrete
 
         /// <summary>
         /// Soft delete: the row stays and only IsDeleted is set. Attach comes before the change so
-        /// the change is tracked. Any save error is swallowed, so callers cannot tell whether the
-        /// change was saved.
+        /// the change is tracked. Any save error is passed on to the caller.
         /// </summary>
         public void Remove(EFUser item)
         {
@@ -127,11 +126,12 @@ namespace Bravinex.Communicator.DAL.Concrete
             }
             catch
             {
+                throw;
             }
         }
 
         /// <summary>
-        /// Clears the soft-delete flag. Save errors are swallowed the same way as in Remove.
+        /// Clears the soft-delete flag. Save errors are passed on the same way as in Remove.
         /// </summary>
         public void Restore(EFUser item)
         {
@@ -143,6 +143,7 @@ namespace Bravinex.Communicator.DAL.Concrete
             }
             catch
             {
+                throw;
             }
         }
 
