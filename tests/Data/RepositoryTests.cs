@@ -134,6 +134,8 @@ namespace Bravinex.Tests.Data
             var active = new EFWelcomeMessage { Title = Name("active"), IsActive = true, Author = author };
             active.Images.Add(new EFImage(new byte[] { 4 }) { FileName = "a.jpg" });
             var inactive = new EFWelcomeMessage { Title = Name("inactive"), Author = author };
+            inactive.Images.Add(new EFImage(new byte[] { 6 }));
+            inactive.Images.Add(new EFImage(new byte[] { 7 }));
             using (var messages = new EFWelcomeMessageRepository())
             {
                 messages.Add(active);
@@ -150,6 +152,13 @@ namespace Bravinex.Tests.Data
             }
             using (var messages = new EFWelcomeMessageRepository())
                 Assert.Null(messages.GetById(active.MessageId));
+
+            // Every picture goes with its message.
+            var pictures = inactive.Images.Select(i => i.ImageId).ToList();
+            using (var messages = new EFWelcomeMessageRepository())
+                messages.Remove(messages.GetById(inactive.MessageId));
+            using (var context = MessengerContextFactory.Create())
+                Assert.False(context.Images.Any(i => pictures.Contains(i.ImageId)));
         }
 
         [Fact]

@@ -60,6 +60,7 @@ namespace Bravinex.Communicator.DAL.Concrete
             }
             catch
             {
+                throw;
             }
         }
 
@@ -82,7 +83,7 @@ namespace Bravinex.Communicator.DAL.Concrete
             if (messageObj.Images.Any()) {
                 // Images are deleted one by one, each saved at once, before the message itself is
                 // removed.
-                for (int i = 0; i < messageObj.Images.Count; i++) {
+                for (int i = messageObj.Images.Count - 1; i >= 0; i--) {
                     this.context.Images.Attach(messageObj.Images[i]);
                     this.context.Images.Remove(messageObj.Images[i]);
                     this.context.SaveChanges();
