@@ -119,6 +119,7 @@ namespace Bravinex.Communicator.DAL.PostgreMigrations
                     })
                 .PrimaryKey(t => new { t.AlertAttributeValueId, t.AlertId, t.AlertDetailId, t.AttributeId })
                 .ForeignKey("public.Alert", t => new { t.AlertId, t.AlertDetailId }, cascadeDelete: true)
+                .ForeignKey("public.Attribute", t => t.AttributeId, cascadeDelete: true)
                 .Index(t => new { t.AlertId, t.AlertDetailId })
                 .Index(t => t.AttributeId);
             
@@ -183,7 +184,7 @@ namespace Bravinex.Communicator.DAL.PostgreMigrations
                 .Index(t => new { t.AlertId, t.AlertDetailId })
                 .Index(t => t.GreenSpaceId);
             
-            // The key pairs GreenSpaceId with AlertId. The separate single-column indexes serve
+            // The key is GreenSpaceId alone. The separate single-column indexes serve
             // lookups by either column alone, such as the GreenSpaceId references from
             // AlertGreenSpace.
             CreateTable(
@@ -217,7 +218,7 @@ namespace Bravinex.Communicator.DAL.PostgreMigrations
                         City = c.String(),
                         Fax = c.String(),
                     })
-                .PrimaryKey(t => new { t.GreenSpaceId, t.AlertId })
+                .PrimaryKey(t => t.GreenSpaceId)
                 .Index(t => t.GreenSpaceId)
                 .Index(t => t.AlertId);
             
