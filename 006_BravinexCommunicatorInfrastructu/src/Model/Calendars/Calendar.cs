@@ -29,7 +29,7 @@ namespace Bravinex.Communicator.Infrastructure.Model.Calendars
             // SetCalendar.
             Appointments = dto.Appointments?.ConvertAll(a =>
             {
-                return new Appointment(a, true);
+                return new Appointment(a, AreDetailsViewable);
             });
         }
 
