@@ -56,6 +56,9 @@ namespace Bravinex.Communicator.Infrastructure.Model.Users
             {
                 // Takes the first letter of the first two space-separated words: "Jan Kowalski"
                 // gives "JK". A double space yields an empty second word, so only one letter.
+                if (string.IsNullOrEmpty(this.DisplayName))
+                    return "";
+
                 string[] arr = this.DisplayName.Split(' ');
                 
                 string res = "";
@@ -70,7 +73,7 @@ namespace Bravinex.Communicator.Infrastructure.Model.Users
                     return res;
                 }
 
-                // Throws when DisplayName is empty or null.
+                // DisplayName is not empty here, so it has a first letter.
                 return this.DisplayName.First().ToString();
             }
         }
