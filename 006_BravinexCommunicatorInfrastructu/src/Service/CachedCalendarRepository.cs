@@ -31,7 +31,13 @@ namespace Bravinex.Communicator.Infrastructure.Service {
             if (cachedWeeks.TryCacheAbsoluteWeeks(range)) {
                 // If even one week is uncached, the whole filter range is fetched, not just the
                 // missing weeks.
-                result = base.GetMyAppointments(filter);
+                try {
+                    result = base.GetMyAppointments(filter);
+                } catch {
+                    // Forget the marked weeks so they are requested again later.
+                    cachedWeeks = new CalendarsWeekCacheIds();
+                    throw;
+                }
                 result.ForEach(AddAppointmentToCache);
             } else {
                 result = calendars.GetAppointments(range);
