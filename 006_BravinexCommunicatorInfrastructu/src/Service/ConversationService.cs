@@ -71,6 +71,10 @@ namespace Bravinex.Communicator.Infrastructure.Service
             //because on one side we need to add missed messages and on other side update names in conversation then we have to use the same logic
 
             var outstandingConvesations = await client.CallAsync(c => c.GetLastConversations());
+            if (outstandingConvesations == null)
+            {
+                return;
+            }
 
             foreach (var conversation in outstandingConvesations) //go through every conversation
             {
@@ -111,9 +115,10 @@ namespace Bravinex.Communicator.Infrastructure.Service
                 }
                 else //i dont have conversation in my active conversation because client was offline and then logged and there was too many conversations so only = X conversation were loaded
                 {
-                    // Here msgs is not checked for null, unlike the branch above, so a null result
-                    // throws out of the loop.
+                    // A null result skips this conversation and the loop continues.
                     var msgs = client.Call(c => c.GetMessagesForConversation(conversation.ConversationId)); //as here we call asynchones call we want non asynchronous here
+                    if (msgs == null)
+                        continue;
                     foreach (var msg in msgs)
                     {
                         repository.HandleMessage(new ConversationMessage(conversation.ConversationId, msg));
