@@ -26,9 +26,9 @@ namespace Bravinex.Communicator.Infrastructure.Service
             var arr = addresses.Split(';');
 
             this.addresses = arr.Select(a => a.Split(' ')).ToList();
-            this.address = this.addresses.FirstOrDefault(a => a[1].Equals(domainName, StringComparison.OrdinalIgnoreCase))?.FirstOrDefault();
+            this.address = this.addresses.FirstOrDefault(a => a.Length > 1 && a[1].Equals(domainName, StringComparison.OrdinalIgnoreCase))?.FirstOrDefault();
 
-            ServicePointManager.SecurityProtocol = SecurityProtocolType.Ssl3 | SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
+            ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
 
             var httpClientHandler = new HttpClientHandler();
             httpClientHandler.UseDefaultCredentials = true;
