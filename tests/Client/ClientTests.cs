@@ -216,8 +216,10 @@ namespace Bravinex.Tests.Client
             var piotrId = AddUser(server, "client-statement-piotr");
             var admin = server.Admin();
             admin.CreateStatement("Treść", true, new List<string> { piotrId }, "Komunikat", DateTime.UtcNow.AddDays(7), null, new List<DBImage>());
+            admin.CreateStatement("Treść", false, new List<string> { piotrId }, "Opublikowany przed chwilą", null, DateTime.Now.AddSeconds(-30), new List<DBImage>());
             var piotr = LoggedIn("client-statement-piotr");
             var statement = Assert.Single(piotr.Statements.NewStatements, s => s.Title == "Komunikat");
+            Assert.Single(piotr.Statements.NewStatements, s => s.Title == "Opublikowany przed chwilą");
 
             piotr.Statements.MarkAsReaded(statement.StatementId);
 

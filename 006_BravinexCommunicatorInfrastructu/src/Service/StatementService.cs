@@ -35,7 +35,7 @@ namespace Bravinex.Communicator.Infrastructure.Service
             // Dates are compared by day. A statement that expires today stays until midnight, and
             // one published today shows at once. A null date leaves that side open. Only the
             // unread list gets this filter here.
-            lastStatements = lastStatements.Where(s => (s.Expiration == null || s.Expiration >= DateTime.Now.Date) && (s.PublishDate == null || s.PublishDate <= DateTime.Now.Date)).ToList();
+            lastStatements = lastStatements.Where(s => (s.Expiration == null || s.Expiration >= DateTime.Now.Date) && (s.PublishDate == null || s.PublishDate < DateTime.Now.Date.AddDays(1))).ToList();
 
             // This replaces the collection created in the constructor, so anything holding the
             // earlier instance keeps that one.
@@ -66,14 +66,14 @@ namespace Bravinex.Communicator.Infrastructure.Service
 
                 if (!Statements.Any(x => x.StatementId == statement.StatementId))
                 {
-                    if ((statement.Expiration == null || statement.Expiration >= DateTime.Now.Date) && (statement.PublishDate == null || statement.PublishDate <= DateTime.Now.Date))
+                    if ((statement.Expiration == null || statement.Expiration >= DateTime.Now.Date) && (statement.PublishDate == null || statement.PublishDate < DateTime.Now.Date.AddDays(1)))
                     {
                         Statements.Add(statement);
                     }
                 }
                 if (!isAlreadyInNewList)
                 {
-                    if ((statement.Expiration == null || statement.Expiration >= DateTime.Now.Date) && (statement.PublishDate == null || statement.PublishDate <= DateTime.Now.Date))
+                    if ((statement.Expiration == null || statement.Expiration >= DateTime.Now.Date) && (statement.PublishDate == null || statement.PublishDate < DateTime.Now.Date.AddDays(1)))
                     {
                         NewStatements.Add(statement);
 
@@ -115,7 +115,7 @@ namespace Bravinex.Communicator.Infrastructure.Service
             // are queued on the application dispatcher.
             Application.Current.Dispatcher.BeginInvoke(new Action(() => 
             {
-                if ((statement.Expiration == null || statement.Expiration >= DateTime.Now.Date) && (statement.PublishDate == null || statement.PublishDate <= DateTime.Now.Date))
+                if ((statement.Expiration == null || statement.Expiration >= DateTime.Now.Date) && (statement.PublishDate == null || statement.PublishDate < DateTime.Now.Date.AddDays(1)))
                 {
                     NewStatements.Add(statement);
                     Statements.Add(statement);
