@@ -149,6 +149,9 @@ namespace Bravinex.Tests.Management
             var id = AddUser(console, "console-reader");
             var reader = console.Login("console-reader", "console-reader-pw");
 
+            // A form sent back for a missing title keeps the chosen recipients.
+            var returned = Text(session.Submit("/Statement/Create", "Create", null, ("Title", ""), ("Content", "Treść"), ("SelectedGroups", id)));
+            Assert.Equal(new[] { id }, System.Text.RegularExpressions.Regex.Matches(returned, "value=\"([^\"]*)\" checked").Cast<System.Text.RegularExpressions.Match>().Select(m => m.Groups[1].Value));
             session.Submit("/Statement/Create", "Create", new[] { ("FileImages", Picture) }, ("Title", "Z konsoli"), ("Content", "Treść"), ("SelectedGroups", id));
             var statement = reader.GetStatements().Single(s => s.Title == "Z konsoli");
             Assert.Contains("Z konsoli", session.Get("/Statement"));

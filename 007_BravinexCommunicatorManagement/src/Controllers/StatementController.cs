@@ -204,7 +204,7 @@ namespace Bravinex.Communicator.Management.Controllers
                 UserService userService = new UserService(client);
                 var users = userService.GetActiveUsers().OrderBy(u => u.DisplayName);
                 statement.Users = users.ToList();
-                statement.SelectedGroups = users.Select(x => x.UserId).ToArray();
+                statement.SelectedGroups = statement.SelectedGroups ?? new string[0];
             }
 
             if (Request.IsAjaxRequest())
@@ -249,6 +249,7 @@ namespace Bravinex.Communicator.Management.Controllers
 
         [HttpPost]
         [ValidateAntiForgeryToken]
+        [Authorize(Roles = "Administrators,Operators")]
         public IActionResult DeleteFiltered(int page = 1,
             DateTime? DateFrom = null,
             DateTime? DateTo = null,
