@@ -197,7 +197,7 @@ namespace Bravinex.Communicator.Management.Services
             if(filter != null && !string.IsNullOrWhiteSpace(filter.SelectedManagementGroup))
             {
                 group = ((global::Bravinex.Communicator.Common.SharedModel.CommunicatorGroup[])Enum.GetValues(typeof(Common.SharedModel.CommunicatorGroup)))
-                    .FirstOrDefault(g => g.ToString() == filter.SelectedManagementGroup);
+                    .Cast<Common.SharedModel.CommunicatorGroup?>().FirstOrDefault(g => g.ToString() == filter.SelectedManagementGroup);
             }
 
             if (filter!=null)
