@@ -106,6 +106,9 @@ namespace Bravinex.Communicator.Server.Model.Conversations
                                               Status = c.Status
                                           }).FirstOrDefault();
 
+               if (conversationForRead == null)
+                   return;
+
                userManager.GetUserById(userId);
 
                if (conversationForRead.Status == ConversationStatus.Active)
