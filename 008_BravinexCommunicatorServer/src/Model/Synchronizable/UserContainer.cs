@@ -275,7 +275,7 @@ namespace Bravinex.Communicator.Server.Model.Synchronizable
 
                 Items.TryAdd(user.UserId, user);
             }
-            catch { }
+            catch { throw; }
         }
 
         public EFUser GetUserById(string userId)
