@@ -189,7 +189,7 @@ namespace Bravinex.Communicator.Server.Service
                 }
                 catch
                 {
-
+                    throw;
                 }
             }
 
