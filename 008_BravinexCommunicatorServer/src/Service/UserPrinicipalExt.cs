@@ -77,8 +77,13 @@ namespace Bravinex.Communicator.Server.Service
                 {
                     string path = this.DistinguishedName;
                     // Starts searching at index 1, so the user's own RDN is skipped and the first
-                    // OU in the DN is returned; when there is no OU, the catch returns null.
-                    int start = path.IndexOf("OU=", 1) + "OU=".Length;
+                    // OU in the DN is returned; when there is no OU, null is returned.
+                    int start = path.IndexOf("OU=", 1);
+                    if (start < 0)
+                    {
+                        return null;
+                    }
+                    start += "OU=".Length;
                     int end = path.IndexOf(",", start);
                     return path.Substring(start, end - start);
                 }
