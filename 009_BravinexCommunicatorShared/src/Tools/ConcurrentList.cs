@@ -60,8 +60,9 @@ namespace Bravinex.Communicator.Shared.Tools
 		/// </summary>
 		public T GetById(TID id)
 		{
-			if (items.ContainsKey (id))
-				return items[id];
+			T member;
+			if (items.TryGetValue (id, out member))
+				return member;
 			return default(T);
 		}
 		public bool HasItem(TID id)
