@@ -72,6 +72,8 @@ namespace Bravinex.Conferencing.Server
 
         protected override void OnStart()
         {
+            // A restart comes with a new cancellation token, so the task factory is made anew.
+            taskFactory = new LongRunningTaskFactory(GetCancellationToken());
             taskFactory.StartNew(() =>
             {
                 MaintenanceLoopAsync(GetCancellationToken());

@@ -39,6 +39,9 @@ namespace Bravinex.Conferencing.Server
         {
             if (IsRunning) return;
 
+            if (cancellationSource.IsCancellationRequested)
+                cancellationSource = new CancellationTokenSource();
+
             OnStart();
             listenner.Start();
 
