@@ -17,10 +17,9 @@ namespace Bravinex.Conferencing.Server.Tools
         public int CurrentQuality { get; set; }
         public bool IsDesiredQuality { get { return this.CurrentQuality == this.DesiredQuality; } }
         /// <summary>
-        /// The factor 1000 * 60 treats the prober's per-second average as if it were per
-        /// millisecond when turning it into a per-minute rate.
+        /// The factor 60 turns the prober's per-second average into a per-minute rate.
         /// </summary>
-        public double DowngradesPerMinute { get { return this.DowngradeProber.AveragePerSecond * 1000 * 60; } }
+        public double DowngradesPerMinute { get { return this.DowngradeProber.AveragePerSecond * 60; } }
         public Prober DowngradeProber { get; set; }
         public Participant Producer { get; private set; }
 
