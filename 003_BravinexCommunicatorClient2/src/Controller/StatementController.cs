@@ -26,10 +26,10 @@ namespace Bravinex.Communicator.Client2.Controller
 
         private void OnStatementRecieved(Statement statement)
         {
-            // Shown only inside its date window. The bounds are inclusive and compared against
-            // today's date, and a missing bound counts as open.
+            // Shown only inside its date window. The bounds are inclusive and compared by day,
+            // and a missing bound counts as open.
             if ((!statement.Expiration.HasValue || statement.Expiration >= DateTime.Now.Date)
-                && (!statement.PublishDate.HasValue || statement.PublishDate <= DateTime.Now.Date))
+                && (!statement.PublishDate.HasValue || statement.PublishDate < DateTime.Now.Date.AddDays(1)))
                 StatementConfirmation.Raise(new Confirmation { Title = "Zrozumiano?", Content = statement }, OnStatementConfirmed);
 
         }

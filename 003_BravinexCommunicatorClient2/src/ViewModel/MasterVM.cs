@@ -192,11 +192,10 @@ namespace Bravinex.Communicator.Client2.ViewModel
 
         private async void HandleStatement(Statement statement)
         {
-            // Dates are compared against today's date at midnight, so a statement expiring today
-            // still shows, and one published later today does not show until its date arrives. A
-            // null date means no limit on that side.
+            // Dates are compared by day, so a statement expiring today still shows, and one
+            // published today shows at once. A null date means no limit on that side.
             if ((statement.Expiration == null || statement.Expiration >= DateTime.Now.Date)
-                && (statement.PublishDate == null || statement.PublishDate <= DateTime.Now.Date))
+                && (statement.PublishDate == null || statement.PublishDate < DateTime.Now.Date.AddDays(1)))
             {
 
                 // Statements written by the current user are never shown to them.

@@ -51,14 +51,15 @@ namespace Bravinex.Communicator.DAL.Concrete
         public List<EFStatement> LastMonthStatementsForUser(string userId)
         {
             // The one-month cutoff compares to the full current UTC time, while expiration and
-            // publish dates compare to the UTC date at midnight.
+            // publish dates compare by the UTC date, so one published today counts.
             DateTime lastMonth = DateTime.UtcNow.AddMonths(-1);
             DateTime date = DateTime.UtcNow.Date;
+            DateTime tomorrow = date.AddDays(1);
             return (from c in this.context.Statements.AsNoTracking().Include(c => c.Images)
                     where (c.Signatures.Any(sig => sig.Signer.UserId == userId) || c.Author_UserId == userId)
                           && c.Created > lastMonth
                           && (c.Expiration == null || c.Expiration >= date)
-                          && (c.PublishDate == null || c.PublishDate <= date)
+                          && (c.PublishDate == null || c.PublishDate < tomorrow)
                     select c).ToList();
         }
 
