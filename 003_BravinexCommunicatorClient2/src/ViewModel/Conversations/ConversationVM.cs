@@ -105,9 +105,7 @@ namespace Bravinex.Communicator.Client2.ViewModel.Conversations
         {
             // Each line reads "[time name]: text"; an unknown author leaves the name blank.
             var result = this.model.Messages?.Select(m =>
-                "[" + m.TimeShort + " " + this.service.GetUser(m.AuthorId)?.DisplayName + "]: " + m.Text);
-            // string.Join throws when result is null, which happens when the model has no message
-            // list.
+                "[" + m.TimeShort + " " + this.service.GetUser(m.AuthorId)?.DisplayName + "]: " + m.Text) ?? Enumerable.Empty<string>();
             var text = string.Join(Environment.NewLine, result);
 
             Clipboard.SetText(text);
