@@ -44,7 +44,7 @@ INSERT INTO dbo.""KONFIGURACJA"" VALUES ('itm-admin');";
             var root = testOutput.Parent.Parent.Parent.Parent.FullName;
             Folder = Path.Combine(Path.GetTempPath(), "bravinex-assetinventory-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(Folder);
-            foreach (var file in Directory.GetFiles(Path.Combine(root, "002_BravinexAssetInventoryWinSvcHost", "bin", testOutput.Parent.Name, "net48")))
+            foreach (var file in Directory.GetFiles(Path.Combine(root, "Bravinex.AssetInventoryWinSvcHost", "bin", testOutput.Parent.Name, "net48")))
             {
                 File.Copy(file, Path.Combine(Folder, Path.GetFileName(file)));
             }

@@ -22,7 +22,7 @@ namespace Bravinex.Tests.Management
 
         public ConsoleFixture() : base("ConsoleServer")
         {
-            var output = Path.Combine(Root, "007_BravinexCommunicatorManagement", "bin", Configuration, "net48");
+            var output = Path.Combine(Root, "Bravinex.Communicator.Management", "bin", Configuration, "net48");
             var folder = Path.Combine(Path.GetTempPath(), "bravinex-console-" + Guid.NewGuid().ToString("N"));
             Copy(output, folder);
             var port = Port("ConsolePort");

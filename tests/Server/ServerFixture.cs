@@ -39,7 +39,7 @@ namespace Bravinex.Tests.Server
             var testOutput = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/'));
             Root = testOutput.Parent.Parent.Parent.Parent.FullName;
             Configuration = testOutput.Parent.Name;
-            var serverOutput = Path.Combine(Root, "008_BravinexCommunicatorServer", "bin", Configuration, "net48");
+            var serverOutput = Path.Combine(Root, "Bravinex.Communicator.Server", "bin", Configuration, "net48");
             Folder = Path.Combine(Path.GetTempPath(), "bravinex-server-" + Guid.NewGuid().ToString("N"));
             Copy(serverOutput, Folder);
 
