@@ -50,8 +50,8 @@ namespace Bravinex.AssetInventoryWinSvcHost
             host = new ServiceHost(typeof(AssetInventoryService), new Uri(serviceUrl));
 
             var customBinding = new WebHttpBinding();
-            // Int32.MaxValue, the largest size the binding accepts.
-            customBinding.MaxReceivedMessageSize = 2147483647;
+            // The largest size the binding accepts.
+            customBinding.MaxReceivedMessageSize = int.MaxValue;
             customBinding.Namespace = serviceUrl;
 
             // An empty address makes the endpoint listen at the base URL itself.

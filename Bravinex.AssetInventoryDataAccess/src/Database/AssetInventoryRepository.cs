@@ -129,7 +129,7 @@ namespace Bravinex.AssetInventoryDataAccess.Database
             List<WorkerDTO> list = new List<WorkerDTO>();
             using (AssetInventoryEntities dbContext = new AssetInventoryEntities(ConnectionString))
             {
-                foreach (Resource worker in dbContext.Resources.Where(x => x.ResourceType_id == 1).ToList())
+                foreach (Resource worker in dbContext.Resources.Where(x => x.ResourceType_id == ConstValues.WORKER_RESOURCE_TYPE_ID).ToList())
                     list.Add((WorkerDTO)worker);
             }
             return list;
@@ -295,7 +295,7 @@ namespace Bravinex.AssetInventoryDataAccess.Database
         {
             using (AssetInventoryEntities dbContext = new AssetInventoryEntities(ConnectionString))
             {
-                return dbContext.Resources.Where(x => x.ResourceType_id == 1).ToList();
+                return dbContext.Resources.Where(x => x.ResourceType_id == ConstValues.WORKER_RESOURCE_TYPE_ID).ToList();
             }
         }
 

@@ -300,8 +300,8 @@ namespace Bravinex.Communicator.Client2.ViewModel.Settings
         SettingsGroupName = Application.Current.Resources["Devices"]?.ToString();
 
             _settings = settings.Devices;
-            // 3 is treated as an unset quality, which is then taken from the client settings.
-            if (VideoQuality == 3) VideoQuality = settings.Client.VideoQuality;
+            // An unset quality is taken from the client settings.
+            if (VideoQuality == DeviceSettings.UnsetVideoQuality) VideoQuality = settings.Client.VideoQuality;
 
             VideoDeviceSettingsCommand = new DelegateCommand(ShowVideoSettings, CanShowVideoSettings);
         }
