@@ -49,13 +49,13 @@ namespace Bravinex.AssetInventoryWinSvcHost
             var serviceUrl = string.Format("http://{0}/{1}", serverInfo, servicePath);
             host = new ServiceHost(typeof(AssetInventoryService), new Uri(serviceUrl));
 
-            var customBinding = new WebHttpBinding();
+            var binding = new WebHttpBinding();
             // The largest size the binding accepts.
-            customBinding.MaxReceivedMessageSize = int.MaxValue;
-            customBinding.Namespace = serviceUrl;
+            binding.MaxReceivedMessageSize = int.MaxValue;
+            binding.Namespace = serviceUrl;
 
             // An empty address makes the endpoint listen at the base URL itself.
-            var endpoint = host.AddServiceEndpoint(typeof(IAssetInventoryService), customBinding, "");
+            var endpoint = host.AddServiceEndpoint(typeof(IAssetInventoryService), binding, "");
             endpoint.EndpointBehaviors.Add(new System.ServiceModel.Description.WebHttpBehavior());
 
             var metadataBehavior = new System.ServiceModel.Description.ServiceMetadataBehavior

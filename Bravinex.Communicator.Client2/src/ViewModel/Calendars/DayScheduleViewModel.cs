@@ -45,7 +45,7 @@ namespace Bravinex.Communicator.Client2.ViewModel.Calendars
         {
             // DragOver moves the appointment as the mouse moves, so the layout shows where it
             // would land before the drop.
-            int mousePositionY = GetTimeFromDropInfo(dropInfo);
+            int mousePositionY = GetRowFromDropInfo(dropInfo);
 
             if (dropInfo.Data is ApointmentOnWeekCalendarViewModel appointment && appointment.Model.IsEditable)
             {
@@ -61,7 +61,7 @@ namespace Bravinex.Communicator.Client2.ViewModel.Calendars
 
         public void Drop(GongSolutions.Wpf.DragDrop.IDropInfo dropInfo)
         {
-            int mousePositionY = GetTimeFromDropInfo(dropInfo);
+            int mousePositionY = GetRowFromDropInfo(dropInfo);
             if (dropInfo.Data is ApointmentOnWeekCalendarViewModel appointment && appointment.Model.IsEditable)
             {
                 MoveAppointment(appointment, mousePositionY);
@@ -100,7 +100,7 @@ namespace Bravinex.Communicator.Client2.ViewModel.Calendars
             }
         }
 
-        private int GetTimeFromDropInfo(GongSolutions.Wpf.DragDrop.IDropInfo dropInfo)
+        private int GetRowFromDropInfo(GongSolutions.Wpf.DragDrop.IDropInfo dropInfo)
         {
             // Each row is 24 pixels high; the grab offset inside the item is taken away so the top
             // edge of the item picks the row.

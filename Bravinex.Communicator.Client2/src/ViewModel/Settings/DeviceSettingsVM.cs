@@ -170,33 +170,33 @@ namespace Bravinex.Communicator.Client2.ViewModel.Settings
            
             // Each start stops and replaces any previous instance.
             StopTestAudio();
-            _a = new AudioDevice(SelectedAudioDeviceIndex);
+            _testAudioDevice = new AudioDevice(SelectedAudioDeviceIndex);
             // The handler is attached after recording starts, so the earliest buffers may be
             // missed.
-            _a.StartRecording();
-            _a.DataAvailable += _a_DataAvailable;
+            _testAudioDevice.StartRecording();
+            _testAudioDevice.DataAvailable += TestAudioDevice_DataAvailable;
 
         }
 
-        private void _a_DataAvailable(byte[] bytes)
+        private void TestAudioDevice_DataAvailable(byte[] bytes)
         {
             // Captured samples are fed straight back to the same device.
-            _a?.AddSamples(bytes, 0, bytes.Length);
+            _testAudioDevice?.AddSamples(bytes, 0, bytes.Length);
         }
 
-        private AudioDevice _a;
+        private AudioDevice _testAudioDevice;
 
         public async void StopTestAudio()
         {
-            var a = _a;
-            if (a != null)
+            var device = _testAudioDevice;
+            if (device != null)
             {
 
-                a.DataAvailable -= _a_DataAvailable;
-                _a = null;
-                await a.StopRecording();
+                device.DataAvailable -= TestAudioDevice_DataAvailable;
+                _testAudioDevice = null;
+                await device.StopRecording();
 
-                a.Dispose();
+                device.Dispose();
             }
         }
 

@@ -94,21 +94,21 @@ namespace Bravinex.Communicator.Infrastructure.Model.Calendars
                     case RecurenceGeneratorType.DailyInterval:
                         // Arguments fill the resource's {0}, {1}... placeholders in this order;
                         // enum arguments appear as their ToString text.
-                        return hs("RepeatEveryXDays",Interval);
+                        return FormatResource("RepeatEveryXDays",Interval);
                     case RecurenceGeneratorType.DailyWorkdays:
-                        return hs("RepeatEveryWorkday");
+                        return FormatResource("RepeatEveryWorkday");
                     case RecurenceGeneratorType.Weekly:
-                        return hs("RepeatEveryWeek",Interval,DaysOfWeek);
+                        return FormatResource("RepeatEveryWeek",Interval,DaysOfWeek);
                     case RecurenceGeneratorType.MonthlyInterval:
-                        return hs("RepeatEveryDayOfMonth", DayOfMonth, Interval);
+                        return FormatResource("RepeatEveryDayOfMonth", DayOfMonth, Interval);
                     case RecurenceGeneratorType.MonthlyAtDay:
-                        return hs("RepeatDayOfMonth",WeekIndex,DaysOfWeek,Interval);
+                        return FormatResource("RepeatDayOfMonth",WeekIndex,DaysOfWeek,Interval);
                     default:
                         return "";
                 }
             }
         }
-        static internal string hs( string key, params object[] par)
+        static internal string FormatResource( string key, params object[] par)
         {
             // Needs a running WPF Application, and a key missing from its resources gives null, so
             // ToString throws NullReferenceException.
