@@ -158,11 +158,11 @@ namespace Bravinex.Communicator.Client2
             {
                 if (displayMessage)
                 {
-                    TaskbarIcon.IconSource = (ImageSource)messageIcon;
+                    TaskbarIcon.IconSource = messageIcon;
                 }
                 else
                 {
-                    TaskbarIcon.IconSource = (ImageSource)appIcon;
+                    TaskbarIcon.IconSource = appIcon;
                 }
                 diplayingMessage = displayMessage;
             }

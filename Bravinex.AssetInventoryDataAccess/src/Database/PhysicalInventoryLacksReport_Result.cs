@@ -10,7 +10,7 @@ namespace Bravinex.AssetInventoryDataAccess.Database
             {
                 if(!PurchaseGrossValue.HasValue)
                     return 0;
-                return (double)PurchaseGrossValue.Value;
+                return PurchaseGrossValue.Value;
             }
         }
         public string PurchaseGrossValueDisplay

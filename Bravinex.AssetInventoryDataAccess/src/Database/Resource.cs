@@ -59,7 +59,7 @@ namespace Bravinex.AssetInventoryDataAccess.Database
             {
                 if (PurchaseGrossValue.HasValue)
                 {
-                    return (double)PurchaseGrossValue.Value;
+                    return PurchaseGrossValue.Value;
                 }
                 else
                 {

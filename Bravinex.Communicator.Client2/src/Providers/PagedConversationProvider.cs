@@ -119,8 +119,7 @@ namespace Bravinex.Communicator.Client2.Providers
                         m.ParticipantsIds = m.Participants.Select(p => p.UserRefId).ToList();
                         return m;
                     }).ToList()
-                    .ConvertAll(c => new ExtendedConversation(c, c.Messages?.OrderBy(m => m.MessageId).ToList()) as ExtendedConversation)
-                    .ToList();
+                    .ConvertAll(c => new ExtendedConversation(c, c.Messages?.OrderBy(m => m.MessageId).ToList()));
 
                 foreach (var item in newItems)
                 {

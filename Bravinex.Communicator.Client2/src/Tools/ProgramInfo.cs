@@ -13,8 +13,7 @@ namespace Bravinex.Communicator.Client2.Tools
 
         public static string GetProgramVersionFull()
         {
-            Version verison = Assembly.GetExecutingAssembly().GetName().Version;
-            return verison.ToString();
+            return Assembly.GetExecutingAssembly().GetName().Version.ToString();
         }
     }
 }

@@ -177,8 +177,7 @@ namespace Bravinex.Communicator.DAL.Concrete
         {
             if (context.Conversations.Any(conv => conv.ConversationId == conversationId))
             {
-                var messages = context.Conversations.Include(conv => conv.Messages).First(conv => conv.ConversationId == conversationId).Messages.ToList().ToList();
-                return messages;
+                return context.Conversations.Include(conv => conv.Messages).First(conv => conv.ConversationId == conversationId).Messages.ToList();
             }
 
             else return null;

@@ -125,8 +125,7 @@ namespace Bravinex.Communicator.Infrastructure.Service
 
             // Started appointments also pass, because a negative difference is below 15 minutes. A
             // start 10 minutes ago gives -10 min and still counts until it is discarded.
-            var list = repository.DownloadAppointmentsFromDaySpan(-30, 30).Where(a => a.GetDiscardStatus(service.MyId) == DiscardStatus.Default && (a.Start - now) < TimeSpan.FromMinutes(15));
-            return list;
+            return repository.DownloadAppointmentsFromDaySpan(-30, 30).Where(a => a.GetDiscardStatus(service.MyId) == DiscardStatus.Default && (a.Start - now) < TimeSpan.FromMinutes(15));
         }
 
         public void Initialize()

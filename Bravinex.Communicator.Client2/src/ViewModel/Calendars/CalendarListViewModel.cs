@@ -190,7 +190,7 @@ namespace Bravinex.Communicator.Client2.ViewModel.Calendars
 
                 // The search is a case-insensitive substring match on the name. A null search text
                 // lets every calendar through.
-                if (searchText != null && !((string)model.Name).Contains(searchText, StringComparison.OrdinalIgnoreCase))
+                if (searchText != null && !model.Name.Contains(searchText, StringComparison.OrdinalIgnoreCase))
                 {
                     return false;
                 }

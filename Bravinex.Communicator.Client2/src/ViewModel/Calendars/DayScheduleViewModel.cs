@@ -104,8 +104,7 @@ namespace Bravinex.Communicator.Client2.ViewModel.Calendars
         {
             // Each row is 24 pixels high; the grab offset inside the item is taken away so the top
             // edge of the item picks the row.
-            int positionY = (int)(dropInfo.DropPosition.Y - dropInfo.DragInfo.PositionInDraggedItem.Y) / 24;
-            return positionY;
+            return (int)(dropInfo.DropPosition.Y - dropInfo.DragInfo.PositionInDraggedItem.Y) / 24;
         }
 
         private void MoveAppointment(ApointmentOnWeekCalendarViewModel appointment, int positionY)

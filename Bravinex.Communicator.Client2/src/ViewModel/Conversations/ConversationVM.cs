@@ -205,9 +205,6 @@ namespace Bravinex.Communicator.Client2.ViewModel.Conversations
                 }
             }
 
-            // z only tracks the offset while walking; nothing reads it afterwards.
-            var z = this.model.Messages.Count - 1;
-
             var endIndex = this.MessageList.Messages.Count - 1;
             // Walks from the last list item back over as many items as the model holds messages.
             for (int i = endIndex; i > endIndex - this.model.Messages.Count; i--)
@@ -219,7 +216,6 @@ namespace Bravinex.Communicator.Client2.ViewModel.Conversations
                 // System messages have no delivery state and are left untouched.
                 if (this.MessageList.Messages[i] is SystemMessageVM)
                 {
-                    z++;
                     continue;
                 }
 
@@ -228,7 +224,6 @@ namespace Bravinex.Communicator.Client2.ViewModel.Conversations
                     GetStatus(this.MessageList.Messages[i],
                         this.model.Readings.Where(u => u.UserId != this.service.MyId));
                 this.MessageList.Messages[i].Status = status;
-                z--;
             }
         }
 

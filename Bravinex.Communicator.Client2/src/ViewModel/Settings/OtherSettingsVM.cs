@@ -319,7 +319,7 @@ namespace Bravinex.Communicator.Client2.ViewModel.Settings
 
             _settings = settings.Others;
             // The as-cast yields null if the provider returns something other than a List<string>.
-            _avalibleSounds = _settings.GetAvalibleSounds() as List<string>;
+            _avalibleSounds = _settings.GetAvalibleSounds();
             var list = new SwatchesProvider().Swatches.ToList();
             Primaries = new ObservableCollection<Swatch>(list);
             // Accents are the subset of the same swatches that have accent hues.

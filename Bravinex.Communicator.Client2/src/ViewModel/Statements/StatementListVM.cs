@@ -79,7 +79,7 @@ namespace Bravinex.Communicator.Client2.ViewModel.Statements
                        });
                }
            }
-           , () => ((User)userService.GetMyself()).Group == Common.SharedModel.CommunicatorGroup.Admin || ((User)userService.GetMyself()).Group == Common.SharedModel.CommunicatorGroup.Operator);
+           , () => userService.GetMyself().Group == Common.SharedModel.CommunicatorGroup.Admin || userService.GetMyself().Group == Common.SharedModel.CommunicatorGroup.Operator);
             StatementConfirmationRequest = new InteractionRequest<StatementConfirmation>();
         }
 

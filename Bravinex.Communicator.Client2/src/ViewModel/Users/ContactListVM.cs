@@ -215,7 +215,7 @@ namespace Bravinex.Communicator.Client2.ViewModel.Users
                     tree.Add(child);
             }
 
-            users?.ForEach(u => tree.Add(new OUUserVM(u as UserVM, (u as UserVM).DisplayName)));
+            users?.ForEach(u => tree.Add(new OUUserVM(u, u.DisplayName)));
             return tree;
         }
 

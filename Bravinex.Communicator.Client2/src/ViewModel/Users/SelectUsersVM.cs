@@ -160,7 +160,7 @@ namespace Bravinex.Communicator.Client2.ViewModel.Users
             // Expects "ids" to be a List<string> and "requestId" to be present; a different type
             // or a missing key throws here.
             var initialSelectedIds = (List<string>)navigationContext.Parameters["ids"];
-            this.selectionRequestId = ((object)navigationContext.Parameters["requestId"]).ToString();
+            this.selectionRequestId = navigationContext.Parameters["requestId"].ToString();
             // Only the users passed in "ids" are listed, so the choice is limited to those users.
             var users = this.service.GetUsersByIds(initialSelectedIds).ToList().ConvertAll(UserFactory.Instance.Create);
 

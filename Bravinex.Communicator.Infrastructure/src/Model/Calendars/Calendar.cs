@@ -92,8 +92,7 @@ namespace Bravinex.Communicator.Infrastructure.Model.Calendars
             if (perms == null)
                 return null;
 
-            var perm = perms.FirstOrDefault(p => p.UserId == userId);
-            return perm;
+            return perms.FirstOrDefault(p => p.UserId == userId);
         }
     }
 }
