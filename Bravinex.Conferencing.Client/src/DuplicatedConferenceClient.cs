@@ -36,9 +36,9 @@ namespace Bravinex.Conferencing.Client
             {
                 var tcp = new TcpClient();
                 await tcp.ConnectAsync(host, port);
-                var ms = new ProtoClient<DataPacket>(tcp);
-                var clientR = new MyselfParticipant(ms, id);
-                var additionalClient = new ConferenceClient(clientR, capturer, audio);
+                var protoClient = new ProtoClient<DataPacket>(tcp);
+                var myself = new MyselfParticipant(protoClient, id);
+                var additionalClient = new ConferenceClient(myself, capturer, audio);
                 additionalClients.Add(additionalClient);
             }
         }

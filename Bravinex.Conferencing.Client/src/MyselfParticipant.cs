@@ -74,8 +74,8 @@ namespace Bravinex.Conferencing.Client
         public void Send(DataPacket data)
         {
             probingScheduler.RunIfPending(Probe, 5000);
-            var octBilled = dispatcher.Send(data);
-            Statistics.RegistertUploadProbe(octBilled);
+            var bytesSent = dispatcher.Send(data);
+            Statistics.RegisterUpload(bytesSent);
         }
 
         /// <summary>
@@ -104,8 +104,8 @@ namespace Bravinex.Conferencing.Client
         /// </summary>
         public void OnProbeReceived(ProbeResponsePacket recPacket)
         {
-            var elapsed = ThroughputProber.EstimateBPS(recPacket.Time);
-            Statistics.EstimatedUploadTroughput = ByteSizeLib.ByteSize.FromBytes(elapsed);
+            var bytesPerSecond = ThroughputProber.EstimateBPS(recPacket.Time);
+            Statistics.EstimatedUploadTroughput = ByteSizeLib.ByteSize.FromBytes(bytesPerSecond);
             QualityChooser.Update(Statistics.EstimatedUploadTroughput.MegaBytes);            
         }
     }

@@ -84,8 +84,8 @@ namespace Bravinex.Conferencing.Server
 
                 if (recipientReceiving.DesiredQuality >= recipientReceiving.CurrentQuality)
                 {
-                    var keyFrame = recipientReceiving.CurrentQuality.Clamp(0, caller.MaxSourceQuality);
-                    var normalFrame = new FrameDownloadPacket(packet.AuthorId, packet.Frames[keyFrame]);
+                    var quality = recipientReceiving.CurrentQuality.Clamp(0, caller.MaxSourceQuality);
+                    var normalFrame = new FrameDownloadPacket(packet.AuthorId, packet.Frames[quality]);
                     recipient.SendIfSpaceInBuffer(normalFrame);
                 }
 

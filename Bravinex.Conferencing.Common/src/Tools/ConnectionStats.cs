@@ -40,7 +40,7 @@ namespace Bravinex.Conferencing.Common.Tools
         /// </summary>
         public double LastInteractionElapsed => clock.Elapsed.TotalMilliseconds - lastInteractionMs;
 
-        public void RegistertUploadProbe(int bytes)
+        public void RegisterUpload(int bytes)
         {
             lock (uploadLock)
             {

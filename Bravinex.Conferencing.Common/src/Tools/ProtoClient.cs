@@ -172,7 +172,7 @@ namespace Bravinex.Conferencing.Common.Tools
         public override void Write(byte[] buffer, int offset, int count)
         {
             inner.Write(buffer, offset, count);
-            Stats.RegistertUploadProbe(count);
+            Stats.RegisterUpload(count);
         }
 
         public override void Flush() => inner.Flush();

@@ -159,19 +159,19 @@ namespace Bravinex.Conferencing.Server.Service
 
         private void LeaveRoom(Participant participant)
         {
-            var roomId = participant.Membership;
+            var room = participant.Membership;
             var userId = participant.Id;
 
             // A participant that never joined a room has nothing to leave, and no notice is sent.
-            if (roomId == null)
+            if (room == null)
             {
                 return;
             }
-            roomId.RemoveMember(userId);
+            room.RemoveMember(userId);
             // Having left, the participant has no room; a later removal of the same participant
             // (its loop ending after a reconnect) then cannot take its successor out of the room.
             participant.SetMembership(null);
-            roomId.Broadcast(LoginPacket.CreateLeave(userId, roomId.Id));
+            room.Broadcast(LoginPacket.CreateLeave(userId, room.Id));
         }
     }
 }
