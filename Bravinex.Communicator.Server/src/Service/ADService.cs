@@ -153,7 +153,6 @@ namespace Bravinex.Communicator.Server.Service
 
                         try
                         {
-                            var t = principal.MemberOf;
                             var memberOf = principal.MemberOf
                                 ?.Select(s =>
                                 {
@@ -169,7 +168,7 @@ namespace Bravinex.Communicator.Server.Service
                             {
                                 // Groups are matched by name, so a group name that occurs twice in
                                 // the pool resolves to the first match.
-                                account.UserGroups = this.GetGroups2(memberOf, groups);
+                                account.UserGroups = this.GetGroupsByName(memberOf, groups);
                             }
                         }
                         catch
@@ -246,7 +245,7 @@ namespace Bravinex.Communicator.Server.Service
         /// <summary>
         /// Names missing from the pool are skipped silently.
         /// </summary>
-        private List<EFUserGroup> GetGroups2(List<string> names, List<EFUserGroup> pool)
+        private List<EFUserGroup> GetGroupsByName(List<string> names, List<EFUserGroup> pool)
         {
             var result = new List<EFUserGroup>();
 

@@ -448,9 +448,9 @@ namespace Bravinex.Communicator.Server.Model.Conversations
                     conversation?.AddParticipantAndReading(user);
                 }
 
-                var activeActiveConversation = context.GetActiveConversationByParticipants(conversation.Participants.Select(p => p.UserRefId).ToList());
+                var activeConversation = context.GetActiveConversationByParticipants(conversation.Participants.Select(p => p.UserRefId).ToList());
 
-                if (activeActiveConversation != null)
+                if (activeConversation != null)
                 {
                     throw new FaultException("Conversation with same users already exists");
                 }

@@ -136,9 +136,9 @@ namespace Bravinex.Communicator.Server.Model.Synchronizable
                                 existingUser.WebPage = item.WebPage;
                                 existingUser.ManagerId = item.ManagerId;
                                 existingUser.SourceId = item.SourceId;
-                                if (existingUser as EFITMUser is EFITMUser eUser)
+                                if (existingUser is EFITMUser eUser)
                                 {
-                                    if (item as EFITMUser is EFITMUser itmUser)
+                                    if (item is EFITMUser itmUser)
                                     {
                                         eUser.HasHelpeskRights = itmUser.HasHelpeskRights;
                                     }

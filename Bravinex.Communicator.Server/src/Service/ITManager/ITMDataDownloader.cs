@@ -180,7 +180,7 @@ namespace Bravinex.Communicator.Server.Service.ITManager
             var users = this.context.Resources.Where(u => u.TypeId == (int) ResourceType.USER && !u.Deleted && !u.Disabled);
             // All LIFESPAN relations are loaded once and searched in memory for each user.
             var userRelations = this.context.Relations.Where(r => r.RelationType == (int) ResourceRelationType.LIFESPAN).ToList();
-            var ouIds = this.context.OUs.Where(g => g.Hide == null || g.Hide != 'T').ToList();
+            var visibleOus = this.context.OUs.Where(g => g.Hide == null || g.Hide != 'T').ToList();
             var operatorIds = this.GetHelpdeskOperatorsIds().ToList();
 
             if (withoutController)
@@ -200,7 +200,7 @@ namespace Bravinex.Communicator.Server.Service.ITManager
                 Guid? ouId = null;
                 // A user whose OU is hidden or missing gets a null OrganizationalUnitId rather
                 // than being skipped.
-                var ou = ouIds.FirstOrDefault(o => o.Id == itmUser.OuId);
+                var ou = visibleOus.FirstOrDefault(o => o.Id == itmUser.OuId);
                 if (ou != null)
                 {
                     Guid ouGuid;
@@ -225,8 +225,7 @@ namespace Bravinex.Communicator.Server.Service.ITManager
 
                 if (userId == null)
                 {
-                    var u = ToGuid(itmUser.Id);
-                    userId = u.Value;
+                    userId = ToGuid(itmUser.Id).Value;
                 }
 
                 // Users with no display name or no login are skipped, after their ids have been

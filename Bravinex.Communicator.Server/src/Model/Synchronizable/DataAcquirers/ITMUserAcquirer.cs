@@ -23,7 +23,7 @@ namespace Bravinex.Communicator.Server.Model.Synchronizable.DataAcquirers
         {
             using (var downloader = new ITMDataDownloader(parameters.ToConnectionString()))
             {
-                var users = downloader.GetUsers().Cast<EFUser>();
+                var users = downloader.GetUsers();
                 return (limit.HasValue ? users.Take(limit.Value) : users).ToList();
             }
         }
