@@ -56,14 +56,14 @@ namespace Bravinex.Communicator.Management.Controllers
 
                 // Items are wrapped with the same paging info given to the service, so the pager
                 // reflects the requested page of 25.
-                PagedList<WelcomeMessageExtended> zmodel = new PagedList<WelcomeMessageExtended>(
+                PagedList<WelcomeMessageExtended> pagedList = new PagedList<WelcomeMessageExtended>(
                     result.item.ConvertAll(s => {
                         User user = users.FirstOrDefault(u => u.UserId == s.AuthorId);
                         return new WelcomeMessageExtended(s, user);
                     }), pagingInfo
                 );
 
-                ViewBag.Paging = zmodel.Pagination;
+                ViewBag.Paging = pagedList.Pagination;
                 if (filter == null)
                 {
                     ViewBag.Filter = new WelcomeMessageFilterVM
@@ -80,7 +80,7 @@ namespace Bravinex.Communicator.Management.Controllers
                     ViewBag.Filter = filter;
                 }
 
-                return View(zmodel.Items);
+                return View(pagedList.Items);
             }
             else
             {

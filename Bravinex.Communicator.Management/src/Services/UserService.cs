@@ -184,7 +184,7 @@ namespace Bravinex.Communicator.Management.Services
 
             RemoteRepository repo = new RemoteRepository(this.client.messenger);
 
-            IQueryable<EFUser> qq = repo.Users
+            IQueryable<EFUser> query = repo.Users
                 .Include(u => u.AccountImage)
                     .Include(u => u.UserGroups)
                     .Include(u => u.OrganizationalUnit)
@@ -205,29 +205,29 @@ namespace Bravinex.Communicator.Management.Services
 
                 if (!string.IsNullOrWhiteSpace(filter.DisplayName))
                 {
-                    qq = qq.Where(u => u.DisplayName.Contains(filter.DisplayName));
+                    query = query.Where(u => u.DisplayName.Contains(filter.DisplayName));
                 }
 
                 if (!string.IsNullOrWhiteSpace(filter.Name))
                 {
-                    qq = qq.Where(u => u.Name.Contains(filter.Name));
+                    query = query.Where(u => u.Name.Contains(filter.Name));
                 }
 
                 // Always applied when a filter is given: ShowDeleted false returns only
                 // non-deleted users and true returns only deleted ones, not both.
-                qq = qq.Where(u => u.IsDeleted == filter.ShowDeleted);
+                query = query.Where(u => u.IsDeleted == filter.ShowDeleted);
 
                    if (filter.IsActive.HasValue)
-                    qq = qq.Where(u => u.IsActive == filter.IsActive);
+                    query = query.Where(u => u.IsActive == filter.IsActive);
 
                 if (filter.GroupId.HasValue)
                 {
-                    qq = qq.Where(u => u.UserGroups.Any(g => g.Id == filter.GroupId));
+                    query = query.Where(u => u.UserGroups.Any(g => g.Id == filter.GroupId));
                 }
 
                 if (filter.OuId.HasValue)
                 {
-                    qq = qq.Where(u => u.OrganizationalUnitId == filter.OuId);
+                    query = query.Where(u => u.OrganizationalUnitId == filter.OuId);
                 }
 
                 // AdGroup must parse as a Guid, otherwise the Guid constructor throws; users in
@@ -239,23 +239,23 @@ namespace Bravinex.Communicator.Management.Services
                     // Contains.
                     List<Guid> ouList = GetOUAndChilds(newGuid);
 
-                    qq = qq.Where(u=> u.OrganizationalUnit != null && ouList.Contains(u.OrganizationalUnit.Id));
+                    query = query.Where(u=> u.OrganizationalUnit != null && ouList.Contains(u.OrganizationalUnit.Id));
                 }
 
                 if (group != null)
                 {
-                    qq = qq.Where(u => u.Group == group.Value);
+                    query = query.Where(u => u.Group == group.Value);
                 }
 
                 // The source types the list offers are the user classes of the sources.
                 if (filter.SelectedSourceType == "Local")
-                    qq = qq.Where(u => u is EFLocalUser);
+                    query = query.Where(u => u is EFLocalUser);
                 else if (filter.SelectedSourceType == "Domain")
-                    qq = qq.Where(u => u is EFDomainUser);
+                    query = query.Where(u => u is EFDomainUser);
                 else if (filter.SelectedSourceType == "ITM")
-                    qq = qq.Where(u => u is EFITMUser);
+                    query = query.Where(u => u is EFITMUser);
                 else if (filter.SelectedSourceType == "Lotus")
-                    qq = qq.Where(u => u is EFLotusUser);
+                    query = query.Where(u => u is EFLotusUser);
 
             }
 
@@ -264,11 +264,11 @@ namespace Bravinex.Communicator.Management.Services
                 // Same counting rule as the unit paging: unfiltered total first, then filtered
                 // total, then the page slice ordered by DisplayName.
                 paging.TotalItemsUnlimited = repo.Users.Count();
-                paging.TotalItems = qq.Count();
-                qq = qq.OrderBy(u => u.DisplayName).Skip((paging.CurrentPage - 1) * paging.ItemsPerPage).Take(paging.ItemsPerPage);
+                paging.TotalItems = query.Count();
+                query = query.OrderBy(u => u.DisplayName).Skip((paging.CurrentPage - 1) * paging.ItemsPerPage).Take(paging.ItemsPerPage);
             }
 
-            return new Paged<List<Common.DTO.User>>(qq.ToList().ConvertAll(u => Common.DTO.User.Convert(u, full: true, extendOU: true)), paging);
+            return new Paged<List<Common.DTO.User>>(query.ToList().ConvertAll(u => Common.DTO.User.Convert(u, full: true, extendOU: true)), paging);
         }
 
         /// <summary>
@@ -280,17 +280,17 @@ namespace Bravinex.Communicator.Management.Services
             RemoteRepository repo = new RemoteRepository(this.client.messenger);
 
             return 
-                    gm(adOuId).Concat(new Guid[] { adOuId}).ToList()
+                    DescendantOuIds(adOuId).Concat(new Guid[] { adOuId}).ToList()
                     ;
 
 
-            IEnumerable<Guid> gm(Guid parentOuId)
+            IEnumerable<Guid> DescendantOuIds(Guid parentOuId)
             {
                 var ous = repo.OUs.Where(ou => ou.ParentId == parentOuId).ToList();
                 foreach(var ou in ous)
                 {
                     yield return ou.Id;
-                    foreach (var o in gm(ou.Id))
+                    foreach (var o in DescendantOuIds(ou.Id))
                         yield return o;
                 }
                 yield break;
@@ -343,12 +343,10 @@ namespace Bravinex.Communicator.Management.Services
 
             // Filtering runs in the query; the conversion to DTOs happens only after ToList has
             // loaded the rows.
-            var qq = repo.Users
+            return repo.Users
                     .Include(u => u.OrganizationalUnit)
                     .Include(u => u.UserGroups)
                     .Where(u => u.IsActive && !u.IsDeleted).ToList().ConvertAll(u => Common.DTO.User.Convert(u, full: false, extendOU: true));
-
-            return qq;
         }
     }
 }
