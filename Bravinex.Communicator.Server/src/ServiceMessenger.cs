@@ -269,7 +269,9 @@ namespace Bravinex.Communicator.Server
 
 		public List<Common.DTO.Conversation> GetLastConversations() => conversationManager.GetLastConversationsByUserId(currentUser.UserId).ConvertAll(s=>new Common.DTO.Conversation(s));
 
-		public List<Common.DTO.Message> GetMessagesForConversation(int conversationId) => conversationManager.GetMessagesForConversation(conversationId)?.ConvertAll(Common.DTO.Message.FromEntity);
+		public List<Common.DTO.Message> GetMessagesForConversation(int conversationId) => currentUser.Group != CommunicatorGroup.Normal || object.Equals(true, conversationManager.GetConversationById(conversationId)?.UserParticipates(currentUser.UserId))
+			? conversationManager.GetMessagesForConversation(conversationId)?.ConvertAll(Common.DTO.Message.FromEntity)
+			: null;
 
 		public void JoinConversation(int conversationId) => conversationManager.JoinConversation(currentUser.UserId, conversationId);
 
@@ -422,7 +424,7 @@ namespace Bravinex.Communicator.Server
         public void CreateHelpdeskProblem(Guid engineerId, Guid problematicUserId, int categoryId, string topic, string entry)
         {
             string connectionStr = settingsManager.Settings.DataSourcesSettings.AcquirersParameters.OfType<ITMUserAcquirerParameters>()?.FirstOrDefault()?.ToConnectionString();
-            EFUser engineer = userManager.GetUserById(engineerId.ToString());
+            EFUser engineer = userManager.GetUserById(currentUser.UserId);
             EFUser problematicUser = userManager.GetUserById(problematicUserId.ToString());
             if (!(engineer is EFITMUser))
             {

@@ -4,6 +4,7 @@ using Bravinex.Communicator.Common.SharedModel;
 using Bravinex.Communicator.DAL.Concrete;
 using System;
 using System.Collections.Generic;
+using System.Data.Entity;
 using System.Linq;
 using Xunit;
 
@@ -66,6 +67,7 @@ namespace Bravinex.Tests.Data
                 Assert.Equal(conversation.ConversationId, conversations.GetActiveConversationWithParticipants(ids));
                 Assert.Equal(ids.OrderBy(i => i), conversations.GetActiveConversationByParticipants(ids).ParticipantsIds.OrderBy(i => i));
                 conversations.AddMessage(conversation.ConversationId, new EFMessage { Author = author, Text = "hello" });
+                Assert.ThrowsAny<Exception>(() => conversations.AddMessage(-1, new EFMessage { Author = author, Text = "lost" }));
                 conversations.UpdateLastMessage(conversation.ConversationId, "hello");
                 conversations.MarkMessageReceived(conversation.ConversationId, other.UserId, 1);
                 conversations.MarkMessageReaded(conversation.ConversationId, author.UserId, 1);
@@ -90,7 +92,14 @@ namespace Bravinex.Tests.Data
             {
                 Assert.Equal(new[] { author.UserId }, conversations.GetActiveConversationById(conversation.ConversationId).Readings.Select(r => r.Reader_UserId));
                 Assert.False(conversations.context.EFUserConversation.Single(p => p.ConversationRefId == conversation.ConversationId && p.UserRefId == other.UserId).IsActive);
+                conversations.AddMessage(conversation.ConversationId, new EFMessage { Author = author, Text = "again" });
             }
+
+            // A conversation is removed with all its messages.
+            using (var conversations = new EFConversationRepository())
+                conversations.Remove(conversations.context.Conversations.Include(c => c.Messages).Include(c => c.Readings).Single(c => c.ConversationId == conversation.ConversationId));
+            using (var conversations = new EFConversationRepository())
+                Assert.False(conversations.context.Messages.Any(m => m.Author.UserId == author.UserId));
         }
 
         [Fact]

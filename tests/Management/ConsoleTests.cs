@@ -75,6 +75,9 @@ namespace Bravinex.Tests.Management
             Assert.True(server.GetUser(id).IsActive);
             session.Submit("/User/EditAvatar/" + id, "EditAvatar", new[] { ("AvatarImage", Picture) });
             Assert.Equal(new byte[] { 0xFF, 0xD8 }, server.GetUser(id, true).AccountImage.Take(2));
+            // A file that is no picture is refused and the avatar stays.
+            Assert.Contains("Plik nie jest obrazem.", session.Submit("/User/EditAvatar/" + id, "EditAvatar", new[] { ("AvatarImage", new byte[] { 1, 2, 3 }) }).Content.ReadAsStringAsync().Result);
+            Assert.Equal(new byte[] { 0xFF, 0xD8 }, server.GetUser(id, true).AccountImage.Take(2));
             session.Submit("/User/Delete/" + id);
             Assert.DoesNotContain(server.GetUsers(), u => u.UserId == id);
             session.Get("/User/Restore/" + id);

@@ -151,6 +151,8 @@ namespace Bravinex.Tests.Server
             engineer = server.Login("inzynier", "nowe");
             Assert.True(Assert.IsType<ITMUser>(engineer.GetMySelf()).HasHelpeskRights);
             var category = Assert.Single(admin.GetHelpdeskCategories());
+            // Naming the engineer gives no one else the engineer's rights.
+            Assert.Equal("Brak uprawnień.", Assert.Throws<FaultException>(() => admin.CreateHelpdeskProblem(engineerGuid, problematic, category.Id, "Drukarka", "Nie drukuje")).Message);
             engineer.CreateHelpdeskProblem(engineerGuid, problematic, category.Id, "Drukarka", "Nie drukuje");
 
             Assert.Equal("902 902 903", ServerFixture.Scalar(server.ITManager, @"SELECT concat_ws(' ', ""author_id"", ""it_id"", ""user_id"") FROM dbo.""HELPDESK_PROBLEM"" WHERE ""category_id"" = @p0", category.Id));

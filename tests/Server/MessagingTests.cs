@@ -78,6 +78,8 @@ namespace Bravinex.Tests.Server
             Assert.Equal(("Dzień dobry", anna.Id), (((Message)pushed[1]).Text, ((Message)pushed[1]).AuthorId));
             piotr.Service.ReadConversation(conversation.ConversationId);
             Assert.Equal("Dzień dobry", Assert.Single(piotr.Service.GetMessagesForConversation(conversation.ConversationId)).Text);
+            // Someone outside the conversation reads none of it.
+            Assert.Null(Session("talk-outsider").Service.GetMessagesForConversation(conversation.ConversationId));
             Assert.Contains(piotr.Service.GetLastConversations(), c => c.ConversationId == conversation.ConversationId);
 
             // An ended conversation takes no more messages.

@@ -13,6 +13,7 @@ namespace Bravinex.Communicator.Common.DTO
 
         public SystemMessage(string text)
         {
+            this.Text = text;
             this.MessageType = InformationType.Information;
         }
 

@@ -94,7 +94,7 @@ namespace Bravinex.Communicator.DAL.Concrete
             context.Conversations.Attach(item);
             try
             {
-                foreach (EFMessage messageItem in item.Messages)
+                foreach (EFMessage messageItem in item.Messages.ToList())
                 {
                     context.Messages.Remove(messageItem);
                 }
@@ -148,8 +148,8 @@ namespace Bravinex.Communicator.DAL.Concrete
         }
 
         /// <summary>
-        /// First throws when the id is unknown, and that exception is caught, so an unknown id
-        /// silently adds nothing. The null check below never sees null.
+        /// First throws when the id is unknown, and that exception, like a failed save, reaches the
+        /// caller. The null check below never sees null.
         /// </summary>
         public void AddMessage(int conversationId, EFMessage message)
         {
@@ -164,7 +164,7 @@ namespace Bravinex.Communicator.DAL.Concrete
                 }
             }catch(Exception ex)
             {
-
+                throw;
             }
 
         }

@@ -29,10 +29,10 @@ namespace Bravinex.Communicator.Infrastructure.Service {
             var result = new List<Appointment>();
             // Send request only if there are some uncached weeks in the given range
             if (cachedWeeks.TryCacheAbsoluteWeeks(range)) {
-                // If even one week is uncached, the whole filter range is fetched, not just the
+                // If even one week is uncached, the whole widened range is fetched, not just the
                 // missing weeks.
                 try {
-                    result = base.GetMyAppointments(filter);
+                    result = base.GetMyAppointments(new CalendarFilterDTO(range.From, range.To));
                 } catch {
                     // Forget the marked weeks so they are requested again later.
                     cachedWeeks = new CalendarsWeekCacheIds();

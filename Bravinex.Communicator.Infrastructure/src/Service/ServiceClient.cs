@@ -115,7 +115,7 @@ namespace Bravinex.Communicator.Infrastructure.Service
             while (!res.Success && curentRetry <= ServerCallMaxRetries)
             {
                 curentRetry++;
-                Thread.Sleep(ServerCallMaxRetries * curentRetry);
+                Thread.Sleep(ServerCallMaxRetries);
                 res = this.serviceCaller.Call(Action);
             }
         }
@@ -128,7 +128,7 @@ namespace Bravinex.Communicator.Infrastructure.Service
                 res = this.serviceCaller.Call<T>(Function);
                 curentRetry++;
                 if (!res.Success && curentRetry <= ServerCallMaxRetries)
-                    Thread.Sleep(ServerCallMaxRetries * curentRetry);
+                    Thread.Sleep(ServerCallMaxRetries);
 
             } while (!res.Success && curentRetry <= ServerCallMaxRetries);
 
@@ -143,7 +143,7 @@ namespace Bravinex.Communicator.Infrastructure.Service
                 res = await this.serviceCaller.CallAsync(Action);
                 curentRetry++;
                 if (!res.Success && curentRetry <= ServerCallMaxRetries)
-                    await Task.Delay(ServerCallMaxRetries * curentRetry);
+                    await Task.Delay(ServerCallMaxRetries);
 
             } while (!res.Success && curentRetry <= ServerCallMaxRetries);
         }
@@ -156,7 +156,7 @@ namespace Bravinex.Communicator.Infrastructure.Service
                 res = await this.serviceCaller.CallAsync<T>(Function);
                 curentRetry++;
                 if (!res.Success && curentRetry <= ServerCallMaxRetries)
-                    await Task.Delay(ServerCallMaxRetries * curentRetry);
+                    await Task.Delay(ServerCallMaxRetries);
 
             } while (!res.Success && curentRetry <= ServerCallMaxRetries);
 
@@ -171,7 +171,7 @@ namespace Bravinex.Communicator.Infrastructure.Service
                 res = await this.serviceCaller.CallAsync(Action);
                 curentRetry++;
                 if (!res.Success && curentRetry <= ServerCallMaxRetries)
-                    await Task.Delay(ServerCallMaxRetries * curentRetry);
+                    await Task.Delay(ServerCallMaxRetries);
 
             } while (!res.Success && curentRetry <= ServerCallMaxRetries);
         }
@@ -184,7 +184,7 @@ namespace Bravinex.Communicator.Infrastructure.Service
                 res = await this.serviceCaller.CallAsync<T>(Function);
                 curentRetry++;
                 if (!res.Success && curentRetry <= ServerCallMaxRetries)
-                    await Task.Delay(ServerCallMaxRetries * curentRetry);
+                    await Task.Delay(ServerCallMaxRetries);
 
             } while (!res.Success && curentRetry <= ServerCallMaxRetries);
 

@@ -407,7 +407,7 @@ namespace Bravinex.Communicator.Management.Controllers
                 ModelState.AddModelError("", "Maksymalny rozmiar awataru to 100KB.");
             }
             client = CommunicatorConnection.ClientForUser(User.Identity.Name);
-            var user = client.messenger.GetUser(vm.UserId, true) as LocalUser;
+            var user = client?.messenger.GetUser(vm.UserId, true) as LocalUser;
             if (ModelState.IsValid)
             {
                 try
@@ -421,9 +421,13 @@ namespace Bravinex.Communicator.Management.Controllers
                         }
                     }
                 }
-                catch { }
+                catch
+                {
+                    if (vm.AvatarImage != null)
+                        ModelState.AddModelError("", "Plik nie jest obrazem.");
+                }
 
-                if (client != null)
+                if (client != null && ModelState.IsValid)
                 {
                     if (user != null)
                     {
@@ -437,10 +441,10 @@ namespace Bravinex.Communicator.Management.Controllers
                     }
                     return RedirectToAction(nameof(Index));
                 }
-                else
+                else if (client == null)
                     return RedirectToAction("Logout", "Account");
             }
-            vm.AccountImage = user.AccountImage;
+            vm.AccountImage = user?.AccountImage;
 
             if (Request.IsAjaxRequest())
             {

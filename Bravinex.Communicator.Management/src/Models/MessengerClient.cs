@@ -37,6 +37,7 @@ namespace Bravinex.Communicator.Management.Models
                 {
                     Clients.TryRemove(userName, out oldClient);
                     AddClient(userName, currentPass);
+                    Clients.TryGetValue(userName, out oldClient);
                 }
                 if (!oldClient.IsConnected())
                 {

@@ -103,7 +103,7 @@ namespace Bravinex.Communicator.Client2.ViewModel.Statements
         private void Filter(string value)
         {
             Filterable.SetFilter(statement =>
-                ((StatementVM)statement).Text.Contains(value, StringComparison.OrdinalIgnoreCase) ||
+                ((StatementVM)statement).TextShort.Contains(value, StringComparison.OrdinalIgnoreCase) ||
                 ((StatementVM)statement).Author.DisplayName.Contains(value, StringComparison.OrdinalIgnoreCase));
         }
 

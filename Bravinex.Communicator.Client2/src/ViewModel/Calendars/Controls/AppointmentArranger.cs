@@ -10,8 +10,7 @@ namespace Bravinex.Communicator.Client2.ViewModel.Calendars.Controls
     public class AppointmentArranger
     {
         /// <summary>
-        /// The horizontal limit a widened appointment may reach; MaximizeWidth compares
-        /// Rectangle.Right against it.
+        /// The rows of a day's grid; the columns in use, not this, limit a widened appointment.
         /// </summary>
         private static int rowCount = 48;
 
@@ -92,7 +91,7 @@ namespace Bravinex.Communicator.Client2.ViewModel.Calendars.Controls
         /// </summary>
         private static void MaximizeWidth(List<ApointmentOnWeekCalendarViewModel> apointments, ApointmentOnWeekCalendarViewModel apointment)
         {
-            while (apointment.Rectangle.Right < rowCount)
+            while (apointment.Rectangle.Right < columnCount)
             {
                 apointment.AddToWidth(1);
 
